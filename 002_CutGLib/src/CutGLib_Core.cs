@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+
+using System.Reflection;
+using System.Runtime.InteropServices; 
+
+
+[ComVisibleAttribute(false)]
+[DefaultMember("Item")]
+public sealed class SortableItemList
+{
+    List<ScoredItem> items = new List<ScoredItem>();
+    public SortableItemList()
+    {
+    }
+    public void Clear()
+    {
+        items.Clear();
+    }
+    public int Add(ScoredItem item)
+    {
+        items.Add(item);
+        // Returns the index the item landed at, which stays valid only until an earlier item is
+        // removed.
+        return items.Count-1;
+    }
+    public void RemoveAt(int index)
+    {
+        items.RemoveAt(index);
+    }
+    public SortableItemList Nest()
+    {
+        SortableItemList copy=new SortableItemList();
+        copy.CopyFrom(this);
+        return copy;
+    }
+    public void CopyFrom(SortableItemList source)
+    {
+        Clear();
+        // Each element goes through aig() rather than being shared by reference, so later changes
+        // to one list's items are kept apart from the other only as far as aig() makes them so.
+        foreach(ScoredItem item in source.items)
+            Add(item.aig());
+    }
+    public void SortByRoundedValue(bool ascending)
+    {
+        items.Sort(new RoundedDifferenceComparer(ascending));
+    }
+    public void SortBySignedValue(bool ascending)
+    {
+        items.Sort(new SignedDifferenceComparer(ascending));
+    }
+    public void SortByAiiThenAih(bool ascending)
+    {
+        items.Sort(new AiiAihCbhComparer(ascending));
+    }
+    public void SortByAihThenAii(bool ascending)
+    {
+        items.Sort(new AihAiiCbhComparer(ascending));
+    }
+    public void SortByCbfThenCbg(bool ascending)
+    {
+        items.Sort(new CbfCbgCbhComparer(ascending));
+    }
+    public void Sort(IComparer<ScoredItem> comparer)
+    {
+        items.Sort(comparer);
+    }
+    public ScoredItem GetAt(int index)
+    {
+        return items[index];
+    }
+    public int GetCount()
+    {
+        return items.Count;
+    }
+    public double SumValues()
+    {
+        double
+            sum=0.0;
+        // An empty list sums to 0.0.
+        foreach (ScoredItem item in items)
+            sum+=item.aim();
+        return sum;
+    }
+    sealed class RoundedDifferenceComparer : IComparer<ScoredItem>
+    {
+        sbyte
+            direction=+1;
+        public RoundedDifferenceComparer(bool ascending)
+        {
+            if(!ascending)
+                direction=-1;
+        }
+        public int Compare(ScoredItem first, ScoredItem second)
+        {
+            // The difference is rounded before the cast, so values closer than 0.5 compare equal
+            // and keep no fixed relative order under List.Sort, which is unstable; a difference
+            // beyond the int range does not cast to a usable result.
+            return (int) Math.Round(first.aim()-second.aim())*direction;
+        }
+    }
+    sealed class SignedDifferenceComparer : IComparer<ScoredItem>
+    {
+        sbyte
+            direction=+1;
+        public SignedDifferenceComparer(bool ascending)
+        {
+            if(!ascending)
+                direction=-1;
+        }
+        public int Compare(ScoredItem first, ScoredItem second)
+        {
+            // Math.Sign gives -1, 0 or +1, so even tiny differences order the items, unlike the
+            // rounded comparison.
+            return Math.Sign(first.ain()-second.ain())*direction;
+        }
+    }
+    sealed class AiiAihCbhComparer : IComparer<ScoredItem>
+    {
+        sbyte
+            direction=+1;
+        public AiiAihCbhComparer(bool ascending)
+        {
+            if(!ascending)
+                direction=-1;
+        }
+        public int Compare(ScoredItem first, ScoredItem second)
+        {
+            // Each key is compared in the same direction; later keys only break ties in the
+            // earlier ones.
+            var
+                result=Math.Sign(first.aii()-second.aii())*direction;
+            if(result==0) {
+                result=Math.Sign(first.aih()-second.aih())*direction;
+                if(result==0)
+                    result=Math.Sign(first.cbh()-second.cbh())*direction;
+            }
+            return result;
+        }
+    }
+    sealed class CbfCbgCbhComparer : IComparer<ScoredItem>
+    {
+        sbyte
+            direction=+1;
+        public CbfCbgCbhComparer(bool ascending)
+        {
+            if(!ascending)
+                direction=-1;
+        }
+        public int Compare(ScoredItem first, ScoredItem second)
+        {
+            var
+                result=Math.Sign(first.cbf()-second.cbf())*direction;
+            if(result==0) {
+                result=Math.Sign(first.cbg()-second.cbg())*direction;
+                if(result==0)
+                    result=Math.Sign(first.cbh()-second.cbh())*direction;
+            }
+            return result;
+        }
+    }
+    sealed class AihAiiCbhComparer : IComparer<ScoredItem>
+    {
+        sbyte
+            direction=+1;
+        public AihAiiCbhComparer(bool ascending)
+        {
+            if(!ascending)
+                direction=-1;
+        }
+        public int Compare(ScoredItem first, ScoredItem second)
+        {
+            var
+                result=Math.Sign(first.aih()-second.aih())*direction;
+            if(result==0) {
+                result=Math.Sign(first.aii()-second.aii())*direction;
+                if(result==0)
+                    result=Math.Sign(first.cbh()-second.cbh())*direction;
+            }
+            return result;
+        }
+    }
+}
+[ComVisibleAttribute(false)]
+public sealed class ScanProcessor : SolverBase2
+{
+    public ScanProcessor()
+    {
+    }
+    protected override void Step()
+    {
+        // Cleared before the walk, so the step counts as finished once the loop reaches -1.
+        isRunning=false;
+        int
+            current=workspace.bvp();
+        // -1 marks the end of the walk, both from bvp() and from the vg call that advances
+        // current.
+        while(current!=-1) {
+            int
+                next;
+            bool
+                firstFlag, secondFlag;
+
+            next=workspace.vg(workspace.bux().asi(current), out firstFlag, out secondFlag);
+            // A found fit is placed with the flags vg reported; otherwise bvd() supplies the
+            // placement and both flags are passed as false.
+            if(next!=-1)
+                workspace.vg(current, next, firstFlag, secondFlag);
+            else
+                workspace.vg(current, workspace.bvd(workspace.bux().asi(current)), false, false);
+            workspace.vg(ref next, ref current);
+        }
+    }
+}

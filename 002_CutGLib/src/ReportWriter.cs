@@ -1,0 +1,77 @@
+[System.Runtime.InteropServices.ComVisible(false)]
+public sealed class ReportWriter : ReportBase {
+	public ReportWriter(SortableItemList has) : base(has) {
+	}
+	private void WriteShape(ReportRow ich) {
+		ConsoleOut.WriteLine(StringTable.Get(-142433016));
+		ConsoleOut.WriteLine(StringTable.Get(-142432426));
+		ConsoleOut.WriteLine(StringTable.Get(-142432592));
+		ConsoleOut.WriteLine(titleText);
+		ConsoleOut.WriteLine(StringTable.Get(-142432657));
+		ConsoleOut.WriteLine(StringTable.Get(-142432509));
+		ConsoleOut.WriteLine(StringTable.Get(-142432847));
+		ConsoleOut.WriteLine(firstValue);
+		ConsoleOut.WriteLine(StringTable.Get(-142432857));
+		ConsoleOut.WriteLine(secondValue);
+		ConsoleOut.WriteLine(StringTable.Get(-142432596));
+		ConsoleOut.WriteLine(StringTable.Get(-142432622));
+		ConsoleOut.WriteLine(StringTable.Get(-142432616));
+		ConsoleOut.WriteLine(sumValue);
+		ConsoleOut.WriteLine(StringTable.Get(-142432626));
+		ConsoleOut.WriteLine(secondValue);
+		ConsoleOut.WriteLine(StringTable.Get(-142432396));
+		ConsoleOut.WriteLine(StringTable.Get(-142432622));
+		ConsoleOut.WriteLine(StringTable.Get(-142432422));
+		ConsoleOut.WriteLine(firstValue);
+		ConsoleOut.WriteLine(StringTable.Get(-142432448));
+		ConsoleOut.WriteLine(sumSecondValue);
+		ConsoleOut.WriteLine(StringTable.Get(-142432458));
+		ConsoleOut.WriteLine(StringTable.Get(-142432622));
+		ConsoleOut.WriteLine(StringTable.Get(-142432452));
+		ConsoleOut.WriteLine(sumValue);
+		ConsoleOut.WriteLine(StringTable.Get(-142432478));
+		ConsoleOut.WriteLine(sumSecondValue);
+		ConsoleOut.WriteLine(StringTable.Get(-142432472));
+		ConsoleOut.WriteLine(StringTable.Get(-142432622));
+	}
+	private void WriteEdges(ReportRow ich) {
+		// The four edges run clockwise from the top-left corner (X,Y) to (X+W,Y), (X+W,Y+H),
+		// (X,Y+H) and back, so each edge starts where the previous one ended.
+		DrawLine(firstValue, secondValue, sumValue, secondValue);
+		DrawLine(sumValue, secondValue, sumValue, sumSecondValue);
+		DrawLine(sumValue, sumSecondValue, firstValue, sumSecondValue);
+		DrawLine(firstValue, sumSecondValue, firstValue, secondValue);
+	}
+	private void WriteRow(ReportRow ich) {
+		// The corner strings must be set before WriteShape and WriteEdges, which read these fields
+		// rather than the row. Example: X=10, Width=5 gives "10" and "15".
+		firstValue = ich.GetX().ToString(CultureSettings.FormatProvider);
+		secondValue = ich.GetY().ToString(CultureSettings.FormatProvider);
+		sumValue = (ich.GetX() + ich.GetWidth()).ToString(CultureSettings.FormatProvider);
+		sumSecondValue = (ich.GetY() + ich.GetHeight()).ToString(CultureSettings.FormatProvider);
+		WriteShape(ich);
+		WriteEdges(ich);
+		// Unlike the edges, this call takes numbers rather than strings and passes the row's tag.
+		DrawLine(ich.GetX(), ich.GetY(), ich.GetX() + ich.GetWidth(), ich.GetY() + ich.GetHeight(), ich.GetTag());
+	}
+	/// <summary>
+	/// Writes every row that RowSource lists for the current source. iLayer is zero-based, while
+	/// the title shows it one-based.
+	/// </summary>
+	protected override void RenderSection(int iLayer)
+	{
+		IntList iDT = RowSource.GetRows(Source.GetCurrent());
+		titleText = string.Format(StringTable.Get(-142432893), StringTable.Get(-142432650), iLayer+1);
+		StartSection();
+		{
+			ReportRow iCH;
+			int i = 0;
+			while (i < iDT.GetCount()) {
+				// iDT holds positions into the item list, not the rows themselves.
+				iCH = (ReportRow)this.GetItemList().GetAt(iDT.GetItem(i));
+				WriteRow(iCH);
+				i++;
+			}
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using System.Runtime.InteropServices;
+
+[ComVisibleAttribute(false)]
+public sealed class Rescanner : SolverBase2 
+{
+  public Rescanner()
+  {
+  }
+  protected  override void Step()
+  {
+    // Only one pass runs per Step.
+    isRunning = false;
+    int np;
+    int position = workspace.bvp();
+    if (workspace.bwn() > 0)
+      position = workspace.vw(0);
+    bool top = false; bool bottom = false;
+    while (position != -1)
+    {
+      if (workspace.bwn() > 0)
+      {
+        np = workspace.vg(position, out top, out bottom);
+      }
+      else
+        np = workspace.bvo(workspace.bux().GetItem(position));
+      
+	// If no placement is found, a new position from bvd is used instead, with both flags false.
+	if (np != -1) 
+    workspace.vg(position, np, top, bottom);
+
+      else
+      { 
+        np = workspace.bvd(workspace.bux().GetItem(position)); 
+        workspace.vg(position, np, false, false); 
+      }
+
+      if (workspace.bwn() > 0)
+      {
+        position = workspace.vg(workspace.bwe(position), position, ref np);
+      }
+      else
+        workspace.vg(ref np, ref position);
+
+    }
+  }
+}

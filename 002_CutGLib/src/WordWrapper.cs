@@ -1,0 +1,2205 @@
+using System.Runtime.InteropServices;
+
+[ComVisible(false)]
+public sealed partial class WordWrapper : SolverBase2
+{
+	private sealed partial class LengthTable
+	{
+		/// <summary>
+		/// The solver reads and writes these tables from index 1 upward.
+		/// </summary>
+		private int[] afh;
+
+		public LengthTable(int size)
+		{
+			afh = new int[size];
+		}
+	}
+
+	private int capacity;
+
+	private int lowerBound;
+
+	private int binCount;
+
+	private IntList order = new IntList();
+
+	private IntList sortKeys = new IntList();
+
+	private IntList sortIndices = new IntList();
+
+	private bool enabled;
+
+	private LengthTable lengths;
+
+	private LengthTable reducedWeights;
+
+	private LengthTable itemBins;
+
+	private LengthTable reducedBins;
+
+	private LengthTable subWork;
+
+	private LengthTable subResiduals;
+
+	private LengthTable subForced;
+
+	private LengthTable assignment;
+
+	private LengthTable residuals;
+
+	private LengthTable subWeights;
+
+	private LengthTable subItems;
+
+	private LengthTable chainHeads;
+
+	private LengthTable fixedLinks;
+
+	private LengthTable subMap;
+
+	private LengthTable lastItems;
+
+	private LengthTable closers;
+
+	private LengthTable subStages;
+
+	public WordWrapper()
+	{
+	}
+
+	/// <summary>
+	/// Builds the 1-based length table. `order` starts as the identity 0..n-1 and is then
+	/// reordered; position i+1 holds the length of original piece order[i], and StoreResult uses
+	/// the same mapping to write bins back. The packing rules below assume lengths[1] is the
+	/// longest and lengths[count] the shortest.
+	/// </summary>
+	private void LoadLengths()
+	{
+		order.ase(workspace.bux().asd());
+		int i = 0;
+		while (i < workspace.bux().asd())
+		{
+			order.SetItem(i, i);
+			i++;
+		}
+		workspace.bux().asb(this.order, false);
+		i = 0;
+		while (i < workspace.bux().asd())
+		{
+			lengths.afi(i + 1, workspace.bux().GetItem(order.GetItem(i)));
+			i++;
+		}
+	}
+
+	private void AllocateTables()
+	{
+		int count = workspace.vp();
+		int i = 0;
+		while (i < workspace.vp())
+		{
+			workspace.bvu().SetItem(i, 0);
+			i++;
+		}
+		lengths = new LengthTable(count);
+		reducedWeights = new LengthTable(count);
+		itemBins = new LengthTable(count);
+		reducedBins = new LengthTable(count);
+		subWork = new LengthTable(count);
+		subResiduals = new LengthTable(count);
+		subForced = new LengthTable(count);
+		assignment = new LengthTable(count);
+		residuals = new LengthTable(count);
+		subWeights = new LengthTable(count);
+		subItems = new LengthTable(count);
+		chainHeads = new LengthTable(count);
+		fixedLinks = new LengthTable(count);
+		subMap = new LengthTable(count);
+		lastItems = new LengthTable(count);
+		closers = new LengthTable(count);
+		subStages = new LengthTable(count);
+	}
+
+	/// <summary>
+	/// Binary search over a non-increasing table: returns how many of the first count entries
+	/// exceed limit. Example: 9,7,5,3 with limit 5 gives 2.
+	/// </summary>
+	private int CountGreater(int count, LengthTable weights, double limit)
+	{
+		int middle = 1;
+		int low = 1;
+		int high = count;
+		while (low <= high)
+		{
+			middle = low + high >> 1;
+			if (weights.afi(middle) > limit)
+			{
+				low = middle + 1;
+			}
+			else
+			{
+				high = middle - 1;
+			}
+		}
+		int result;
+		if (weights.afi(middle) > limit)
+		{
+			result = middle;
+		}
+		else
+		{
+			result = middle - 1;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Bound for tables whose largest item is at most half the capacity. A bin holds at most
+	/// capacity/w items of weight w or more, so the first k items need ceil(k / (capacity / w_k))
+	/// bins. The loop jumps only to where that per-bin count changes, and stops once the remaining
+	/// items cannot raise the bound. Example: capacity 10 and weights 4,4,4,3,3 give 2 for the
+	/// three 4s.
+	/// </summary>
+	private int LowerBoundSmall(int count, LengthTable weights)
+	{
+		int bound = 0;
+		int start = 2;
+		int perBin = 0;
+		int previousPerBin = this.capacity / weights.afi(1);
+		int index = start;
+		while (index <= count)
+		{
+			index = start;
+			while (index <= count)
+			{
+				perBin = this.capacity / weights.afi(index);
+				if (perBin > previousPerBin)
+				{
+					index = -index;
+					break;
+				}
+				index++;
+			}
+			if (index < 0)
+			{
+				index = -index;
+				int candidate = (index - 2) / previousPerBin + 1;
+				if (bound < candidate)
+				{
+					bound = candidate;
+				}
+				if ((count - 1) / perBin + 1 <= bound)
+				{
+					break;
+				}
+			}
+			else
+			{
+				int candidate = (count - 1) / previousPerBin + 1;
+				if (bound < candidate)
+				{
+					bound = candidate;
+					break;
+				}
+			}
+			previousPerBin = perBin;
+			start = index;
+		}
+		return bound;
+	}
+
+	/// <summary>
+	/// Each item above half the capacity needs its own bin. For each group of equal smaller
+	/// weights, only the large items with room for one of them can absorb them, each taking at most
+	/// room/current, where room is what the smallest large item leaves. The rest need new bins.
+	/// Example: capacity 10 and weights 7,6,3,3,3 give large 2 and room 4, so two 3s are absorbed
+	/// and the third adds a bin, for a bound of 3.
+	/// </summary>
+	private int LowerBoundLarge(int count, LengthTable weights)
+	{
+		int large = this.CountGreater(count, weights, this.capacity / 2d);
+		int bound = large;
+		int result;
+		if (bound == count)
+		{
+			result = bound;
+		}
+		else
+		{
+			int firstSmall = large + 1;
+			int smallCount = count - large;
+			int room = this.capacity - weights.afi(large);
+			int index = large;
+			int position = firstSmall;
+			int matched = 0;
+			while (position <= count)
+			{
+				int weight = weights.afi(position);
+				while (position <= count)
+				{
+					if (weights.afi(position) < weight)
+					{
+						break;
+					}
+					position++;
+				}
+				int current = weights.afi(position - 1);
+				int limit = this.capacity - current;
+				int groupSize = position - firstSmall;
+				while (index >= 1)
+				{
+					if (index == 1)
+					{
+						matched = large;
+						break;
+					}
+					if (weights.afi(index) > limit)
+					{
+						matched = large - index;
+						break;
+					}
+					index--;
+				}
+				int fitting = matched * (room / current);
+				int extra = 0;
+				if (groupSize > fitting)
+				{
+					extra = (groupSize - fitting - 1) / (this.capacity / current) + 1;
+				}
+				int candidate = large + extra;
+				if (bound < candidate)
+				{
+					bound = candidate;
+				}
+				int rest = (smallCount - fitting - 1) / (this.capacity / current) + 1;
+				if (large + rest <= bound)
+				{
+					break;
+				}
+			}
+			result = bound;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Chooses the bound by whether the largest item is at most half the capacity. Integer division
+	/// means capacity 11 gives 5, so an item of 6 takes the large-item path.
+	/// </summary>
+	private int LowerBound(int count, LengthTable weights)
+	{
+		int result;
+		if (weights.afi(1) <= workspace.bwc() / 2)
+		{
+			result = this.LowerBoundSmall(count, weights);
+		}
+		else
+		{
+			result = this.LowerBoundLarge(count, weights);
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// First fit in table order, starting with item 1 in bin 1; itemCount must be at least 1.
+	/// lastItems holds the latest item put in each bin. closers is itemCount+1 while the bin can
+	/// still take the smallest item, and once it cannot, closers holds the bin's previous last
+	/// item. The search reads both to skip placements.
+	/// </summary>
+	private void FirstFitDecreasing(int itemCount, LengthTable weights, ref int binCount, LengthTable residuals, LengthTable itemBins, LengthTable lastItems, LengthTable closers)
+	{
+		binCount = 1;
+		residuals.afi(1, this.capacity - weights.afi(1));
+		itemBins.afi(1, 1);
+		lastItems.afi(1, 1);
+		closers.afi(1, itemCount + 1);
+		int item = 2;
+		while (item <= itemCount)
+		{
+			int weight = weights.afi(item);
+			int bin = 1;
+			while (bin <= binCount)
+			{
+				if (weight <= residuals.afi(bin))
+				{
+					residuals.afi(bin, residuals.afi(bin) - weight);
+					itemBins.afi(item, bin);
+					if (residuals.afi(bin) < weights.afi(itemCount))
+					{
+						closers.afi(bin, lastItems.afi(bin));
+						lastItems.afi(bin, item);
+					}
+					else
+					{
+						lastItems.afi(bin, item);
+					}
+					bin = -bin;
+					break;
+				}
+				bin++;
+			}
+			if (bin > 0)
+			{
+				binCount++;
+				residuals.afi(binCount, this.capacity - weight);
+				itemBins.afi(item, binCount);
+				lastItems.afi(binCount, item);
+				closers.afi(binCount, itemCount + 1);
+			}
+			item++;
+		}
+	}
+
+	/// <summary>
+	/// Best fit starting from binCount bins whose free room is copied from initialResiduals. A new
+	/// bin opens only when bestRoom keeps its start value, meaning no bin had room for the item.
+	/// </summary>
+	private void BestFitDecreasing(int itemCount, LengthTable weights, ref int binCount, LengthTable initialResiduals, LengthTable residuals, LengthTable itemBins)
+	{
+		int bestBin = 0;
+		int bin = 1;
+		while (bin <= binCount)
+		{
+			residuals.afi(bin, initialResiduals.afi(bin));
+			bin++;
+		}
+		for (int item = 1; item <= itemCount; item++)
+		{
+			int weight = weights.afi(item);
+			int bestRoom = this.capacity;
+			bin = 1;
+			while (bin <= binCount)
+			{
+				int room = residuals.afi(bin) - weight;
+				if (room >= 0 && room < bestRoom)
+				{
+					bestRoom = room;
+					bestBin = bin;
+				}
+				bin++;
+			}
+			if (bestRoom >= this.capacity)
+			{
+				binCount++;
+				residuals.afi(binCount, this.capacity - weight);
+				itemBins.afi(item, binCount);
+			}
+			else
+			{
+				residuals.afi(bestBin, residuals.afi(bestBin) - weight);
+				itemBins.afi(item, bestBin);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Worst fit from the same start. If fewer than minimumBins bins are open, the largest items
+	/// first go one per new bin up to minimumBins, because every answer needs that many bins. If
+	/// that uses up all items, the method returns at once.
+	/// </summary>
+	private void WorstFitDecreasing(int itemCount, LengthTable weights, ref int binCount, LengthTable initialResiduals, LengthTable residuals, ref int minimumBins, LengthTable itemBins)
+	{
+		int bestBin = 0;
+		int item = 1;
+		while (item <= binCount)
+		{
+			residuals.afi(item, initialResiduals.afi(item));
+			item++;
+		}
+		int start = 1;
+		if (binCount < minimumBins)
+		{
+			int firstNew = binCount + 1;
+			item = 0;
+			int bin = firstNew;
+			while (bin <= minimumBins)
+			{
+				item++;
+				residuals.afi(bin, this.capacity - weights.afi(item));
+				itemBins.afi(item, bin);
+				bin++;
+			}
+			binCount = minimumBins;
+			start = item + 1;
+			if (start > itemCount)
+			{
+				return;
+			}
+		}
+		item = start;
+		while (item <= itemCount)
+		{
+			int weight = weights.afi(item);
+			int largestRoom = -1;
+			for (int bin = 1; bin <= binCount; bin++)
+			{
+				int room = residuals.afi(bin) - weight;
+				if (room >= 0 && room > largestRoom)
+				{
+					largestRoom = room;
+					bestBin = bin;
+				}
+			}
+			if (largestRoom < 0)
+			{
+				binCount++;
+				residuals.afi(binCount, this.capacity - weight);
+				itemBins.afi(item, binCount);
+			}
+			else
+			{
+				residuals.afi(bestBin, residuals.afi(bestBin) - weight);
+				itemBins.afi(item, bestBin);
+			}
+			item++;
+		}
+	}
+
+	/// <summary>
+	/// Bound after placing item. Bins with room below the smallest free weight count as closed and
+	/// their contents leave the free weight. The bound is closed + ceil(free weight / capacity).
+	/// Example: capacity 10, two closed bins holding 9 and 8, and total 42 give 2 + ceil(25/10) =
+	/// 5. Only when this is below bestCount is a subproblem built and bounded. Its entries
+	/// 1..binsUsed stand for the used bins, weighted by their contents and ordered by SortBins,
+	/// with subItems holding bin numbers. Later entries are the free items after item, with
+	/// subItems holding item numbers.
+	/// </summary>
+	private void SubproblemBound(int itemCount, LengthTable weights, int totalWeight, LengthTable residuals, LengthTable fixedLinks, int binsUsed, int bestCount, int item, ref int subCount, LengthTable subWeights, LengthTable subItems, ref int bound)
+	{
+		int index = itemCount;
+		// Scans from the end because the table is non-increasing, so the last free item is the
+		// smallest one.
+		while (fixedLinks.afi(index) != 0)
+		{
+			index--;
+		}
+		int smallest = weights.afi(index);
+		int freeWeight = totalWeight;
+		int closed = 0;
+		int bin = 1;
+		while (bin <= binsUsed)
+		{
+			subItems.afi(bin, bin);
+			if (residuals.afi(bin) < smallest)
+			{
+				freeWeight -= this.capacity - residuals.afi(bin);
+				closed++;
+			}
+			bin++;
+		}
+		bound = closed + (freeWeight - 1) / this.capacity + 1;
+		if (bound < bestCount)
+		{
+			this.SortBins(binsUsed, residuals, subItems);
+			index = 1;
+			while (index <= binsUsed)
+			{
+				int sortedBin = subItems.afi(index);
+				subWeights.afi(index, this.capacity - residuals.afi(sortedBin));
+				index++;
+			}
+			int start = item + 1;
+			subCount = binsUsed;
+			index = start;
+			while (index <= itemCount)
+			{
+				if (fixedLinks.afi(index) == 0)
+				{
+					subCount++;
+					subWeights.afi(subCount, weights.afi(index));
+					subItems.afi(subCount, index);
+				}
+				index++;
+			}
+			int subLowerBound = this.LowerBound(subCount, subWeights);
+			if (subLowerBound > bound)
+			{
+				bound = subLowerBound;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The list works 0-based, so bin numbers are shifted down by one before the reordering and
+	/// back up after it.
+	/// </summary>
+	private void SortBins(int count, LengthTable residuals, LengthTable binOrder)
+	{
+		this.sortKeys.ase(residuals.afi());
+		int index = 1;
+		while (index <= residuals.afi())
+		{
+			this.sortKeys.SetItem(index - 1, residuals.afi(index));
+			index++;
+		}
+		this.sortIndices.ase(count);
+		index = 1;
+		while (index <= count)
+		{
+			this.sortIndices.SetItem(index - 1, binOrder.afi(index) - 1);
+			index++;
+		}
+		this.sortKeys.asb(this.sortIndices, true);
+		index = 1;
+		while (index <= count)
+		{
+			binOrder.afi(index, this.sortIndices.GetItem(index - 1) + 1);
+			index++;
+		}
+	}
+
+	/// <summary>
+	/// Copies the current assignment for every item, then overwrites each subproblem item, found
+	/// through subMap, with its subproblem bin.
+	/// </summary>
+	private void SaveSolution(int itemCount, ref int bestCount, LengthTable bestAssignment, int subCount, int count, LengthTable assignment, LengthTable subAssignment, LengthTable subMap)
+	{
+		int index = 1;
+		while (index <= itemCount)
+		{
+			bestAssignment.afi(index, assignment.afi(index));
+			index++;
+		}
+		index = 1;
+		while (index <= subCount)
+		{
+			bestAssignment.afi(subMap.afi(index), subAssignment.afi(index));
+			index++;
+		}
+		bestCount = count;
+	}
+
+	/// <summary>
+	/// Takes item out of the doubly linked list of unpacked items. 0 means no neighbour, and first
+	/// or last is updated at the ends. next[item] is then reused to hold its bin.
+	/// </summary>
+	private void Unlink(int item, int bin, ref int first, LengthTable next, ref int last, LengthTable previous)
+	{
+		int after = next.afi(item);
+		int before = previous.afi(item);
+		if (after > 0)
+		{
+			previous.afi(after, before);
+		}
+		else
+		{
+			last = before;
+		}
+		if (before > 0)
+		{
+			next.afi(before, after);
+		}
+		else
+		{
+			first = after;
+		}
+		next.afi(item, bin);
+	}
+
+	/// <summary>
+	/// Reduction. Packs items with the single, pair, triple and four-item rules, working from the
+	/// largest unpacked item. Unpacked items form a linked list through previous/next in index
+	/// order. Once an item is packed, next[item] holds its bin and stages[item] the stage that
+	/// packed it. When a stage can fix nothing more, the smallest item is set aside (stage
+	/// itemCount+1) and the next stage starts. Entries with index at most baseBins stand for
+	/// existing bins and keep their own number as bin; new bins are numbered after them.
+	/// remainingCount becomes -1 if stage 0 packs such an entry together with another one.
+	/// </summary>
+	private void Reduce(int itemCount, LengthTable weights, ref int baseBins, ref int binCount, LengthTable previous, LengthTable next, ref int remainingCount, ref int bound, ref int upperBound, LengthTable stages, int totalWeight, ref int totalBins, LengthTable residuals, LengthTable forced)
+	{
+		const int SkipItem = 0;
+		const int PackSingle = 1;
+		const int PackPair = 2;
+		const int PackTriple = 3;
+		const int PackQuad = 4;
+		const int PairPhase = 5;
+		int sum = 0;
+		int successor = 0;
+		int predecessor = 0;
+		int current;
+		int thirdSuccessor = 0;
+		int thirdPredecessor = 0;
+		int quadSum = 0;
+		int fourth = 0;
+		int lastItem = 0;
+		int low = 0;
+		int high = 0;
+		int bestPair = 0;
+		int limit = 0;
+		int highRoom = 0;
+		int lowRoom = 0;
+		int pairFirst = 0;
+		int inner = 0;
+		int innerPrevious = 0;
+		int opener = 0;
+		int halfCapacity = 0;
+		int forcedItem = 0;
+		int bestRoom = 0;
+		int binIndex = 0;
+		int bestBin = 0;
+		int candidateBound = 0;
+		int bin = 0;
+		int following = 0;
+		int after = 0;
+		int before = 0;
+		int secondLast = 0;
+		int partner = 0;
+		int previousItem = 0;
+		int probe = 0;
+		int space = 0;
+		int third = 0;
+		int thirdLast = 0;
+		bound = 0;
+		int remainingWeight = totalWeight;
+		int closedBins = 0;
+		// itemCount + 1 means no stage has yet packed two existing-bin entries together.
+		int conflictStage = itemCount + 1;
+		current = 1;
+		for (; current <= baseBins; current++)
+		{
+			residuals.afi(current, 0);
+		}
+		current = 1;
+		for (; current <= itemCount; current++)
+		{
+			next.afi(current, current + 1);
+			previous.afi(current, current - 1);
+			stages.afi(current, 0);
+		}
+		int stage = 0;
+		int completedStage = -1;
+		int forcedCount = 0;
+		int first = 1;
+		int remaining = itemCount;
+		int last = itemCount;
+		binCount = baseBins;
+		remainingCount = itemCount;
+		next.afi(itemCount, 0);
+		int lastBin = baseBins;
+		// With two or fewer items the rules are skipped and the pack-rest step places them
+		// directly.
+		bool runMain = itemCount > 2;
+		while (true)
+		{
+			bool packRest = true;
+			bool pairPhase = false;
+			if (runMain)
+			{
+				packRest = false;
+				current = first;
+				partner = last;
+				while (true)
+				{
+					space = this.capacity - weights.afi(current);
+					following = next.afi(current);
+					int action = SkipItem;
+					// Not even the smallest remaining item fits beside current, so current gets a
+					// bin of its own.
+					if (weights.afi(last) > space)
+					{
+						action = PackSingle;
+					}
+					else
+					{
+						probe = partner;
+						bool blocked = false;
+						// Walks back from the previous partner while items still fit. partner then
+						// becomes the item after the first one that does not fit, which is the
+						// largest item that fits with current.
+						while (true)
+						{
+							if (probe == current)
+							{
+								break;
+							}
+							if (weights.afi(probe) > space)
+							{
+								blocked = true;
+								break;
+							}
+							probe = previous.afi(probe);
+						}
+						bool dominated = false;
+						if (!blocked && current != first)
+						{
+							previousItem = previous.afi(current);
+							if (weights.afi(previousItem) <= space)
+							{
+								partner = next.afi(probe);
+								dominated = true;
+							}
+						}
+						if (!dominated)
+						{
+							partner = next.afi(probe);
+							action = PackPair;
+							// When the partner fills the bin exactly, the pair is packed and
+							// larger groups are not tried.
+							if (weights.afi(partner) != space)
+							{
+								secondLast = previous.afi(last);
+								if (weights.afi(last) + weights.afi(secondLast) <= space && current != secondLast)
+								{
+									third = last;
+									thirdLast = previous.afi(secondLast);
+									action = PackTriple;
+									bool tryLarger = false;
+									if (thirdLast != current)
+									{
+										if (weights.afi(last) + weights.afi(thirdLast) <= space)
+										{
+											tryLarger = true;
+										}
+										else if (weights.afi(partner) >= weights.afi(last) + weights.afi(secondLast))
+										{
+											action = PackPair;
+										}
+										else if (weights.afi(partner) != weights.afi(secondLast))
+										{
+											action = SkipItem;
+										}
+									}
+									if (tryLarger)
+									{
+										quadSum = 0;
+										bool searchPairs = true;
+										if (weights.afi(last) + weights.afi(secondLast) + weights.afi(thirdLast) <= space)
+										{
+											searchPairs = false;
+											action = PackQuad;
+											fourth = previous.afi(thirdLast);
+											// If a larger fourth item still fits with the two
+											// smallest, the main rules stop and only the
+											// exact-pair pass below runs.
+											if (fourth != current)
+											{
+												if (weights.afi(last) + weights.afi(secondLast) + weights.afi(fourth) <= space)
+												{
+													action = PairPhase;
+												}
+												else if (weights.afi(partner) != weights.afi(thirdLast))
+												{
+													quadSum = weights.afi(last) + weights.afi(secondLast) + weights.afi(thirdLast);
+													searchPairs = true;
+												}
+											}
+										}
+										if (searchPairs)
+										{
+											low = previous.afi(partner);
+											high = last;
+											bestPair = 0;
+											bool skipped = false;
+											while (true)
+											{
+												limit = previous.afi(high);
+												if (low >= limit)
+												{
+													break;
+												}
+												probe = low;
+												highRoom = space - weights.afi(high);
+												bool exhausted = false;
+												do
+												{
+													probe = next.afi(probe);
+													if (probe >= high)
+													{
+														exhausted = true;
+														break;
+													}
+												}
+												while (weights.afi(probe) > highRoom);
+												if (exhausted)
+												{
+													break;
+												}
+												low = probe;
+												probe = high;
+												lowRoom = space - weights.afi(low);
+												do
+												{
+													probe = previous.afi(probe);
+												}
+												while (probe > low && weights.afi(probe) <= lowRoom);
+												high = next.afi(probe);
+												if (weights.afi(low) + weights.afi(high) > bestPair)
+												{
+													bestPair = weights.afi(low) + weights.afi(high);
+													pairFirst = low;
+													third = high;
+													if (weights.afi(partner) < bestPair && weights.afi(partner) != weights.afi(pairFirst))
+													{
+														skipped = true;
+														break;
+													}
+												}
+												high = previous.afi(high);
+											}
+											if (skipped)
+											{
+												action = SkipItem;
+											}
+											else if (weights.afi(partner) < bestPair || weights.afi(partner) < quadSum)
+											{
+												if (weights.afi(partner) != weights.afi(pairFirst))
+												{
+													action = SkipItem;
+												}
+												else
+												{
+													inner = previous.afi(third);
+													innerPrevious = previous.afi(inner);
+													bool compare = true;
+													if (innerPrevious > partner)
+													{
+														if (weights.afi(inner) + weights.afi(innerPrevious) <= space)
+														{
+															compare = false;
+															action = SkipItem;
+														}
+													}
+													else if (quadSum == 0)
+													{
+														compare = false;
+														action = PackTriple;
+													}
+													if (compare)
+													{
+														if (weights.afi(third) < weights.afi(secondLast) || weights.afi(pairFirst) + weights.afi(third) < quadSum)
+														{
+															action = SkipItem;
+														}
+														else
+														{
+															action = PackTriple;
+														}
+													}
+												}
+											}
+											else
+											{
+												action = PackPair;
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+					if (action == PackSingle)
+					{
+						bin = current;
+						if (current > baseBins)
+						{
+							lastBin++;
+							bin = lastBin;
+						}
+						after = next.afi(current);
+						before = previous.afi(current);
+						previous.afi(after, before);
+						if (before > 0)
+						{
+							next.afi(before, after);
+						}
+						else
+						{
+							first = after;
+						}
+						next.afi(current, bin);
+						stages.afi(current, stage);
+						closedBins++;
+						residuals.afi(bin, this.capacity - weights.afi(current));
+						remainingWeight -= weights.afi(current);
+						remaining--;
+					}
+					else if (action == PackTriple)
+					{
+						if (partner <= baseBins && stage < conflictStage)
+						{
+							conflictStage = stage;
+						}
+						bin = current;
+						if (current > baseBins)
+						{
+							lastBin++;
+							bin = lastBin;
+						}
+						after = next.afi(current);
+						before = previous.afi(current);
+						previous.afi(after, before);
+						if (before > 0)
+						{
+							next.afi(before, after);
+						}
+						else
+						{
+							first = after;
+						}
+						next.afi(current, bin);
+						stages.afi(current, stage);
+						closedBins++;
+						sum = weights.afi(current) + weights.afi(partner) + weights.afi(third);
+						residuals.afi(bin, this.capacity - sum);
+						remainingWeight -= sum;
+						if (partner == following)
+						{
+							following = next.afi(following);
+						}
+						if (following == 0)
+						{
+							following = last;
+						}
+						successor = next.afi(partner);
+						predecessor = previous.afi(partner);
+						if (predecessor > 0)
+						{
+							next.afi(predecessor, successor);
+						}
+						else
+						{
+							first = successor;
+						}
+						previous.afi(successor, predecessor);
+						next.afi(partner, bin);
+						stages.afi(partner, stage);
+						partner = successor;
+						if (third == following)
+						{
+							following = next.afi(following);
+						}
+						if (following == 0)
+						{
+							following = last;
+						}
+						thirdSuccessor = next.afi(third);
+						thirdPredecessor = previous.afi(third);
+						if (thirdPredecessor > 0)
+						{
+							next.afi(thirdPredecessor, thirdSuccessor);
+						}
+						else
+						{
+							first = thirdSuccessor;
+						}
+						if (thirdSuccessor > 0)
+						{
+							previous.afi(thirdSuccessor, thirdPredecessor);
+						}
+						else
+						{
+							last = thirdPredecessor;
+						}
+						next.afi(third, bin);
+						stages.afi(third, stage);
+						if (partner == third)
+						{
+							partner = thirdSuccessor;
+						}
+						if (thirdSuccessor == 0)
+						{
+							partner = last;
+						}
+						remaining -= 3;
+					}
+					else if (action == PackQuad)
+					{
+						if (thirdLast <= baseBins && stage < conflictStage)
+						{
+							conflictStage = stage;
+						}
+						bin = current;
+						if (current > baseBins)
+						{
+							lastBin++;
+							bin = lastBin;
+						}
+						this.Unlink(current, bin, ref first, next, ref last, previous);
+						this.Unlink(thirdLast, bin, ref first, next, ref last, previous);
+						this.Unlink(secondLast, bin, ref first, next, ref last, previous);
+						lastItem = last;
+						this.Unlink(lastItem, bin, ref first, next, ref last, previous);
+						stages.afi(current, stage);
+						stages.afi(thirdLast, stage);
+						stages.afi(secondLast, stage);
+						stages.afi(lastItem, stage);
+						closedBins++;
+						sum = weights.afi(current) + weights.afi(thirdLast) + weights.afi(secondLast) + weights.afi(lastItem);
+						residuals.afi(bin, this.capacity - sum);
+						remainingWeight -= sum;
+						if (partner == following)
+						{
+							following = last;
+						}
+						partner = last;
+						remaining -= 4;
+					}
+					else if (action == PackPair)
+					{
+						if (partner <= baseBins && stage < conflictStage)
+						{
+							conflictStage = stage;
+						}
+						bin = current;
+						if (current > baseBins)
+						{
+							lastBin++;
+							bin = lastBin;
+						}
+						after = next.afi(current);
+						before = previous.afi(current);
+						previous.afi(after, before);
+						if (before > 0)
+						{
+							next.afi(before, after);
+						}
+						else
+						{
+							first = after;
+						}
+						next.afi(current, bin);
+						stages.afi(current, stage);
+						closedBins++;
+						sum = weights.afi(current) + weights.afi(partner);
+						residuals.afi(bin, this.capacity - sum);
+						remainingWeight -= sum;
+						if (partner == following)
+						{
+							following = next.afi(following);
+						}
+						if (following == 0)
+						{
+							following = last;
+						}
+						successor = next.afi(partner);
+						predecessor = previous.afi(partner);
+						if (predecessor > 0)
+						{
+							next.afi(predecessor, successor);
+						}
+						else
+						{
+							first = successor;
+						}
+						if (successor > 0)
+						{
+							previous.afi(successor, predecessor);
+						}
+						else
+						{
+							last = predecessor;
+						}
+						next.afi(partner, bin);
+						stages.afi(partner, stage);
+						partner = successor;
+						if (successor == 0)
+						{
+							partner = last;
+						}
+						remaining -= 2;
+					}
+					if (action == PairPhase)
+					{
+						pairPhase = true;
+						break;
+					}
+					if (action != SkipItem && remaining <= 2)
+					{
+						packRest = true;
+						break;
+					}
+					current = following;
+					if (current >= last)
+					{
+						break;
+					}
+				}
+			}
+			// Exact-fill pairs of items of at least half the capacity, rounded up, are packed only
+			// at stage 0. Example: capacity 11 gives halfCapacity 6.
+			if (pairPhase && stage <= 0)
+			{
+				probe = previous.afi(last);
+				halfCapacity = (this.capacity + 1) / 2;
+				while (true)
+				{
+					current = following;
+					if (current == last || weights.afi(current) < halfCapacity)
+					{
+						break;
+					}
+					following = next.afi(current);
+					space = this.capacity - weights.afi(current);
+					bool stop = false;
+					bool tooLarge = false;
+					while (true)
+					{
+						if (probe == current)
+						{
+							stop = true;
+							break;
+						}
+						if (weights.afi(probe) > space)
+						{
+							tooLarge = true;
+							break;
+						}
+						if (weights.afi(probe) == space)
+						{
+							break;
+						}
+						probe = previous.afi(probe);
+					}
+					if (stop)
+					{
+						break;
+					}
+					if (tooLarge)
+					{
+						continue;
+					}
+					if (probe <= baseBins && stage < conflictStage)
+					{
+						conflictStage = stage;
+					}
+					bin = current;
+					if (current > baseBins)
+					{
+						lastBin++;
+						bin = lastBin;
+					}
+					after = next.afi(current);
+					before = previous.afi(current);
+					previous.afi(after, before);
+					if (before > 0)
+					{
+						next.afi(before, after);
+					}
+					else
+					{
+						first = after;
+					}
+					next.afi(current, bin);
+					stages.afi(current, stage);
+					closedBins++;
+					sum = weights.afi(current) + weights.afi(probe);
+					residuals.afi(bin, this.capacity - sum);
+					remainingWeight -= sum;
+					if (probe == following)
+					{
+						following = next.afi(following);
+					}
+					if (following == 0)
+					{
+						following = last;
+					}
+					successor = next.afi(probe);
+					predecessor = previous.afi(probe);
+					if (predecessor > 0)
+					{
+						next.afi(predecessor, successor);
+					}
+					else
+					{
+						first = successor;
+					}
+					if (successor > 0)
+					{
+						previous.afi(successor, predecessor);
+					}
+					else
+					{
+						last = predecessor;
+					}
+					next.afi(probe, bin);
+					stages.afi(probe, stage);
+					probe = predecessor;
+					remaining -= 2;
+					if (remaining <= 2)
+					{
+						packRest = true;
+						break;
+					}
+				}
+			}
+			if (packRest && remaining != 0)
+			{
+				opener = 0;
+				current = first;
+				while (true)
+				{
+					following = next.afi(current);
+					if (opener > 0)
+					{
+						// The second item joins the opener's bin only if it fits and is not an
+						// existing-bin entry, so an existing bin is never put inside another.
+						if (weights.afi(current) <= this.capacity - weights.afi(opener) && current > baseBins)
+						{
+							next.afi(current, bin);
+							stages.afi(current, stage);
+							residuals.afi(bin, residuals.afi(bin) - weights.afi(current));
+							remainingWeight -= weights.afi(current);
+							break;
+						}
+						bin = current;
+						if (current > baseBins)
+						{
+							lastBin++;
+							bin = lastBin;
+						}
+						next.afi(current, bin);
+						stages.afi(current, stage);
+						closedBins++;
+						residuals.afi(bin, this.capacity - weights.afi(current));
+						remainingWeight -= weights.afi(current);
+						break;
+					}
+					opener = current;
+					bin = current;
+					if (current > baseBins)
+					{
+						lastBin++;
+						bin = lastBin;
+					}
+					next.afi(opener, bin);
+					stages.afi(current, stage);
+					closedBins++;
+					residuals.afi(bin, this.capacity - weights.afi(opener));
+					remainingWeight -= weights.afi(opener);
+					if (remaining == 1)
+					{
+						break;
+					}
+					current = following;
+				}
+				remaining = 0;
+				first = 0;
+			}
+			// The largest remaining item can no longer share a bin even with the smallest one, so
+			// the rules run again at the same stage.
+			if (remaining != 0 && weights.afi(first) + weights.afi(last) > this.capacity)
+			{
+				runMain = true;
+				continue;
+			}
+			bool completed = true;
+			// Set-aside items come back in reverse order of removal, the larger first, each into
+			// the bin with the least room that still takes it. A stage counts as complete only
+			// when no existing-bin conflict occurred and every one of these items fits.
+			while (true)
+			{
+				if (conflictStage <= itemCount)
+				{
+					completed = false;
+					break;
+				}
+				if (forcedCount == 0)
+				{
+					break;
+				}
+				forcedItem = forced.afi(forcedCount);
+				sum = weights.afi(forcedItem);
+				bestRoom = this.capacity + 1;
+				for (binIndex = 1; binIndex <= lastBin; binIndex++)
+				{
+					if (sum <= residuals.afi(binIndex) && residuals.afi(binIndex) < bestRoom)
+					{
+						bestRoom = residuals.afi(binIndex);
+						bestBin = binIndex;
+					}
+				}
+				if (bestRoom > this.capacity)
+				{
+					completed = false;
+					break;
+				}
+				next.afi(forcedItem, bestBin);
+				stages.afi(forcedItem, stage);
+				residuals.afi(bestBin, residuals.afi(bestBin) - sum);
+				forcedCount--;
+			}
+			if (completed)
+			{
+				completedStage = stage;
+				binCount = lastBin;
+				remainingCount = remaining;
+			}
+			// Closed bins plus the ceiling of the unpacked weight. With capacity 10, 0 gives 0 and
+			// 21 gives 3.
+			candidateBound = closedBins + (remainingWeight + this.capacity - 1) / this.capacity;
+			// -1 tells the caller to drop this branch.
+			if (stage == 0 && conflictStage <= itemCount)
+			{
+				remainingCount = -1;
+				return;
+			}
+			if (bound < candidateBound)
+			{
+				bound = candidateBound;
+			}
+			// The bound has reached upperBound, so nothing better can follow from here.
+			if (bound >= upperBound)
+			{
+				return;
+			}
+			// Sets the smallest remaining item aside for later reinsertion and starts the next
+			// stage with one item fewer.
+			if (remaining != 0)
+			{
+				stage++;
+				stages.afi(last, itemCount + 1);
+				remainingWeight -= weights.afi(last);
+				forcedCount++;
+				forced.afi(forcedCount, last);
+				last = previous.afi(last);
+				next.afi(last, 0);
+				remaining--;
+				runMain = true;
+				continue;
+			}
+			this.CompleteReduction(itemCount, weights, next, ref bound, lastBin, closedBins, completedStage, stages, ref totalBins, residuals);
+			return;
+		}
+	}
+
+	/// <summary>
+	/// Turns the reduction into a full answer in stages[]. Items fixed up to lastStage keep their
+	/// bin in both tables. Items packed at later stages keep that bin as a heuristic choice, but
+	/// their assignment becomes 0, marking them free for the search. Set-aside items (stage above
+	/// itemCount) go best fit into bins up to binCount, opening a new bin when none fits. bound is
+	/// raised to at least the number of closed bins.
+	/// </summary>
+	private void CompleteReduction(int itemCount, LengthTable weights, LengthTable assignment, ref int bound, int usedBins, int filledBins, int lastStage, LengthTable stages, ref int binCount, LengthTable residuals)
+	{
+		int bestBin = 0;
+		if (bound < filledBins)
+		{
+			bound = filledBins;
+		}
+		binCount = usedBins;
+		for (int item = 1; item <= itemCount; item++)
+		{
+			if (stages.afi(item) > lastStage)
+			{
+				if (stages.afi(item) > itemCount)
+				{
+					int weight = weights.afi(item);
+					int bestRoom = this.capacity + 1;
+					for (int bin = 1; bin <= binCount; bin++)
+					{
+						if (weight <= residuals.afi(bin) && bestRoom > residuals.afi(bin))
+						{
+							bestRoom = residuals.afi(bin);
+							bestBin = bin;
+						}
+					}
+					if (bestRoom <= this.capacity)
+					{
+						stages.afi(item, bestBin);
+						assignment.afi(item, 0);
+						residuals.afi(bestBin, residuals.afi(bestBin) - weights.afi(item));
+					}
+					else
+					{
+						binCount++;
+						stages.afi(item, binCount);
+						assignment.afi(item, 0);
+						residuals.afi(binCount, this.capacity - weights.afi(item));
+					}
+				}
+				else
+				{
+					stages.afi(item, assignment.afi(item));
+					assignment.afi(item, 0);
+				}
+			}
+			else
+			{
+				stages.afi(item, assignment.afi(item));
+			}
+		}
+	}
+
+	/// <summary>
+	/// Searches packings of the reduced items. Each round tries to use one bin fewer than the best
+	/// so far, until the best equals lowerBound. bestAssignment and bestCount arrive holding a
+	/// known answer. On entry backtracks is the limit; on return it is the number of steps taken. A
+	/// negative limit is never met, so the search then runs to the end. fixedLinks marks items
+	/// fixed by a nested reduction: 0 means free, otherwise it holds the next item of the chain
+	/// that chainHeads[item] starts, and -1 marks the chain's end.
+	/// </summary>
+	private void BranchAndBound(int itemCount, LengthTable weights, LengthTable bestAssignment, ref int bestCount, int lowerBound, ref int backtracks, LengthTable assignment, LengthTable residuals, LengthTable subWeights, LengthTable subItems, LengthTable chainHeads, LengthTable fixedLinks, LengthTable subMap, LengthTable lastItems, LengthTable closers, LengthTable subWork, LengthTable subStages, LengthTable subResiduals, LengthTable subForced)
+	{
+		int i;
+		int bin = 0;
+		int binsUsed = 0;
+		int item;
+		int other = 0;
+		int prior = 0;
+		int index;
+		int subCount = 0;
+		int subBound = 0;
+		int subBins = 0;
+		int subRemaining = 0;
+		int subLower = 0;
+		int subTotal = 0;
+		int backtrackLimit = backtracks;
+		backtracks = 0;
+		int direction = 1;
+		this.FirstFitDecreasing(itemCount, weights, ref binsUsed, residuals, assignment, lastItems, closers);
+		if (binsUsed < bestCount)
+		{
+			i = 1;
+			for (; i <= itemCount; i++)
+			{
+				bestAssignment.afi(i, assignment.afi(i));
+			}
+			bestCount = binsUsed;
+		}
+		i = 1;
+		for (; i <= itemCount; i++)
+		{
+			fixedLinks.afi(i, 0);
+			chainHeads.afi(i, 0);
+		}
+		int smallest = weights.afi(itemCount);
+		int freeSpace = 0;
+		for (bin = 1; bin <= binsUsed; bin++)
+		{
+			freeSpace += residuals.afi(bin);
+		}
+		int totalWeight = binsUsed * this.capacity - freeSpace;
+		// Ceiling of total/capacity. C# division truncates toward zero, so a total of 0 still
+		// gives 1.
+		int firstBound = (totalWeight - 1) / this.capacity + 1;
+		if (firstBound > lowerBound)
+		{
+			lowerBound = firstBound;
+		}
+		if (lowerBound == bestCount)
+		{
+			return;
+		}
+		// Items that cannot share a bin even with the smallest item each need their own bin, and
+		// the rest are bounded by weight. Example: capacity 10 and weights 9,8,5,2 give 1 +
+		// ceil(15/10) = 3.
+		int largeWeight = 0;
+		i = 1;
+		for (; i <= itemCount; i++)
+		{
+			if (weights.afi(i) + weights.afi(itemCount) <= this.capacity)
+			{
+				break;
+			}
+			largeWeight += weights.afi(i);
+		}
+		largeWeight = totalWeight - largeWeight;
+		int secondBound = i - 1 + (largeWeight - 1) / this.capacity + 1;
+		if (secondBound > lowerBound)
+		{
+			lowerBound = secondBound;
+		}
+		if (lowerBound == bestCount)
+		{
+			return;
+		}
+		int thirdBound = this.LowerBound(itemCount, weights);
+		if (thirdBound > lowerBound)
+		{
+			lowerBound = thirdBound;
+		}
+		if (lowerBound == bestCount)
+		{
+			return;
+		}
+		int lastBin = binsUsed;
+		int worstFitBins = 1;
+		int bestFitBins = 1;
+		// A single empty bin is the start for both greedy passes.
+		subWeights.afi(1, this.capacity);
+		this.BestFitDecreasing(itemCount, weights, ref bestFitBins, subWeights, subWork, subItems);
+		if (bestFitBins < bestCount)
+		{
+			i = 1;
+			for (; i <= itemCount; i++)
+			{
+				bestAssignment.afi(i, subItems.afi(i));
+			}
+			bestCount = bestFitBins;
+			if (bestCount == lowerBound)
+			{
+				return;
+			}
+		}
+		this.WorstFitDecreasing(itemCount, weights, ref worstFitBins, subWeights, subWork, ref lowerBound, subItems);
+		if (worstFitBins < bestCount)
+		{
+			i = 1;
+			for (; i <= itemCount; i++)
+			{
+				bestAssignment.afi(i, subItems.afi(i));
+			}
+			bestCount = worstFitBins;
+			if (bestCount == lowerBound)
+			{
+				return;
+			}
+		}
+		// Each round undoes items from the end until the last bin is empty, so the search looks
+		// for answers with lastBin - 1 bins.
+		do
+		{
+			item = itemCount;
+			binsUsed = lastBin - 1;
+			while (true)
+			{
+				if (fixedLinks.afi(item) == 0)
+				{
+					bin = assignment.afi(item);
+					residuals.afi(bin, residuals.afi(bin) + weights.afi(item));
+					if (chainHeads.afi(item) != 0)
+					{
+						this.Backtrack(item, ref binsUsed, itemCount, chainHeads, fixedLinks, weights, assignment, residuals, ref smallest);
+					}
+					if (residuals.afi(lastBin) == this.capacity)
+					{
+						break;
+					}
+				}
+				item--;
+				direction = -1;
+			}
+			// Items sitting in bin binsUsed or later are also taken out. The search resumes at the
+			// latest item placed in an earlier bin.
+			while (true)
+			{
+				item--;
+				direction = -1;
+				if (fixedLinks.afi(item) == 0)
+				{
+					bin = assignment.afi(item);
+					if (bin < binsUsed)
+					{
+						break;
+					}
+					residuals.afi(bin, residuals.afi(bin) + weights.afi(item));
+					if (chainHeads.afi(item) != 0)
+					{
+						this.Backtrack(item, ref binsUsed, itemCount, chainHeads, fixedLinks, weights, assignment, residuals, ref smallest);
+					}
+				}
+			}
+			if (residuals.afi(binsUsed) == this.capacity)
+			{
+				binsUsed--;
+			}
+			while (true)
+			{
+				if (item == 1)
+				{
+					return;
+				}
+				bool forward = false;
+				if (fixedLinks.afi(item) == 0)
+				{
+					// Each move of a free item counts toward the limit. Reaching the limit ends
+					// the search with the best answer so far.
+					if (backtracks == backtrackLimit)
+					{
+						return;
+					}
+					backtracks++;
+					bin = assignment.afi(item);
+					residuals.afi(bin, residuals.afi(bin) + weights.afi(item));
+					if (chainHeads.afi(item) == 0)
+					{
+						if (residuals.afi(binsUsed) < this.capacity)
+						{
+							forward = true;
+						}
+						else
+						{
+							closers.afi(binsUsed, itemCount + 1);
+							binsUsed--;
+						}
+					}
+					else
+					{
+						this.Backtrack(item, ref binsUsed, itemCount, chainHeads, fixedLinks, weights, assignment, residuals, ref smallest);
+						if (residuals.afi(bin) < this.capacity)
+						{
+							forward = true;
+						}
+					}
+				}
+				if (!forward)
+				{
+					item--;
+					direction = -1;
+					continue;
+				}
+				bool restart = false;
+				while (true)
+				{
+					prior = 0;
+					bool skipBin = false;
+					do
+					{
+						// Moving on would reach bin bestCount, which cannot beat the best answer,
+						// so the search steps back.
+						if (bin >= bestCount - 1)
+						{
+							item--;
+							direction = -1;
+							restart = true;
+							break;
+						}
+						bin++;
+						if (residuals.afi(bin) < weights.afi(item))
+						{
+							skipBin = true;
+							break;
+						}
+						if (closers.afi(bin) > itemCount || bin > binsUsed)
+						{
+							break;
+						}
+						other = lastItems.afi(bin);
+						if (weights.afi(item) <= weights.afi(other))
+						{
+							if (weights.afi(item) + smallest > residuals.afi(bin))
+							{
+								skipBin = true;
+							}
+							break;
+						}
+						other = closers.afi(bin);
+						if (weights.afi(item) > weights.afi(other))
+						{
+							break;
+						}
+						prior = lastItems.afi(bin) - 1;
+						other = lastItems.afi(bin);
+						while (true)
+						{
+							if (prior <= item)
+							{
+								skipBin = true;
+								break;
+							}
+							if (fixedLinks.afi(prior) <= 0 && weights.afi(prior) > weights.afi(other))
+							{
+								break;
+							}
+							prior--;
+						}
+						if (skipBin)
+						{
+							break;
+						}
+					}
+					while (weights.afi(item) + weights.afi(prior) > residuals.afi(bin));
+					if (restart)
+					{
+						break;
+					}
+					if (skipBin)
+					{
+						continue;
+					}
+					assignment.afi(item, bin);
+					residuals.afi(bin, residuals.afi(bin) - weights.afi(item));
+					// Updates the bin's closing record the same way FirstFitDecreasing does.
+					if (residuals.afi(bin) < smallest)
+					{
+						closers.afi(bin, lastItems.afi(bin));
+						lastItems.afi(bin, item);
+					}
+					else
+					{
+						lastItems.afi(bin, item);
+						closers.afi(bin, itemCount + 1);
+					}
+					if (bin > binsUsed)
+					{
+						binsUsed++;
+					}
+					if (item == itemCount)
+					{
+						break;
+					}
+					this.SubproblemBound(itemCount, weights, totalWeight, residuals, fixedLinks, binsUsed, bestCount, item, ref subCount, subWeights, subItems, ref subBound);
+					// The bound with item placed has reached the best answer, so this placement is
+					// dropped.
+					if (subBound >= bestCount)
+					{
+						restart = true;
+						break;
+					}
+					this.Reduce(subCount, subWeights, ref binsUsed, ref subBins, subWork, subMap, ref subRemaining, ref subLower, ref bestCount, subStages, totalWeight, ref subTotal, subResiduals, subForced);
+					// -1 from Reduce means stage 0 packed two existing-bin entries together, so
+					// this placement is dropped.
+					if (subRemaining < 0)
+					{
+						restart = true;
+						break;
+					}
+					if (subRemaining != 0)
+					{
+						if (subLower >= bestCount)
+						{
+							restart = true;
+							break;
+						}
+						if (subTotal < bestCount)
+						{
+							i = 1;
+							for (; i <= itemCount; i++)
+							{
+								bestAssignment.afi(i, assignment.afi(i));
+							}
+							index = binsUsed + 1;
+							for (; index <= subCount; index++)
+							{
+								i = subItems.afi(index);
+								bin = subStages.afi(index);
+								// Subproblem bins up to binsUsed stand for existing bins, so the
+								// real bin number is read through subItems.
+								if (bin <= binsUsed)
+								{
+									bestAssignment.afi(i, subItems.afi(bin));
+								}
+								else
+								{
+									bestAssignment.afi(i, bin);
+								}
+							}
+							if (bestCount == lowerBound)
+							{
+								return;
+							}
+							if (subLower >= bestCount)
+							{
+								restart = true;
+								break;
+							}
+						}
+						// Items fixed by the nested reduction are written into assignment and
+						// chained from chainHeads[item], so undoing item also undoes them.
+						this.BuildSubproblem(weights, residuals, subCount, subWeights, subItems, ref binsUsed, assignment, subBins, subMap, item, chainHeads, fixedLinks);
+						smallest = subWeights.afi(subCount);
+					}
+					else
+					{
+						if (subBins >= bestCount)
+						{
+							restart = true;
+							break;
+						}
+						bestCount = subBins;
+						i = 1;
+						for (; i <= itemCount; i++)
+						{
+							bestAssignment.afi(i, assignment.afi(i));
+						}
+						index = binsUsed + 1;
+						for (; index <= subCount; index++)
+						{
+							i = subItems.afi(index);
+							bin = subMap.afi(index);
+							if (bin <= binsUsed)
+							{
+								bestAssignment.afi(i, subItems.afi(bin));
+							}
+							else
+							{
+								bestAssignment.afi(i, bin);
+							}
+						}
+						if (bestCount != lowerBound)
+						{
+							restart = true;
+							break;
+						}
+						return;
+					}
+					bool leave = false;
+					do
+					{
+						bestFitBins = binsUsed;
+						this.BestFitDecreasing(subCount, subWeights, ref bestFitBins, residuals, subWork, subItems);
+						if (bestFitBins < bestCount)
+						{
+							this.SaveSolution(itemCount, ref bestCount, bestAssignment, subCount, bestFitBins, assignment, subItems, subMap);
+							if (bestCount == lowerBound)
+							{
+								return;
+							}
+							if (subBound >= bestCount)
+							{
+								leave = true;
+								break;
+							}
+						}
+						worstFitBins = binsUsed;
+						this.WorstFitDecreasing(subCount, subWeights, ref worstFitBins, residuals, subWork, ref subBound, subItems);
+						if (worstFitBins < bestCount)
+						{
+							this.SaveSolution(itemCount, ref bestCount, bestAssignment, subCount, worstFitBins, assignment, subItems, subMap);
+							if (bestCount == lowerBound)
+							{
+								return;
+							}
+							if (subBound >= bestCount)
+							{
+								leave = true;
+								break;
+							}
+						}
+						// The greedy passes have tried to finish the subproblem. The next free
+						// item is then taken, skipping items fixed by a reduction.
+						item++;
+						if (direction != 1)
+						{
+							// Going forward after stepping back, bins whose last item is at or
+							// after item fall back to their previous last item and are marked open
+							// again.
+							index = 1;
+							for (; index <= binsUsed; index++)
+							{
+								if (lastItems.afi(index) >= item)
+								{
+									lastItems.afi(index, closers.afi(index));
+									closers.afi(index, itemCount + 1);
+								}
+							}
+						}
+					}
+					while (fixedLinks.afi(item) != 0);
+					if (leave)
+					{
+						restart = true;
+						break;
+					}
+					bin = 0;
+				}
+				if (restart)
+				{
+					continue;
+				}
+				break;
+			}
+			// Every item was placed in binsUsed bins. That becomes the new best, and the next
+			// round aims for one bin fewer.
+			bestCount = binsUsed;
+			i = 1;
+			for (; i <= itemCount; i++)
+			{
+				bestAssignment.afi(i, assignment.afi(i));
+			}
+			lastBin = bestCount;
+		}
+		while (bestCount > lowerBound);
+	}
+
+	/// <summary>
+	/// Applies a nested reduction. Entries with subMap above 0 were fixed to a bin; bins up to
+	/// binsUsed map through subItems to existing bins. Those items are written into assignment and
+	/// residuals and chained through fixedLinks from chainHeads[item], ending with -1. Free entries
+	/// are compacted to the front of subWeights, and subMap then holds their item numbers. If
+	/// nothing was fixed, the method returns after compacting, with no chain and binsUsed
+	/// unchanged.
+	/// </summary>
+	private void BuildSubproblem(LengthTable weights, LengthTable residuals, int subCount, LengthTable subWeights, LengthTable subItems, ref int binsUsed, LengthTable assignment, int subBins, LengthTable subMap, int item, LengthTable chainHeads, LengthTable fixedLinks)
+	{
+		int start = binsUsed + 1;
+		int count = 0;
+		int index = start;
+		bool found = false;
+		for (; index <= subCount; index++)
+		{
+			if (subMap.afi(index) > 0)
+			{
+				found = true;
+				break;
+			}
+			count++;
+			subWeights.afi(count, subWeights.afi(index));
+			subMap.afi(count, subItems.afi(index));
+		}
+		if (!found)
+		{
+			subCount = count;
+			return;
+		}
+		int current = subItems.afi(index);
+		chainHeads.afi(item, current);
+		int previousItem;
+		while (true)
+		{
+			previousItem = current;
+			int bin = subMap.afi(index);
+			if (bin <= binsUsed)
+			{
+				assignment.afi(current, subItems.afi(bin));
+				int target = subItems.afi(bin);
+				residuals.afi(target, residuals.afi(target) - weights.afi(current));
+			}
+			else
+			{
+				assignment.afi(current, bin);
+				residuals.afi(bin, residuals.afi(bin) - weights.afi(current));
+			}
+			bool done = false;
+			while (true)
+			{
+				if (index == subCount)
+				{
+					done = true;
+					break;
+				}
+				index++;
+				if (subMap.afi(index) > 0)
+				{
+					break;
+				}
+				count++;
+				subWeights.afi(count, subWeights.afi(index));
+				subMap.afi(count, subItems.afi(index));
+			}
+			if (done)
+			{
+				break;
+			}
+			current = subItems.afi(index);
+			fixedLinks.afi(previousItem, current);
+		}
+		fixedLinks.afi(previousItem, -1);
+		binsUsed = subBins;
+		subCount = count;
+	}
+
+	/// <summary>
+	/// Undoes a chain made by BuildSubproblem. Each chained item's weight goes back to its bin and
+	/// its link is cleared. Then trailing empty bins are dropped, and smallest becomes the weight
+	/// of the last free item. The links are cleared first so that the chained items count as free
+	/// when smallest is found.
+	/// </summary>
+	private void Backtrack(int item, ref int binsUsed, int itemCount, LengthTable chainHeads, LengthTable fixedLinks, LengthTable weights, LengthTable assignment, LengthTable residuals, ref int smallest)
+	{
+		int current = chainHeads.afi(item);
+		chainHeads.afi(item, 0);
+		while (true)
+		{
+			int following = fixedLinks.afi(current);
+			fixedLinks.afi(current, 0);
+			int bin = assignment.afi(current);
+			residuals.afi(bin, residuals.afi(bin) + weights.afi(current));
+			if (following == -1)
+			{
+				break;
+			}
+			current = following;
+		}
+		while (residuals.afi(binsUsed) >= this.capacity)
+		{
+			binsUsed--;
+		}
+		for (int index = 1; index <= itemCount; index++)
+		{
+			current = itemCount - index + 1;
+			if (fixedLinks.afi(current) == 0)
+			{
+				break;
+			}
+		}
+		smallest = weights.afi(current);
+	}
+
+	/// <summary>
+	/// When the largest item and the item at 90% of the order together stay under capacity, first
+	/// fit and the three bounds are tried first. The reduction and search run only if first fit
+	/// does not meet the bound. Example: 20 items put the probe at item 18. Otherwise only the
+	/// total weight is summed, and the reduction runs at once.
+	/// </summary>
+	private void Solve(int itemCount, LengthTable weights, ref int binCount, LengthTable itemBins, int backtrackLimit, ref int lowerBound, LengthTable reducedWeights, LengthTable reducedBins, LengthTable subWork, LengthTable subResiduals, LengthTable subForced, LengthTable assignment, LengthTable residuals, LengthTable subWeights, LengthTable subItems, LengthTable chainHeads, LengthTable fixedLinks, LengthTable subMap, LengthTable lastItems, LengthTable closers, LengthTable subStages)
+	{
+		binCount = 0;
+		int i;
+		int totalWeight;
+		int lower = 0;
+		int probeIndex = 9 * itemCount / 10;
+		bool search = true;
+		if (weights.afi(1) + weights.afi(probeIndex) < this.capacity)
+		{
+			this.FirstFitDecreasing(itemCount, weights, ref binCount, residuals, itemBins, lastItems, closers);
+			int freeSpace = 0;
+			for (int bin = 1; bin <= binCount; bin++)
+			{
+				freeSpace += residuals.afi(bin);
+			}
+			totalWeight = binCount * this.capacity - freeSpace;
+			lower = (totalWeight - 1) / this.capacity + 1;
+			search = false;
+			// First fit already meets the weight bound, so it is optimal and no search is needed.
+			if (lower != binCount)
+			{
+				int largeWeight = 0;
+				i = 1;
+				for (; i <= itemCount; i++)
+				{
+					if (weights.afi(i) + weights.afi(itemCount) <= this.capacity)
+					{
+						search = true;
+						break;
+					}
+					largeWeight += weights.afi(i);
+				}
+				if (search)
+				{
+					largeWeight = totalWeight - largeWeight;
+					lower = i - 1 + (largeWeight - 1) / this.capacity + 1;
+					if (lower == binCount)
+					{
+						search = false;
+					}
+					else
+					{
+						int bound = this.LowerBound(itemCount, weights);
+						if (bound > lower)
+						{
+							lower = bound;
+							if (lower == binCount)
+							{
+								search = false;
+							}
+						}
+					}
+				}
+			}
+		}
+		else
+		{
+			totalWeight = 0;
+			i = 1;
+			for (; i <= itemCount; i++)
+			{
+				totalWeight += weights.afi(i);
+			}
+		}
+		if (search)
+		{
+			binCount = 0;
+			int baseBins = 0;
+			int upper = itemCount + 1;
+			int reducedCount = 0;
+			int remaining = 0;
+			int reducedBound = 0;
+			this.Reduce(itemCount, weights, ref baseBins, ref reducedCount, subWork, itemBins, ref remaining, ref reducedBound, ref upper, reducedBins, totalWeight, ref binCount, subResiduals, subForced);
+			if (reducedBound > lower)
+			{
+				lower = reducedBound;
+			}
+			if (remaining > 0)
+			{
+				int index;
+				// Compacts free items (itemBins at most 0) to the front. index never passes i, so
+				// reducedBins can be rewritten in place. Heuristic bins are shifted down by
+				// reducedCount, the number of bins the reduction fixed.
+				if (remaining != itemCount)
+				{
+					index = 0;
+					i = 1;
+					for (; i <= itemCount; i++)
+					{
+						if (itemBins.afi(i) <= 0)
+						{
+							index++;
+							reducedWeights.afi(index, weights.afi(i));
+							reducedBins.afi(index, reducedBins.afi(i) - reducedCount);
+						}
+					}
+				}
+				else
+				{
+					i = 1;
+					for (; i <= itemCount; i++)
+					{
+						reducedWeights.afi(i, weights.afi(i));
+					}
+				}
+				// The search sees only the free items, so bin counts and the lower bound drop by
+				// the fixed bins here and get them back afterwards.
+				int subBins = binCount - reducedCount;
+				lowerBound = lower - reducedCount;
+				this.BranchAndBound(remaining, reducedWeights, reducedBins, ref subBins, lowerBound, ref backtrackLimit, assignment, residuals, subWeights, subItems, chainHeads, fixedLinks, subMap, lastItems, closers, subWork, subStages, subResiduals, subForced);
+				binCount = subBins + reducedCount;
+				lowerBound = lowerBound + reducedCount;
+				index = 0;
+				i = 1;
+				// Free items take their searched bin, shifted past the fixed bins. Fixed items
+				// keep the bin the reduction wrote.
+				for (; i <= itemCount; i++)
+				{
+					if (itemBins.afi(i) <= 0)
+					{
+						index++;
+						itemBins.afi(i, reducedBins.afi(index) + reducedCount);
+					}
+				}
+				return;
+			}
+		}
+		lowerBound = lower;
+	}
+
+	/// <summary>
+	/// Bins are 1-based here and 0-based in the workspace. Position index+1 of the ordered table
+	/// belongs to original piece order[index].
+	/// </summary>
+	private void StoreResult()
+	{
+		workspace.vr();
+		int bin = 0;
+		for (; bin < this.binCount; bin++)
+		{
+			workspace.bvd(0);
+		}
+		for (int index = 0; index < this.order.asd(); index++)
+		{
+			int item = this.order.GetItem(index);
+			bin = this.itemBins.afi(index + 1) - 1;
+			workspace.bus(item, bin);
+		}
+	}
+
+	protected override void Step()
+	{
+		this.capacity = workspace.bwc();
+		this.lowerBound = 0;
+		// The tables must exist before LoadLengths writes into lengths.
+		this.AllocateTables();
+		this.LoadLengths();
+		// The backtrack counter starts at 0 and only grows, so -1 never stops the search when
+		// enabled. Otherwise the search stops after 10 backtracks.
+		int limit = -1;
+		if (!IsEnabled())
+		{
+			limit = 10;
+		}
+		this.binCount = 0;
+		int count = workspace.vp();
+		Solve(count, this.lengths, ref this.binCount, this.itemBins, limit, ref lowerBound, this.reducedWeights, this.reducedBins, this.subWork, this.subResiduals, this.subForced, this.assignment, this.residuals, this.subWeights, this.subItems, this.chainHeads, this.fixedLinks, this.subMap, this.lastItems, this.closers, this.subStages);
+		this.StoreResult();
+	}
+
+	public bool IsEnabled()
+	{
+		return this.enabled;
+	}
+
+	public void SetEnabled(bool value)
+	{
+		this.enabled = value;
+	}
+}
