@@ -72,22 +72,6 @@ public sealed class ByteList : IntCollection
                 Bytes[I] = (byte)ContainerSource.Values[I];
             }
         }
-        else if (Source is LongArray)
-        {
-            LongArray ContainerSource = (LongArray)Source;
-            for (int I = 0; I < Source.Count(); I++)
-            {
-                Bytes[I] = (byte)ContainerSource.awn[I];
-            }
-        }
-        else if (Source is RefArray)
-        {
-            RefArray ContainerSource = (RefArray)Source;
-            for (int I = 0; I < Source.Count(); I++)
-            {
-                Bytes[I] = (byte)ContainerSource.ceo(ContainerSource.awr[I]);
-            }
-        }
     }
 
     protected override void CopyMapped(IntCollection Source, IntList Rank)
@@ -114,22 +98,6 @@ public sealed class ByteList : IntCollection
             for (int I = 0; I < Source.Count(); I++)
             {
                 Bytes[I] = (byte)ContainerSource.Values[Rank.items[I]];
-            }
-        }
-        else if (Source is LongArray)
-        {
-            LongArray ContainerSource = (LongArray)Source;
-            for (int I = 0; I < Source.Count(); I++)
-            {
-                Bytes[I] = (byte)ContainerSource.awn[Rank.items[I]];
-            }
-        }
-        else if (Source is RefArray)
-        {
-            RefArray ContainerSource = (RefArray)Source;
-            for (int I = 0; I < Source.Count(); I++)
-            {
-                Bytes[I] = (byte)ContainerSource.ceo(ContainerSource.awr[Rank.items[I]]);
             }
         }
     }

@@ -203,13 +203,13 @@ public sealed class ScanProcessor : SolverBase2
             bool
                 firstFlag, secondFlag;
 
-            next=workspace.vg(workspace.bux().asi(current), out firstFlag, out secondFlag);
+            next=workspace.vg(workspace.bux().GetItem(current), out firstFlag, out secondFlag);
             // A found fit is placed with the flags vg reported; otherwise bvd() supplies the
             // placement and both flags are passed as false.
             if(next!=-1)
                 workspace.vg(current, next, firstFlag, secondFlag);
             else
-                workspace.vg(current, workspace.bvd(workspace.bux().asi(current)), false, false);
+                workspace.vg(current, workspace.bvd(workspace.bux().GetItem(current)), false, false);
             workspace.vg(ref next, ref current);
         }
     }

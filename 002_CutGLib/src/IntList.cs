@@ -23,7 +23,7 @@ public sealed  class IntList : IntCollection
 	/// Keeps the first min(old, new) values; a shrink drops the tail. When the old count is zero,
 	/// the array is replaced without copying.
 	/// </summary>
-	protected override void Resize(int iOldCount, int iNewCount)
+	protected override void Reallocate(int iOldCount, int iNewCount)
 	{
 		if (iOldCount > 0)
 		{
@@ -61,7 +61,7 @@ public sealed  class IntList : IntCollection
 		if (iSrc is IntList)
 		{
 			IntList arrSrc = (IntList)iSrc;
-			for (int i = 0; i < iSrc.GetCount(); ++i)
+			for (int i = 0; i < iSrc.Count(); ++i)
 			{
 				items [i] = arrSrc.items [i];
 			}
@@ -69,26 +69,9 @@ public sealed  class IntList : IntCollection
 		else if (iSrc is ObjectArray)
 		{
 			ObjectArray arrSrc = (ObjectArray)iSrc;
-			for (int i = 0; i < iSrc.GetCount(); ++i)
+			for (int i = 0; i < iSrc.Count(); ++i)
 			{
-				items [i] = (int)arrSrc.m_abValue[i];
-			}
-		}
-		else if (iSrc is LongArray)
-		{
-			LongArray arrSrc = (LongArray)iSrc;
-			for (int i = 0; i < iSrc.GetCount(); ++i)
-			{
-				// The cast keeps only the low 32 bits of each long.
-				items [i] = (int)arrSrc.m_at[i];
-			}
-		}
-		else if (iSrc is RefArray)
-		{
-			RefArray arrSrc = (RefArray)iSrc;
-			for (int i = 0; i < iSrc.GetCount(); ++i)
-			{
-				items [i] = (int)arrSrc.GetValue(arrSrc.m_ai[i]);
+				items [i] = (int)arrSrc.Values[i];
 			}
 		}
 	}
@@ -97,12 +80,12 @@ public sealed  class IntList : IntCollection
 	/// Element i takes the source value at position iMap[i], so every map entry must be a valid
 	/// source index.
 	/// </summary>
-	protected override void CopyFromMapped(IntCollection iSrc, IntList iMap)
+	protected override void CopyMapped(IntCollection iSrc, IntList iMap)
 	{
 		if (iSrc is IntList)
 		{
 			IntList arrSrc = (IntList)iSrc;
-			for (int i = 0; i < iSrc.GetCount(); ++i)
+			for (int i = 0; i < iSrc.Count(); ++i)
 			{
 				items[i] = arrSrc.items[iMap.items[i]];
 			}
@@ -110,30 +93,14 @@ public sealed  class IntList : IntCollection
 		else if (iSrc is ObjectArray)
 		{
 			ObjectArray arrSrc = (ObjectArray)iSrc;
-			for (int i = 0; i < iSrc.GetCount(); ++i)
+			for (int i = 0; i < iSrc.Count(); ++i)
 			{
-				items[i] = (int)arrSrc.m_abValue[iMap.items[i]];
-			}
-		}
-		else if (iSrc is LongArray)
-		{
-			LongArray arrSrc = (LongArray)iSrc;
-			for (int i = 0; i < iSrc.GetCount(); ++i)
-			{
-				items[i] = (int)arrSrc.m_at[iMap.items[i]];
-			}
-		}
-		else if (iSrc is RefArray)
-		{
-			RefArray arrSrc = (RefArray)iSrc;
-			for (int i = 0; i < iSrc.GetCount(); ++i)
-			{
-				items[i] = (int)arrSrc.GetValue(arrSrc.m_ai[iMap.items[i]]);
+				items[i] = (int)arrSrc.Values[iMap.items[i]];
 			}
 		}
 	}
 
-	protected override int Difference(int i1, int i2)
+	protected override int CompareAt(int i1, int i2)
 	{
 		// The subtraction can overflow for values of opposite sign far apart, such as int.MaxValue
 		// minus -1.
@@ -175,7 +142,7 @@ public sealed  class IntList : IntCollection
 		IntList arrSrc = (IntList)iSrc;
 
 		j = 0;
-		for (int i = 0; i < arrSrc.GetCount(); ++i)
+		for (int i = 0; i < arrSrc.Count(); ++i)
 		{
 			if (bools[i] == true)
 			{
@@ -189,7 +156,7 @@ public sealed  class IntList : IntCollection
 	{
 		SetCount(count);
 
-		for (int i = 0; i < GetCount(); ++i)
+		for (int i = 0; i < Count(); ++i)
 		{
 			items[i] = i;
 		}
@@ -205,38 +172,38 @@ public sealed  class IntList : IntCollection
 	public int AddValue(int iValue)
 	{
 		// Grows only when full, so a run of adds needs only occasional reallocation.
-		if(m_iCount == m_iLength)
+		if(UsedLength == Allocated)
 		{
-			this.Expand();
+			this.Grow();
 		}
 
-		items[m_iCount] = iValue;
-		int index = m_iCount;
-		++m_iCount;
+		items[UsedLength] = iValue;
+		int index = UsedLength;
+		++UsedLength;
 
 		return index;
 	}
 
 	public void AppendAll(IntList array)
 	{
-		EnsureCapacity(m_iCount + array.GetCount());
+		Reserve(UsedLength + array.Count());
 
-		for (int i = 0; i < array.GetCount(); ++i)
+		for (int i = 0; i < array.Count(); ++i)
 		{
-			items [m_iCount + i] = array.items [i];
+			items [UsedLength + i] = array.items [i];
 		}
 
-		m_iCount += array.GetCount();
+		UsedLength += array.Count();
 	}
 
 	public override void RemoveAt(int i)
 	{
-		for (int j = i+1; j < GetCount(); ++j)
+		for (int j = i+1; j < Count(); ++j)
 		{
 			items [j - 1] = items [j];
 		}
 		
-		SetCount(GetCount() - 1);
+		SetCount(Count() - 1);
 	}
 
 	/// <summary>
@@ -246,15 +213,15 @@ public sealed  class IntList : IntCollection
 	public override void Permute(IntList iKey)
 	{
 		int[] anTemp;
-		anTemp = new int[GetCount()];
+		anTemp = new int[Count()];
 		int i = 0;
-		for(; i < GetCount(); ++i)
+		for(; i < Count(); ++i)
 		{
 			anTemp[i] = items [i];
 		}
 
 		i = 0;
-		for(; i < GetCount(); ++i)
+		for(; i < Count(); ++i)
 		{
 			items[i] = 
 				anTemp[iKey.GetItem(i)];
@@ -264,9 +231,9 @@ public sealed  class IntList : IntCollection
 	public void InsertAt(int i, int iValue)
 	{
 		// The count grows first so that the shift loop and the new slot fall within bounds.
-		SetCount(m_iCount + 1);
+		SetCount(UsedLength + 1);
 
-		for (int j = m_iCount - 1; j >= i + 1; --j)
+		for (int j = UsedLength - 1; j >= i + 1; --j)
 		{
 			items [j] = items [j - 1];
 		}

@@ -392,7 +392,7 @@ public class NestingSolver : NestingBase
             this.workValues.SetItem(i, byWidth ? this.ItemWidth(items.GetItem(i)) : this.ItemHeight(items.GetItem(i)));
             this.workIndexes.SetItem(i, i);
         }
-        this.workValues.SortWithIndex(this.workIndexes, false);
+        this.workValues.SortByIndexOrder(this.workIndexes, false);
         items.Permute(this.workIndexes);
     }
 
@@ -1268,7 +1268,7 @@ public class NestingSolver : NestingBase
         {
             // Keys are reordered only when reset is set. The sort changes the shared key list
             // itself.
-            keys.Sort(false);
+            keys.SortDirectional(false);
         }
         for (int i = 0; i < keys.Count(); i++)
         {
@@ -1308,7 +1308,7 @@ public class NestingSolver : NestingBase
         this.primaryKeys = primary;
         this.secondaryKeys = secondary;
         // Sorts descending by primary key, then by secondary key.
-        this.order.Sort(new SizeComparer(this.CompareOrder));
+        this.order.SortWithComparer(new SizeComparer(this.CompareOrder));
         LayoutSpec[] sorted = new LayoutSpec[specs.Count];
         for (int i = 0; i < this.order.Count(); i++)
         {

@@ -17,7 +17,7 @@ public sealed class PartitionCalculator : SheetSeriesBase
         int index = Sheet.bvp();
         while (index != -1)
         {
-            total += Sheet.bux().asi(index);
+            total += Sheet.bux().GetItem(index);
             index = Sheet.vu(index);
         }
         total /= Sheet.bwc();
@@ -35,7 +35,7 @@ public sealed class PartitionCalculator : SheetSeriesBase
         count = 0;
         while (index != -1 && index <= last)
         {
-            sum += Sheet.bux().asi(index);
+            sum += Sheet.bux().GetItem(index);
             index = Sheet.vu(index);
             count = count + 1;
         }
@@ -43,12 +43,12 @@ public sealed class PartitionCalculator : SheetSeriesBase
     }
     int SumEqualSizes(ref int index)
     {
-        int size = Sheet.bux().asi(index);
+        int size = Sheet.bux().GetItem(index);
         int sum = 0;
         int current = index;
         while (current != -1)
         {
-            if (Sheet.bux().asi(current) != size)
+            if (Sheet.bux().GetItem(current) != size)
             {
                 break;
             }
@@ -72,7 +72,7 @@ public sealed class PartitionCalculator : SheetSeriesBase
     int FindLastAtLeast(int index, int minSize)
     {
         int found = index;
-        for (; index != -1 && Sheet.bux().asi(index) >= minSize; index = Sheet.vv(index))
+        for (; index != -1 && Sheet.bux().GetItem(index) >= minSize; index = Sheet.vv(index))
         {
             found = index;
         }
@@ -90,7 +90,7 @@ public sealed class PartitionCalculator : SheetSeriesBase
         }
         largeCount = Sheet.vx(split);
         remainingSum = SumRange(split, Sheet.vp() - 1, ref remainingCount);
-        int candidate = FindLastAtLeast(split, Sheet.bwc() - Sheet.bux().asi(split));
+        int candidate = FindLastAtLeast(split, Sheet.bwc() - Sheet.bux().GetItem(split));
         fittingSum = SumRange(candidate, split - 1, ref fittingCount);
         int current = split;
         groupSum = SumEqualSizes(ref current);
@@ -105,11 +105,11 @@ public sealed class PartitionCalculator : SheetSeriesBase
                 break;
             }
             groupSum += SumEqualSizes(ref current);
-            for (; candidate >= 0 && Sheet.bux().asi(candidate) <= Sheet.bwc() - Sheet.bux().asi(current);
+            for (; candidate >= 0 && Sheet.bux().GetItem(candidate) <= Sheet.bwc() - Sheet.bux().GetItem(current);
                  candidate = Sheet.vv(candidate))
             {
                 fittingCount = fittingCount + 1;
-                fittingSum += Sheet.bux().asi(candidate);
+                fittingSum += Sheet.bux().GetItem(candidate);
             }
             // Stops once even the whole remaining sum cannot beat the best bound found so far.
             if (EvaluateBound(remainingSum) <= best)
@@ -130,14 +130,14 @@ public sealed class PartitionCalculator : SheetSeriesBase
         }
         // If even the first part is at most half a sheet, every part is, so only the length bound
         // applies.
-        if (Sheet.bux().asi(Sheet.bvp()) <= Sheet.bwc() / 2)
+        if (Sheet.bux().GetItem(Sheet.bvp()) <= Sheet.bwc() / 2)
         {
             ComputeAverageBound();
             return;
         }
         // If even the part at bvt exceeds half a sheet, every part does, so each needs its own
         // sheet and the count alone is the bound.
-        if (Sheet.bux().asi(Sheet.bvt()) > Sheet.bwc() / 2)
+        if (Sheet.bux().GetItem(Sheet.bvt()) > Sheet.bwc() / 2)
         {
             ComputeLargeItemsBound();
             return;

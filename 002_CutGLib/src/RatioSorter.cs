@@ -61,12 +61,12 @@ public sealed class RatioSorter
     /// </summary>
     private void Initialize()
     {
-      leftRanges.asd(values.asd());
-      leftRanges.ase(0);
-      rightRanges.asd(values.asd());
-      rightRanges.ase(0);
-      order.ase(values.asd());
-      for (int i = 0; i < order.asd(); ++i)
+      leftRanges.Reserve(values.Count());
+      leftRanges.SetCount(0);
+      rightRanges.Reserve(values.Count());
+      rightRanges.SetCount(0);
+      order.SetCount(values.Count());
+      for (int i = 0; i < order.Count(); ++i)
         order.SetItem(i, i);
     }
     private void SwapOrder(int first, int second)
@@ -147,8 +147,8 @@ public sealed class RatioSorter
       baseValue = 0;
       startIndex = 0;
       endIndex = 0;
-      if (order.asd() > 1)
-        Partition(0, order.asd() - 1, 0);
+      if (order.Count() > 1)
+        Partition(0, order.Count() - 1, 0);
       else
         baseValue = values.GetItem(0);
     }
@@ -190,7 +190,7 @@ public sealed class RatioSorter
     }
     public int GetLeftRangeCount()
     {
-      return leftRanges.asd() / 2;
+      return leftRanges.Count() / 2;
     }
     /// <summary>
     /// Ranges are stored flat as start,end pairs, so range k is at entries 2k and 2k+1.
@@ -211,7 +211,7 @@ public sealed class RatioSorter
     }
     public int GetRightRangeCount()
     {
-      return rightRanges.asd() / 2;
+      return rightRanges.Count() / 2;
     }
     public void GetRightRange(int index, ref int start, ref int end)
     {

@@ -66,7 +66,7 @@ public sealed class ReportWriter : ReportBase {
 		{
 			ReportRow iCH;
 			int i = 0;
-			while (i < iDT.GetCount()) {
+			while (i < iDT.Count()) {
 				// iDT holds positions into the item list, not the rows themselves.
 				iCH = (ReportRow)this.GetItemList().GetAt(iDT.GetItem(i));
 				WriteRow(iCH);

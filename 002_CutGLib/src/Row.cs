@@ -30,7 +30,7 @@ public sealed class Row
         offset = index;
         seriesIndex = 0;
         i = 0;
-        while (i < this.seriesCounts.asd())
+        while (i < this.seriesCounts.Count())
         {
             count = this.seriesCounts.GetItem(i);
             // A series with count 0 is always skipped here.
@@ -153,7 +153,7 @@ public sealed class Row
     public void Clear()
     {
         this.series.Clear();
-        this.seriesCounts.asb();
+        this.seriesCounts.Clear();
         this.totalCount = 0;
     }
 
@@ -177,7 +177,7 @@ public sealed class Row
         {
             this.series.Add(new SeriesItem());
         }
-        this.seriesCounts.ase(newCount);
+        this.seriesCounts.SetCount(newCount);
     }
 
     public int GetTotalCount()

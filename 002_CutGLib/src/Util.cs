@@ -69,22 +69,6 @@ public sealed class ObjectArray : IntCollection
                 Values[i_C] = f_Array.Values[i_C];
             }
         }
-        else if (SourceStack is LongArray)
-        {
-            LongArray l_Array = (LongArray) SourceStack;
-            for (int i_C = 0; i_C < SourceStack.Count(); i_C++)
-            {
-                Values[i_C] = (float) l_Array.Values[i_C];
-            }
-        }
-        else if (SourceStack is RefArray)
-        {
-            RefArray r_Array = (RefArray) SourceStack;
-            for (int i_C = 0; i_C < SourceStack.Count(); i_C++)
-            {
-                Values[i_C] = (float) r_Array.GetNumber(r_Array.Items[i_C]);
-            }
-        }
     }
 
     /// <summary>
@@ -107,22 +91,6 @@ public sealed class ObjectArray : IntCollection
             for (int i_C = 0; i_C < SourceStack.Count(); i_C++)
             {
                 Values[i_C] = f_Array.Values[Map.items[i_C]];
-            }
-        }
-        else if (SourceStack is LongArray)
-        {
-            LongArray l_Array = (LongArray) SourceStack;
-            for (int i_C = 0; i_C < SourceStack.Count(); i_C++)
-            {
-                Values[i_C] = (float) l_Array.Values[Map.items[i_C]];
-            }
-        }
-        else if (SourceStack is RefArray)
-        {
-            RefArray r_Array = (RefArray) SourceStack;
-            for (int i_C = 0; i_C < SourceStack.Count(); i_C++)
-            {
-                Values[i_C] = (float) r_Array.GetNumber(r_Array.Items[Map.items[i_C]]);
             }
         }
     }

@@ -76,16 +76,16 @@ public sealed partial class WordWrapper : SolverBase2
 	/// </summary>
 	private void LoadLengths()
 	{
-		order.ase(workspace.bux().asd());
+		order.SetCount(workspace.bux().Count());
 		int i = 0;
-		while (i < workspace.bux().asd())
+		while (i < workspace.bux().Count())
 		{
 			order.SetItem(i, i);
 			i++;
 		}
-		workspace.bux().asb(this.order, false);
+		workspace.bux().SortByIndexOrder(this.order, false);
 		i = 0;
-		while (i < workspace.bux().asd())
+		while (i < workspace.bux().Count())
 		{
 			lengths.afi(i + 1, workspace.bux().GetItem(order.GetItem(i)));
 			i++;
@@ -525,21 +525,21 @@ public sealed partial class WordWrapper : SolverBase2
 	/// </summary>
 	private void SortBins(int count, LengthTable residuals, LengthTable binOrder)
 	{
-		this.sortKeys.ase(residuals.afi());
+		this.sortKeys.SetCount(residuals.afi());
 		int index = 1;
 		while (index <= residuals.afi())
 		{
 			this.sortKeys.SetItem(index - 1, residuals.afi(index));
 			index++;
 		}
-		this.sortIndices.ase(count);
+		this.sortIndices.SetCount(count);
 		index = 1;
 		while (index <= count)
 		{
 			this.sortIndices.SetItem(index - 1, binOrder.afi(index) - 1);
 			index++;
 		}
-		this.sortKeys.asb(this.sortIndices, true);
+		this.sortKeys.SortByIndexOrder(this.sortIndices, true);
 		index = 1;
 		while (index <= count)
 		{
@@ -2165,7 +2165,7 @@ public sealed partial class WordWrapper : SolverBase2
 		{
 			workspace.bvd(0);
 		}
-		for (int index = 0; index < this.order.asd(); index++)
+		for (int index = 0; index < this.order.Count(); index++)
 		{
 			int item = this.order.GetItem(index);
 			bin = this.itemBins.afi(index + 1) - 1;

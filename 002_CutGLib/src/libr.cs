@@ -69,7 +69,7 @@ public sealed class PairDistanceSearch
 
     private bool IsMissing(int value, IntList list)
     {
-        for (int i = 0; i < list.GetCount(); i++)
+        for (int i = 0; i < list.Count(); i++)
         {
             if (list.GetItem(i) == value)
                 return false;
@@ -98,9 +98,9 @@ public sealed class PairDistanceSearch
         // Candidates are rebuilt on every call from the pair distances that improved best, so only
         // values that were once the running minimum are kept.
         candidates.Clear();
-        for (int i = 0; i < points.GetCount(); i++)
+        for (int i = 0; i < points.Count(); i++)
         {
-            for (int j = i + 1; j < points.GetCount(); j++)
+            for (int j = i + 1; j < points.Count(); j++)
             {
                 distance = Distance.Between(points.GetItem(i), points.GetItem(j));
                 if (distance < best)
@@ -116,9 +116,9 @@ public sealed class PairDistanceSearch
         }
         // Second pass measures each point against the recorded candidate distances as well, which
         // can lower best below any pair distance.
-        for (int i = 0; i < points.GetCount(); i++)
+        for (int i = 0; i < points.Count(); i++)
         {
-            for (int j = 0; j < candidates.GetCount(); j++)
+            for (int j = 0; j < candidates.Count(); j++)
             {
                 distance = Distance.Between(points.GetItem(i), candidates.GetItem(j));
                 if (distance < best)
@@ -227,7 +227,7 @@ public sealed class IteratedLocalSearch : LocalSearchBase
     void SaveBest()
     {
         bestFlags.SetAll(false);
-        for (int i = 0; i < selection.GetCount(); i++)
+        for (int i = 0; i < selection.Count(); i++)
             bestFlags[selection.GetItem(i)] = true;
     }
 
@@ -339,9 +339,9 @@ public sealed class IteratedLocalSearch : LocalSearchBase
     void ImproveBySwaps()
     {
         int k, removed, added;
-        for (int i = 0; i < selection.GetCount(); i++)
+        for (int i = 0; i < selection.Count(); i++)
         {
-            k = random.Next(selection.GetCount() - 1);
+            k = random.Next(selection.Count() - 1);
             removed = selection.GetItem(k);
             added = FindReplacement(sizes.GetItem(removed));
             if (added != -1)
@@ -370,7 +370,7 @@ public sealed class IteratedLocalSearch : LocalSearchBase
 
     void ReleaseRound()
     {
-        for (int i = 0; i < roundMarks.GetCount(); i++)
+        for (int i = 0; i < roundMarks.Count(); i++)
         {
             if (roundMarks.GetItem(i) == round)
                 Unmark(i);
@@ -399,11 +399,11 @@ public sealed class IteratedLocalSearch : LocalSearchBase
             roundMarks.SetItem(i, -1);
         }
 
-        selection.SetCapacity(ItemCount());
+        selection.Reserve(ItemCount());
         selection.SetCount(0);
         // Sorting order by size in descending order is a precondition of FindReplacement's halving
         // search.
-        sizes.SortIndices(order, false);
+        sizes.SortByIndexOrder(order, false);
         int best = 0;
         round = 1;
         while (round <= maxIterations)
@@ -414,7 +414,7 @@ public sealed class IteratedLocalSearch : LocalSearchBase
             ImproveBySwaps();
             ReleaseRound();
 
-            count = selection.GetCount();
+            count = selection.Count();
             // A larger total always wins; at equal full capacity a selection with fewer items is
             // preferred.
             if (total > best)
@@ -422,9 +422,9 @@ public sealed class IteratedLocalSearch : LocalSearchBase
                 best = total;
                 SaveBest();
             }
-            else if (total == capacity && selection.GetCount() < bestCount)
+            else if (total == capacity && selection.Count() < bestCount)
             {
-                bestCount = selection.GetCount();
+                bestCount = selection.Count();
                 SaveBest();
             }
             round++;
@@ -470,7 +470,7 @@ public sealed class ChainSearch : PathSearchBase
         }
         // Each group's list is kept sorted by size in ascending order, and every change to a group
         // must rebuild it.
-        workspace.Sizes().SortIndices(items, true);
+        workspace.Sizes().SortByIndexOrder(items, true);
     }
 
     void RebuildGroups()
@@ -490,7 +490,7 @@ public sealed class ChainSearch : PathSearchBase
         int low = target - slack;
         int item, total;
         IntList items = groupItems[group];
-        for (int i = start; i < items.GetCount(); i++)
+        for (int i = start; i < items.Count(); i++)
         {
             item = items.GetItem(i);
             total = sum + workspace.Sizes().GetItem(item);
@@ -502,18 +502,18 @@ public sealed class ChainSearch : PathSearchBase
                 {
                     if (total > best)
                     {
-                        bestPath.CopyFrom(path);
+                        bestPath.AssignFrom(path);
                         best = total;
                     }
                 }
 
                 // maxDepth caps a combination at three items, which limits the recursion.
-                if (path.GetCount() < maxDepth)
+                if (path.Count() < maxDepth)
                     CollectCombination(group, target, slack, total, i + 1, ref best, path, bestPath);
 
                 // The item is removed again after its subtree has been explored, so path is
                 // restored for the next sibling.
-                path.SetCount(path.GetCount() - 1);
+                path.SetCount(path.Count() - 1);
 
                 if (!ShouldContinue())
                     return;
@@ -572,7 +572,7 @@ public sealed class ChainSearch : PathSearchBase
                 bestMoves.SetCount(0);
                 bestItem = -1;
                 bestDonor = -1;
-                for (row = items.GetCount() - 1; row >= 0; row--)
+                for (row = items.Count() - 1; row >= 0; row--)
                 {
                     item = items.GetItem(row);
                     // target is the receiving group's free room plus the size of the item it would
@@ -583,7 +583,7 @@ public sealed class ChainSearch : PathSearchBase
                         if (FindDonor(load, target, group, 0, candidate, out donor, out remaining) && remaining < bestRemaining)
                         {
                             bestDonor = donor;
-                            bestMoves.CopyFrom(candidate);
+                            bestMoves.AssignFrom(candidate);
                             bestItem = item;
                             bestRemaining = remaining;
                         }
@@ -591,7 +591,7 @@ public sealed class ChainSearch : PathSearchBase
                     else if (FindDonor(load, target, group, slack, candidate, out donor, out remaining) && remaining < bestRemaining)
                     {
                         bestDonor = donor;
-                        bestMoves.CopyFrom(candidate);
+                        bestMoves.AssignFrom(candidate);
                         bestItem = item;
                         bestRemaining = remaining;
                     }
@@ -599,12 +599,12 @@ public sealed class ChainSearch : PathSearchBase
                         return false;
                 }
 
-                if (bestMoves.GetCount() > 0)
+                if (bestMoves.Count() > 0)
                 {
                     // The first donor item is swapped with bestItem; any further items move from
                     // the donor into this group without anything in return.
                     SwapItems(bestItem, bestMoves.GetItem(0), group, bestDonor);
-                    for (k = 1; k < bestMoves.GetCount(); k++)
+                    for (k = 1; k < bestMoves.Count(); k++)
                         MoveItem(bestMoves.GetItem(k), bestDonor, group);
                     // Both groups changed, so their sorted item lists are rebuilt before the next
                     // search.

@@ -63,7 +63,7 @@ namespace CutGLib
         /// </summary>
         private int Inp2ResPartIndex(int aInputIndex)
         {
-            if ((aInputIndex >= 0) && (aInputIndex < Manager.PrimaryLookup().GetCount()))
+            if ((aInputIndex >= 0) && (aInputIndex < Manager.PrimaryLookup().Count()))
                 return Manager.PrimaryLookup().GetItem(aInputIndex);
             else
                 return -1;
@@ -75,7 +75,7 @@ namespace CutGLib
         /// </summary>
         private int Res2InpPartIndex(int aResultIndex)
         {
-            if ((aResultIndex >= 0) && (aResultIndex < Manager.SecondaryLookup().GetCount()))
+            if ((aResultIndex >= 0) && (aResultIndex < Manager.SecondaryLookup().Count()))
                 return Manager.SecondaryLookup().GetItem(aResultIndex);
             else
                 return -1;
@@ -403,7 +403,7 @@ namespace CutGLib
             IntList SP = Manager.PrimaryGroup(aStock);
             if (SP != null)
             {
-                return SP.GetCount();
+                return SP.Count();
             }
             else
             {
@@ -420,7 +420,7 @@ namespace CutGLib
             IntList SP = Manager.PrimaryGroup(aStock);
             if (SP != null)
             {
-                if ((aPart >= 0) && (aPart < SP.GetCount()))
+                if ((aPart >= 0) && (aPart < SP.Count()))
                 {
                     return Res2InpPartIndex(SP.GetItem(aPart));
                 }
@@ -440,7 +440,7 @@ namespace CutGLib
             IntList SP = Manager.SecondaryGroup(aStock);
             if (SP != null)
             {
-                return SP.GetCount();
+                return SP.Count();
             }
             else
             {
@@ -457,7 +457,7 @@ namespace CutGLib
             IntList SP = Manager.SecondaryGroup(aStock);
             if (SP != null)
             {
-                if ((aPart >= 0) && (aPart < SP.GetCount()))
+                if ((aPart >= 0) && (aPart < SP.Count()))
                 {
                     return SP.GetItem(aPart);
                 }
@@ -474,7 +474,7 @@ namespace CutGLib
 
         public int GetLinearCutsCount()
         {
-            return Manager.Solver().LinearCuts().Count();
+            return Manager.Solver().LinearCuts().GetTotalCount();
         }
 
         public bool GetLinearCut(int aCut, out int aStock, out double aLocation)
@@ -485,7 +485,7 @@ namespace CutGLib
 
         public bool GetLinearCut(int aCut, out int aStock, out double aLocation, out double aAngle)
         {
-            return Manager.Solver().LinearCuts().GetCutLine(aCut, out aStock, out aLocation, out aAngle);
+            return Manager.Solver().LinearCuts().TryLocatePoint(aCut, out aStock, out aLocation, out aAngle);
         }
 
         public bool GetLinearStockCut(int aStock, int aCut, out double aLocation)
@@ -496,7 +496,7 @@ namespace CutGLib
 
         public bool GetLinearStockCut(int aStock, int aCut, out double aLocation, out double aAngle)
         {
-            return Manager.Solver().LinearCuts().GetCutLine(aStock, aCut, out aLocation, out aAngle);
+            return Manager.Solver().LinearCuts().TryGetPoint(aStock, aCut, out aLocation, out aAngle);
         }
 
         public bool GetResultLinearPart(int aPart, out int aStock, out double aLength, out double aLocation)
@@ -1041,22 +1041,30 @@ namespace CutGLib
         /// </summary>
         public int GetCutsCount()
         {
-            return Manager.Solver().LinearCuts().Count();
+            return Manager.Solver().LinearCuts().GetTotalCount();
         }
 
         public bool GetCut(int aCut, out int aStock, out double aStart_X, out double aStart_Y, out double aEnd_X, out double aEnd_Y)
         {
-            return Manager.Solver().LinearCuts().GetCutLine(aCut, out aStock, out aStart_X, out aStart_Y, out aEnd_X, out aEnd_Y);
+            bool found = Manager.Solver().LinearCuts().TryLocateBounds(aCut, out aStock, out aStart_X, out aStart_Y, out aEnd_X, out aEnd_Y);
+            // Row keeps width and height; the callers take end points.
+            aEnd_X += aStart_X;
+            aEnd_Y += aStart_Y;
+            return found;
         }
 
         public int GetStockCutCount(int aStock)
         {
-            return Manager.Solver().LinearCuts().GetCutLine(aStock);
+            return Manager.Solver().LinearCuts().GetItemCount(aStock);
         }
 
         public bool GetStockCut(int aStock, int aCut, out double aStart_X, out double aStart_Y, out double aEnd_X, out double aEnd_Y)
         {
-            return Manager.Solver().LinearCuts().GetCutLine(aStock, aCut, out aStart_X, out aStart_Y, out aEnd_X, out aEnd_Y);
+            bool found = Manager.Solver().LinearCuts().TryGetBounds(aStock, aCut, out aStart_X, out aStart_Y, out aEnd_X, out aEnd_Y);
+            // Row keeps width and height; the callers take end points.
+            aEnd_X += aStart_X;
+            aEnd_Y += aStart_Y;
+            return found;
         }
 
         /// <summary>
@@ -1064,12 +1072,16 @@ namespace CutGLib
         /// </summary>
         public int GetStockTrimCutCount(int aStock)
         {
-            return Manager.CalcCache().GetCutLine(aStock);
+            return Manager.CalcCache().GetItemCount(aStock);
         }
 
         public bool GetStockTrimCut(int aStock, int aCut, out double aStart_X, out double aStart_Y, out double aEnd_X, out double aEnd_Y)
         {
-            return Manager.CalcCache().GetCutLine(aStock, aCut, out aStart_X, out aStart_Y, out aEnd_X, out aEnd_Y);
+            bool found = Manager.CalcCache().TryGetBounds(aStock, aCut, out aStart_X, out aStart_Y, out aEnd_X, out aEnd_Y);
+            // Row keeps width and height; the callers take end points.
+            aEnd_X += aStart_X;
+            aEnd_Y += aStart_Y;
+            return found;
         }
 
         public double SawWidth

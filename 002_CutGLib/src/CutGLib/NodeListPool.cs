@@ -24,7 +24,7 @@ namespace CutGLib
             this.heads = new IntList();
             this.tails = new IntList();
             this.links = new IntList();
-            this.links.ase(linkCount);
+            this.links.SetCount(linkCount);
         }
 
         /// <summary>
@@ -36,10 +36,10 @@ namespace CutGLib
             this.heads = new IntList();
             this.tails = new IntList();
             this.links = new IntList();
-            this.links.ase(linkCount);
-            this.heads.ase(listCount);
-            this.tails.ase(listCount);
-            for (i = 0; i < this.heads.asd(); i++)
+            this.links.SetCount(linkCount);
+            this.heads.SetCount(listCount);
+            this.tails.SetCount(listCount);
+            for (i = 0; i < this.heads.Count(); i++)
             {
                 this.heads.SetItem(i, -1);
                 this.tails.SetItem(i, -1);
@@ -51,11 +51,11 @@ namespace CutGLib
         /// </summary>
         public int AddNode()
         {
-            int list = this.heads.asd();
+            int list = this.heads.Count();
             IntList headList = this.heads;
-            headList.ase(headList.asd() + 1);
+            headList.SetCount(headList.Count() + 1);
             IntList tailList = this.tails;
-            tailList.ase(tailList.asd() + 1);
+            tailList.SetCount(tailList.Count() + 1);
             this.heads.SetItem(list, -1);
             this.tails.SetItem(list, -1);
             return list;
@@ -64,8 +64,8 @@ namespace CutGLib
         public int ExtendLinks()
         {
             IntList linkList = this.links;
-            linkList.ase(linkList.asd() + 1);
-            return (this.links.asd() - 1);
+            linkList.SetCount(linkList.Count() + 1);
+            return (this.links.Count() - 1);
         }
 
         /// <summary>
@@ -75,8 +75,8 @@ namespace CutGLib
         public int ExtendLinksBy(int count)
         {
             IntList linkList = this.links;
-            linkList.ase(linkList.asd() + count);
-            return (this.links.asd() - 1);
+            linkList.SetCount(linkList.Count() + count);
+            return (this.links.Count() - 1);
         }
 
         public int GetTail(int list)
@@ -146,7 +146,7 @@ namespace CutGLib
 
         public int NodeCount()
         {
-            return this.heads.asd();
+            return this.heads.Count();
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace CutGLib
         /// </summary>
         public void CollectList(int list, IntList result)
         {
-            result.ase(0);
+            result.SetCount(0);
             int index = this.heads.GetItem(list);
             while (index != -1)
             {
@@ -165,9 +165,9 @@ namespace CutGLib
 
         public void CopyFrom(NodeListPool other)
         {
-            this.heads.asb((IntCollection)other.heads);
-            this.tails.asb((IntCollection)other.tails);
-            this.links.asb((IntCollection)other.links);
+            this.heads.AssignFrom((IntCollection)other.heads);
+            this.tails.AssignFrom((IntCollection)other.tails);
+            this.links.AssignFrom((IntCollection)other.links);
         }
 
         /// <summary>
@@ -176,9 +176,9 @@ namespace CutGLib
         public void Truncate(int count)
         {
             IntList headList = this.heads;
-            headList.ase(headList.asd() - count);
+            headList.SetCount(headList.Count() - count);
             IntList tailList = this.tails;
-            tailList.ase(tailList.asd() - count);
+            tailList.SetCount(tailList.Count() - count);
         }
 
         public void RemoveLast()
@@ -193,9 +193,9 @@ namespace CutGLib
         public void Reset()
         {
             int i;
-            this.heads.ase(0);
-            this.tails.ase(0);
-            for (i = 0; i < this.links.asd(); i++)
+            this.heads.SetCount(0);
+            this.tails.SetCount(0);
+            for (i = 0; i < this.links.Count(); i++)
             {
                 this.links.SetItem(i, -1);
             }
@@ -208,7 +208,7 @@ namespace CutGLib
         public void RemapIndices(IntList order, IntList map)
         {
             int i;
-            for (i = 0; i < this.heads.asd(); i++)
+            for (i = 0; i < this.heads.Count(); i++)
             {
                 int index = this.heads.GetItem(i);
                 if (index != -1)
@@ -221,8 +221,8 @@ namespace CutGLib
             this.links.Permute(order);
             // Reads from a snapshot so every slot is translated from its pre-translation value.
             IntList oldLinks = new IntList();
-            oldLinks.asb((IntCollection)this.links);
-            for (i = 0; i < this.links.asd(); i++)
+            oldLinks.AssignFrom((IntCollection)this.links);
+            for (i = 0; i < this.links.Count(); i++)
             {
                 int index = oldLinks.GetItem(i);
                 if (index != -1)
