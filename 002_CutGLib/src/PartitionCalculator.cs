@@ -137,7 +137,7 @@ public sealed class PartitionCalculator : SheetSeriesBase
         }
         // If even the part at bvt exceeds half a sheet, every part does, so each needs its own
         // sheet and the count alone is the bound.
-        if (Sheet.bux().GetItem(Sheet.bvt()) > Sheet.bwc() / 2)
+        if (Sheet.bux().GetItem(Sheet.LastItem()) > Sheet.bwc() / 2)
         {
             ComputeLargeItemsBound();
             return;

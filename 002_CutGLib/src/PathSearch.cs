@@ -474,8 +474,8 @@ public sealed class PathSearch : SolverBase2
 
     protected override void Step()
     {
-        isRunning = true;
-        SetTimeLimit(20000);
+        // One Run is one search, within the time limit its caller set.
+        isRunning = false;
         Initialize();
         ComputeTotalLoad();
         // Set early so IsStopped is true on every early return below.

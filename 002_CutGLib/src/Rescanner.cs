@@ -13,7 +13,7 @@ public sealed class Rescanner : SolverBase2
     int np;
     int position = workspace.bvp();
     if (workspace.bwn() > 0)
-      position = workspace.vw(0);
+      position = workspace.GetPending(0);
     bool top = false; bool bottom = false;
     while (position != -1)
     {
@@ -36,7 +36,7 @@ public sealed class Rescanner : SolverBase2
 
       if (workspace.bwn() > 0)
       {
-        position = workspace.vg(workspace.bwe(position), position, ref np);
+        position = workspace.vg(workspace.GroupOf(position), position, ref np);
       }
       else
         workspace.vg(ref np, ref position);

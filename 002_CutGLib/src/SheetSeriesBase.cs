@@ -3,7 +3,7 @@ using System;
 [System.Runtime.InteropServices.ComVisible(false)]
 public abstract class SheetSeriesBase : SearchBase
 {
-    public SolutionState Sheet;
+    protected SolutionState Sheet { get { return State; } }
 
     protected abstract void Update();
 
@@ -97,7 +97,7 @@ public abstract class SheetSeriesBase : SearchBase
         return Sheet.States().GetItem(i) == -1;
     }
 
-    public void Refresh()
+    public override void Compute()
     {
         Update();
     }

@@ -98,7 +98,7 @@ public sealed partial class WordWrapper : SolverBase2
 		int i = 0;
 		while (i < workspace.vp())
 		{
-			workspace.bvu().SetItem(i, 0);
+			workspace.Trims().SetItem(i, 0);
 			i++;
 		}
 		lengths = new LengthTable(count);
@@ -2159,7 +2159,7 @@ public sealed partial class WordWrapper : SolverBase2
 	/// </summary>
 	private void StoreResult()
 	{
-		workspace.vr();
+		workspace.ClearBins();
 		int bin = 0;
 		for (; bin < this.binCount; bin++)
 		{
@@ -2169,7 +2169,7 @@ public sealed partial class WordWrapper : SolverBase2
 		{
 			int item = this.order.GetItem(index);
 			bin = this.itemBins.afi(index + 1) - 1;
-			workspace.bus(item, bin);
+			workspace.Assign(item, bin);
 		}
 	}
 

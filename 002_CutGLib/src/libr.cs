@@ -55,6 +55,22 @@ public abstract class SolverBase2 : SearchBase
     }
 
     protected abstract void Step();
+
+    /// <summary>
+    /// Repeats Step while it leaves isRunning set and time and cancel allow; a one-pass Step clears it.
+    /// </summary>
+    public override void Run()
+    {
+        isRunning = true;
+        do
+            Step();
+        while (isRunning && ShouldContinue());
+    }
+
+    public override int SolutionCount()
+    {
+        return workspace.BinCount();
+    }
 }
 
 [ComVisible(false)]
