@@ -1,13 +1,277 @@
+using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// The linear calculation that ExecuteLinear runs: places the pieces on the bars through PathSearch.
+/// The linear calculation that ExecuteLinear runs: the pieces (Items) go onto the bars (Layout)
+/// through ParallelSolver, one PathSearch job per bar length, in integers of 1/unitX. A piece takes
+/// its length plus the saw kerf; a bar offers its length less both trims plus one kerf (no cut after
+/// the last piece). Afterwards each bar's pieces are chained so that complementary angled ends
+/// (angles adding up to 180) share one cut, which shortens the material used by the run of that cut.
 /// </summary>
 [ComVisible(false)]
 public sealed class LinearCalc : CalcSuccess
 {
+    private sealed class Piece
+    {
+        public int Row, Length, Shared;
+        public double Start, End;
+        public bool Turned, Flipped;
+    }
+
+    private int Scale(double value)
+    {
+        return (int)Math.Round(value * unitX);
+    }
+
+    private double User(int value)
+    {
+        return value / unitX;
+    }
+
+    private static double Flip(double angle)
+    {
+        return angle <= 0.0 || angle == 90.0 ? angle : 180.0 - angle;
+    }
+
+    /// <summary>
+    /// Length saved when a piece starting at angle follows a cut at previous: the run of the cut
+    /// when both are angled and add up to 180 (within a degree unless ExactAngle).
+    /// </summary>
+    private int Saving(double previous, double angle)
+    {
+        double run = Math.Abs(Distance.Run(angle, settings.CrossSection));
+        double sum = previous + angle - 180.0;
+        if (run == 0.0 || Distance.Run(previous, settings.CrossSection) == 0.0
+            || (settings.ExactAngle ? !Distance.NearlyEqual(previous + angle, 180.0) : Math.Abs(sum) > 1.0))
+            return 0;
+        return Scale(Math.Min(run, Math.Abs(Distance.Run(previous, settings.CrossSection))));
+    }
+
+    /// <summary>
+    /// The bar's pieces in cutting order: each next piece (turned and/or flipped where allowed) is
+    /// the one that saves most at the previous cut, the longest first on a tie.
+    /// </summary>
+    private List<Piece> Chain(IntList rows)
+    {
+        List<Piece> result = new List<Piece>();
+        List<int> left = new List<int>();
+        for (int i = 0; i < rows.Count(); i++)
+            left.Add(rows.GetItem(i));
+        double previous = 0.0;
+        while (left.Count > 0)
+        {
+            Piece best = null;
+            int bestIndex = 0;
+            for (int i = 0; i < left.Count; i++)
+            {
+                ReportRow row = (ReportRow)items.GetAt(left[i]);
+                for (int variant = 0; variant < 4; variant++)
+                {
+                    bool turned = (variant & 1) != 0, flipped = (variant & 2) != 0;
+                    if ((turned && !allowRotation) || (flipped && !settings.AllowFlipping))
+                        continue;
+                    double start = turned ? row.EndAngle : row.StartAngle, end = turned ? row.StartAngle : row.EndAngle;
+                    Piece piece = new Piece { Row = left[i], Length = Scale(row.GetLength()), Turned = turned, Flipped = flipped,
+                        Start = flipped ? Flip(start) : start, End = flipped ? Flip(end) : end };
+                    piece.Shared = result.Count == 0 ? 0 : Saving(previous, piece.Start);
+                    if (best == null || piece.Shared > best.Shared)
+                    {
+                        best = piece;
+                        bestIndex = i;
+                    }
+                }
+            }
+            result.Add(best);
+            left.RemoveAt(bestIndex);
+            previous = best.End;
+        }
+        return result;
+    }
+
+    private static string Signature(List<Piece> pieces)
+    {
+        System.Text.StringBuilder text = new System.Text.StringBuilder();
+        foreach (Piece p in pieces)
+            text.Append(p.Length).Append('/').Append(p.Start).Append('/').Append(p.End).Append('/').Append(p.Turned).Append(p.Flipped).Append(';');
+        return text.ToString();
+    }
+
     public override bool Execute()
     {
-        throw new System.NotImplementedException();
+        snapshots.Clear();
+        int kerf = Scale(sawKerf), left = Scale(trimLeft), right = Scale(trimRight);
+        int sheetCount = layout.GetSheetCount();
+        // One stock group per usable length; a group holding waste stock is offered first.
+        ProblemData problem = new ProblemData();
+        IntList keys = new IntList();
+        List<int> groupKeys = new List<int>();
+        List<int> groupCounts = new List<int>();
+        List<int> groupOrders = new List<int>();
+        for (int s = 0; s < sheetCount; s++)
+        {
+            int key = Scale(layout.GetSheet(s).GetWidth()) - left - right + kerf;
+            keys.AddValue(key);
+            int g = groupKeys.IndexOf(key);
+            if (g == -1)
+            {
+                g = groupKeys.Count;
+                groupKeys.Add(key);
+                groupCounts.Add(0);
+                groupOrders.Add(1);
+            }
+            groupCounts[g]++;
+            if (layout.GetSheet(s).GetKind() == 1)
+                groupOrders[g] = 0;
+        }
+        for (int g = 0; g < groupKeys.Count; g++)
+            problem.AddGroup(groupKeys[g], groupCounts[g], groupOrders[g]);
+        problem.SetLargeFirst(settings.UseLargeStockFirst);
+        IntList counted = new IntList();
+        for (int i = 0; i < items.GetCount(); i++)
+        {
+            double length = items.GetAt(i).GetLength();
+            problem.Add(Scale(length));
+            counted.AddValue(settings.MaxSizePerStockThreshold <= 0.0 || length < settings.MaxSizePerStockThreshold ? 1 : 0);
+        }
+        problem.SetKerf(kerf);
+        problem.LimitItems(maxCuts, counted);
+        problem.BeginSearch();
+
+        ParallelSolver search = new ParallelSolver();
+        search.input = problem;
+        search.SetTimeLimit(timeLimit);
+        search.GetMonitor().SetCallback(callback);
+        search.RunTimed();
+        if (problem.OverLimit())
+        {
+            // The exchanges of ChainSearch do not count pieces: keep to the limit with best fit alone.
+            problem.ClearBins();
+            CutPool pool = new CutPool();
+            pool.workspace = problem;
+            pool.Run();
+        }
+
+        if (problem.Unassigned() > 0 && mode == CalcMode.Strict)
+        {
+            int item = problem.FirstItem();
+            int longest = 0;
+            for (int g = 0; g < groupKeys.Count; g++)
+                longest = Math.Max(longest, groupKeys[g] - kerf);
+            errorMessage = string.Format(StringTable.GetString(-142427691), items.GetAt(problem.Items().GetItem(item)).GetLength(), User(longest));
+            return false;
+        }
+
+        // Bars of one length take the sheets of that length in order (waste stock first), grouped by pattern.
+        List<List<Piece>> chains = new List<List<Piece>>();
+        List<string> signatures = new List<string>();
+        for (int b = 0; b < problem.BinCount(); b++)
+        {
+            IntList rows = problem.BinItems(b);
+            for (int i = 0; i < rows.Count(); i++)
+                rows.SetItem(i, problem.Items().GetItem(rows.GetItem(i)));
+            chains.Add(Chain(rows));
+            signatures.Add(Signature(chains[b]));
+        }
+        List<int> bins = new List<int>();
+        for (int b = 0; b < chains.Count; b++)
+            bins.Add(b);
+        bins.Sort((x, y) => string.CompareOrdinal(signatures[x], signatures[y]) != 0 ? string.CompareOrdinal(signatures[x], signatures[y]) : x.CompareTo(y));
+        int[] sheetOfBin = new int[chains.Count];
+        bool[] used = new bool[sheetCount];
+        foreach (int b in bins)
+        {
+            int sheet = -1;
+            for (int s = 0; s < sheetCount; s++)
+                if (!used[s] && keys.GetItem(s) == problem.BinCapacities().GetItem(b)
+                    && (sheet == -1 || layout.GetSheet(s).GetKind() == 1 && layout.GetSheet(sheet).GetKind() != 1))
+                    sheet = s;
+            used[sheet] = true;
+            sheetOfBin[b] = sheet;
+        }
+
+        result = new CalcResult();
+        segmentCount = 0;
+        waste = 0.0;
+        remainder = 0.0;
+        string[] sheetSignatures = new string[sheetCount];
+        double height = settings.CrossSection > 0.0 ? settings.CrossSection : 1.0;
+        for (int b = 0; b < chains.Count; b++)
+        {
+            int sheet = sheetOfBin[b];
+            StockSheet stock = layout.GetSheet(sheet);
+            stock.SetActive(true);
+            sheetSignatures[sheet] = signatures[b];
+            best = stock;
+            int position = left, end = left, endRun = 0;
+            double endAngle = 0.0;
+            for (int i = 0; i < chains[b].Count; i++)
+            {
+                Piece piece = chains[b][i];
+                if (i > 0)
+                    position = end + kerf - piece.Shared;
+                ReportRow row = (ReportRow)items.GetAt(piece.Row);
+                row.SetLocked(true);
+                row.SetKind(sheet);
+                row.SetX(User(position));
+                row.SetY(0.0);
+                row.StartAngle = piece.Start;
+                row.EndAngle = piece.End;
+                row.Mirrored = piece.Turned;
+                row.ShowSuffix = piece.Flipped;
+                segmentCount++;
+                double startRun = Distance.Run(piece.Start, settings.CrossSection);
+                endRun = Scale(Math.Abs(Distance.Run(piece.End, settings.CrossSection)));
+                end = position + piece.Length;
+                if (piece.Shared == 0 && startRun != 0.0)
+                    solver.AddPoint(sheet, User(position), piece.Start);
+                solver.AddPoint(sheet, User(end), piece.End);
+                result.Add(piece.Row, sheet, User(position), 0.0, User(position) + startRun, height);
+                result.Add(piece.Row, sheet, User(end), 0.0, User(end) - Distance.Run(piece.End, settings.CrossSection), height);
+                endAngle = piece.End;
+            }
+            // The end remainder starts one kerf after the short point of the last cut.
+            int start = end + kerf - endRun;
+            int length = Scale(stock.GetWidth()) - right - start;
+            if (length <= 0)
+                continue;
+            if (length < Scale(minRemnant))
+            {
+                waste += User(length);
+                continue;
+            }
+            ReportRow rest = new ReportRow(1.0, User(length));
+            rest.SetLocked(true);
+            rest.SetKind(sheet);
+            rest.SetX(User(start));
+            rest.StartAngle = endAngle;
+            secondaryItems.Add(rest);
+            remainder += User(length);
+        }
+
+        // One Candidate per run of consecutive used sheets of one stock with one pattern.
+        Candidate current = null;
+        for (int s = 0; s < sheetCount; s++)
+        {
+            StockSheet stock = layout.GetSheet(s);
+            if (!stock.IsActive())
+            {
+                current = null;
+                continue;
+            }
+            StockSheet previous = s > 0 ? layout.GetSheet(s - 1) : null;
+            if (current != null && sheetSignatures[s] == sheetSignatures[s - 1] && previous.GetWidth() == stock.GetWidth()
+                && previous.GetKind() == stock.GetKind() && previous.GetID() == stock.GetID()
+                && (maxStockUse <= 0 || current.SheetCount < maxStockUse))
+            {
+                current.SheetCount++;
+                continue;
+            }
+            current = new Candidate();
+            current.FirstSheetIndex = s;
+            current.SheetCount = 1;
+            snapshots.Add(current);
+        }
+        return true;
     }
 }

@@ -39,8 +39,8 @@ public sealed partial class ParallelSolver : TimedSearch
     }
 
     /// <summary>
-    /// Recreates State's bins in input in the same order, with the item positions. Input must hold
-    /// no bins beforehand.
+    /// Recreates State's bins in input in the same order, with the item positions (State.Items() are
+    /// input's item numbers). Input must hold no bins beforehand.
     /// </summary>
     private void ApplySolution(SolutionState State)
     {
@@ -51,7 +51,7 @@ public sealed partial class ParallelSolver : TimedSearch
             for (int i_C = 0; i_C < l_Items.Count(); i_C++)
             {
                 int i_Item = l_Items.GetItem(i_C);
-                input.Place(i_Item, i_Bin, State.PositionsX()[i_Item], State.PositionsY()[i_Item]);
+                input.Place(State.Items().GetItem(i_Item), i_Bin, State.PositionsX()[i_Item], State.PositionsY()[i_Item]);
             }
         }
     }
@@ -96,6 +96,7 @@ public sealed partial class ParallelSolver : TimedSearch
             if (i_Missing > 0)
             {
                 j_Job = new Job(input.CreateSubproblem(i_Key, (IntList) null), i_Missing);
+                j_Job.Attach(GetMonitor());
                 if (j_Job.Problem.Unassigned() > 0)
                 {
                     jobs.Add(j_Job);

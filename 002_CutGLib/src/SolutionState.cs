@@ -343,6 +343,17 @@ public class SolutionState
     }
 
     /// <summary>
+    /// True when some bin holds more counted items than LimitItems allows.
+    /// </summary>
+    public bool OverLimit()
+    {
+        for (int b = 0; b < binCounts.Count(); b++)
+            if (itemLimit > 0 && binCounts.GetItem(b) > itemLimit)
+                return true;
+        return false;
+    }
+
+    /// <summary>
     /// True when the item fits the room left in the bin and the bin's item limit.
     /// </summary>
     public bool Fits(int item, int bin)
