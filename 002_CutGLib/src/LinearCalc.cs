@@ -40,12 +40,18 @@ public sealed class LinearCalc : CalcSuccess
     /// </summary>
     private int Saving(double previous, double angle)
     {
-        double run = Math.Abs(Distance.Run(angle, settings.CrossSection));
-        double sum = previous + angle - 180.0;
-        if (run == 0.0 || Distance.Run(previous, settings.CrossSection) == 0.0
-            || (settings.ExactAngle ? !Distance.NearlyEqual(previous + angle, 180.0) : Math.Abs(sum) > 1.0))
+        int run = Math.Min(Run(angle), Run(previous));
+        if (settings.ExactAngle ? !Distance.NearlyEqual(previous + angle, 180.0) : Math.Abs(previous + angle - 180.0) > 1.0)
             return 0;
-        return Scale(Math.Min(run, Math.Abs(Distance.Run(previous, settings.CrossSection))));
+        return run;
+    }
+
+    /// <summary>
+    /// Length of an angled cut through the profile (CrossSection) along the bar, 0 for a square end.
+    /// </summary>
+    private int Run(double angle)
+    {
+        return Math.Abs(Scale(Distance.Run(angle, settings.CrossSection)));
     }
 
     /// <summary>
@@ -220,13 +226,12 @@ public sealed class LinearCalc : CalcSuccess
                 row.Mirrored = piece.Turned;
                 row.ShowSuffix = piece.Flipped;
                 segmentCount++;
-                double startRun = Distance.Run(piece.Start, settings.CrossSection);
-                endRun = Scale(Math.Abs(Distance.Run(piece.End, settings.CrossSection)));
+                endRun = Run(piece.End);
                 end = position + piece.Length;
-                if (piece.Shared == 0 && startRun != 0.0)
+                if (piece.Shared == 0 && Run(piece.Start) != 0)
                     solver.AddPoint(sheet, User(position), piece.Start);
                 solver.AddPoint(sheet, User(end), piece.End);
-                result.Add(piece.Row, sheet, User(position), 0.0, User(position) + startRun, height);
+                result.Add(piece.Row, sheet, User(position), 0.0, User(position) + Distance.Run(piece.Start, settings.CrossSection), height);
                 result.Add(piece.Row, sheet, User(end), 0.0, User(end) - Distance.Run(piece.End, settings.CrossSection), height);
                 endAngle = piece.End;
             }

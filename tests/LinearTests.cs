@@ -1,0 +1,174 @@
+using System.Collections.Generic;
+using System.Reflection;
+using CutGLib;
+using Xunit;
+
+/// <summary>
+/// Issue 4: ExecuteLinear's jobs, run behind the licence check through the engine's own
+/// ConstraintSolver (RunCalculation(true) in place of ExecuteLinear).
+/// </summary>
+public class LinearTests
+{
+    private static ConstraintSolver Manager(CutEngine engine)
+    {
+        return (ConstraintSolver)typeof(CutEngine).GetField("Manager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
+    }
+
+    private static CutEngine Engine()
+    {
+        CutEngine engine = new CutEngine();
+        Manager(engine).SetMaxPairCount(1000);
+        Manager(engine).SetMaxSecondaryPairCount(100);
+        return engine;
+    }
+
+    private static string Run(CutEngine engine)
+    {
+        return Manager(engine).RunCalculation(true);
+    }
+
+    [Fact]
+    public void BarsGetEveryPieceOnceWithKerfAndTrims()
+    {
+        CutEngine engine = Engine();
+        engine.SawWidth = 5;
+        engine.TrimLeft = 10;
+        engine.TrimRight = 10;
+        engine.AddLinearStock(6000, 3);
+        engine.AddLinearPart(2500, 2);
+        engine.AddLinearPart(1200, 3);
+        engine.AddLinearPart(800, 3);
+        Assert.Equal("", Run(engine));
+        Assert.Equal(8, engine.PlacedPartCount);
+        Assert.Equal(2, engine.UsedLinearStockCount);
+
+        var cuts = new List<string>();
+        for (int i = 0; i < engine.GetLinearCutsCount(); i++)
+        {
+            Assert.True(engine.GetLinearCut(i, out int stock, out double location));
+            cuts.Add(stock + ":" + location);
+        }
+        var onStock = new SortedDictionary<int, SortedDictionary<double, double>>();
+        for (int i = 0; i < 8; i++)
+        {
+            Assert.True(engine.GetResultLinearPart(i, out int stock, out double length, out double x));
+            Assert.True(engine.GetLinearStockInfo(stock, out double bar, out bool active) && active);
+            Assert.True(x >= 10 && x + length <= bar - 10);
+            Assert.Contains(stock + ":" + (x + length), cuts);
+            if (!onStock.ContainsKey(stock))
+                onStock[stock] = new SortedDictionary<double, double>();
+            onStock[stock].Add(x, length);
+        }
+        Assert.Equal(2, onStock.Count);
+        int stocksInLayouts = 0;
+        for (int layout = 0; layout < engine.LayoutCount; layout++)
+        {
+            Assert.True(engine.GetLayoutInfo(layout, out int first, out int count));
+            stocksInLayouts += count;
+            double used = 0;
+            foreach (double length in onStock[first].Values)
+                used += length;
+            Assert.Equal(used / 6000, engine.GetLayoutFillRatio(layout), 6);
+        }
+        Assert.Equal(2, stocksInLayouts);
+        foreach (var bar in onStock)
+        {
+            double end = 10, used = 0;
+            bool first = true;
+            foreach (var piece in bar.Value)
+            {
+                Assert.Equal(first ? 10 : end + 5, piece.Key, 6);
+                end = piece.Key + piece.Value;
+                used += piece.Value + 5;
+                first = false;
+            }
+            Assert.True(engine.GetRemainingPartCountOnStock(bar.Key) > 0);
+            int rest = engine.GetRemainingPartIndexOnStock(bar.Key, 0);
+            Assert.True(engine.GetRemainingLinearPart(rest, out int stock, out double length, out double x));
+            Assert.Equal(bar.Key, stock);
+            Assert.Equal(6000 - 20 - used, length, 6);
+            Assert.Equal(end + 5, x, 6);
+        }
+    }
+
+    [Fact]
+    public void BarsOfTwoLengthsAreBothUsedWhenNeeded()
+    {
+        CutEngine engine = Engine();
+        engine.AddLinearStock(3000, 1);
+        engine.AddLinearStock(2000, 1);
+        engine.AddLinearPart(2500, 1);
+        engine.AddLinearPart(1800, 1);
+        Assert.Equal("", Run(engine));
+        Assert.Equal(2, engine.PlacedPartCount);
+        Assert.Equal(2, engine.UsedLinearStockCount);
+        Assert.True(engine.GetResultLinearPart(0, out int stock, out double length, out double x));
+        Assert.True(engine.GetLinearStockInfo(stock, out double bar, out bool active));
+        Assert.Equal(3000, bar);
+    }
+
+    [Fact]
+    public void PartLongerThanEveryBarFails()
+    {
+        CutEngine engine = Engine();
+        engine.AddLinearStock(1000, 2);
+        engine.AddLinearPart(1500, 1);
+        Assert.NotEqual("", Run(engine));
+        Assert.Equal(0, engine.PlacedPartCount);
+    }
+
+    [Fact]
+    public void TooFewBarsFailInCompleteModeAndLeaveAPieceUnplacedOtherwise()
+    {
+        CutEngine engine = Engine();
+        engine.AddLinearStock(1000, 1);
+        engine.AddLinearPart(600, 2);
+        engine.CompleteMode = true;
+        Assert.NotEqual("", Run(engine));
+        engine.CompleteMode = false;
+        Assert.Equal("", Run(engine));
+        Assert.Equal(1, engine.PlacedPartCount);
+        Assert.NotEqual(engine.GetResultLinearPart(0, out int stock, out double length, out double x),
+            engine.GetResultLinearPart(1, out stock, out length, out x));
+    }
+
+    [Fact]
+    public void ComplementaryAngledEndsShareACutWithCrossSection()
+    {
+        double[] starts = new double[2], rests = new double[2];
+        for (int pass = 0; pass < 2; pass++)
+        {
+            CutEngine engine = Engine();
+            engine.SawWidth = 5;
+            engine.CrossSection = pass == 0 ? 0 : 50;
+            engine.AddLinearStock(3000, 1);
+            engine.AddLinearPart(1000, 2, 45, 135);
+            Assert.Equal("", Run(engine));
+            Assert.Equal(2, engine.PlacedPartCount);
+            Assert.True(engine.GetResultLinearPart(1, out int stock, out double length, out starts[pass]));
+            Assert.True(engine.GetRemainingLinearPart(0, out stock, out rests[pass], out double x));
+        }
+        // Through a 50 high profile the 135/45 cut runs 50: the second piece starts 50 earlier and
+        // the remainder, measured to the long point of its 135 end, gains 50 twice.
+        Assert.Equal(1005, starts[0], 6);
+        Assert.Equal(955, starts[1], 6);
+        Assert.Equal(990, rests[0], 6);
+        Assert.Equal(1090, rests[1], 6);
+    }
+
+    [Fact]
+    public void CallbackThatSetsStopEndsTheRun()
+    {
+        int calls = 0;
+        CutEngine engine = Engine();
+        engine.AddLinearStock(6000, 20);
+        engine.AddLinearPart(450, 100);
+        Manager(engine).CalcCallback = (ref bool stop) => { calls++; stop = true; };
+        Assert.Equal("", Run(engine));
+        Assert.Equal(1, calls);
+        Assert.True(engine.PlacedPartCount < 100);
+        Manager(engine).CalcCallback = null;
+        Assert.Equal("", Run(engine));
+        Assert.Equal(100, engine.PlacedPartCount);
+    }
+}
