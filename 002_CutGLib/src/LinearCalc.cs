@@ -103,13 +103,69 @@ public sealed class LinearCalc : CalcSuccess
         return text.ToString();
     }
 
+    /// <summary>
+    /// The rows' pieces on the bars left (groupCounts per usable length), through ParallelSolver;
+    /// the problem's Items() are indices into rows.
+    /// </summary>
+    private ProblemData Solve(List<int> rows, List<int> groupKeys, List<int> groupCounts, List<int> groupOrders, int kerf, SearchMonitor monitor)
+    {
+        ProblemData problem = new ProblemData();
+        for (int g = 0; g < groupKeys.Count; g++)
+            problem.AddGroup(groupKeys[g], groupCounts[g], groupOrders[g]);
+        problem.SetLargeFirst(settings.UseLargeStockFirst);
+        IntList counted = new IntList();
+        foreach (int row in rows)
+        {
+            double length = items.GetAt(row).GetLength();
+            problem.Add(Scale(length));
+            counted.AddValue(settings.MaxSizePerStockThreshold <= 0.0 || length < settings.MaxSizePerStockThreshold ? 1 : 0);
+        }
+        problem.SetKerf(kerf);
+        problem.LimitItems(maxCuts, counted);
+        problem.BeginSearch();
+        ParallelSolver search = new ParallelSolver();
+        search.input = problem;
+        search.Attach(monitor);
+        search.RunTimed();
+        if (problem.OverLimit())
+        {
+            // The exchanges of ChainSearch do not count pieces: keep to the limit with best fit alone.
+            problem.ClearBins();
+            CutPool pool = new CutPool();
+            pool.workspace = problem;
+            pool.Run();
+        }
+        return problem;
+    }
+
+    /// <summary>
+    /// How many bars like bin b the problem's pieces and the bars left give.
+    /// </summary>
+    private static int Copies(ProblemData problem, int b, int bars)
+    {
+        IntList pattern = problem.BinItems(b);
+        int result = bars;
+        for (int i = 0; i < pattern.Count(); i++)
+        {
+            int size = problem.Sizes().GetItem(pattern.GetItem(i)), need = 0, have = 0;
+            for (int j = 0; j < pattern.Count(); j++)
+                if (problem.Sizes().GetItem(pattern.GetItem(j)) == size)
+                    need++;
+            for (int j = 0; j < problem.ItemCount(); j++)
+                if (problem.Sizes().GetItem(j) == size)
+                    have++;
+            result = Math.Min(result, have / need);
+        }
+        return result;
+    }
+
     public override bool Execute()
+
     {
         snapshots.Clear();
         int kerf = Scale(sawKerf), left = Scale(trimLeft), right = Scale(trimRight);
         int sheetCount = layout.GetSheetCount();
         // One stock group per usable length; a group holding waste stock is offered first.
-        ProblemData problem = new ProblemData();
         IntList keys = new IntList();
         List<int> groupKeys = new List<int>();
         List<int> groupCounts = new List<int>();
@@ -130,53 +186,71 @@ public sealed class LinearCalc : CalcSuccess
             if (layout.GetSheet(s).GetKind() == 1)
                 groupOrders[g] = 0;
         }
-        for (int g = 0; g < groupKeys.Count; g++)
-            problem.AddGroup(groupKeys[g], groupCounts[g], groupOrders[g]);
-        problem.SetLargeFirst(settings.UseLargeStockFirst);
-        IntList counted = new IntList();
+        SearchMonitor monitor = new SearchMonitor();
+        monitor.SetTimeLimit(timeLimit);
+        monitor.SetCallback(callback);
+        List<int> free = new List<int>();
         for (int i = 0; i < items.GetCount(); i++)
+            free.Add(i);
+        List<int> binKeys = new List<int>();
+        List<IntList> binRows = new List<IntList>();
+        // Layout minimisation: keep as many copies of one bar of the solution as the pieces and bars
+        // allow, then solve what is left again. Otherwise the solution is kept as it is.
+        while (free.Count > 0)
         {
-            double length = items.GetAt(i).GetLength();
-            problem.Add(Scale(length));
-            counted.AddValue(settings.MaxSizePerStockThreshold <= 0.0 || length < settings.MaxSizePerStockThreshold ? 1 : 0);
+            ProblemData problem = Solve(free, groupKeys, groupCounts, groupOrders, kerf, monitor);
+            int chosen = -1, copies = 0;
+            for (int b = 0; b < problem.BinCount() && priority > 0 && !monitor.IsCancelled(); b++)
+            {
+                int count = Copies(problem, b, groupCounts[groupKeys.IndexOf(problem.BinCapacities().GetItem(b))]);
+                if (chosen == -1 || (long)count * problem.BinLoads().GetItem(b) > (long)copies * problem.BinLoads().GetItem(chosen))
+                {
+                    chosen = b;
+                    copies = count;
+                }
+            }
+            for (int b = 0; b < problem.BinCount(); b++)
+            {
+                if (chosen != -1 && b != chosen)
+                    continue;
+                IntList pattern = problem.BinItems(b);
+                for (int copy = 0; copy < (chosen == -1 ? 1 : copies); copy++)
+                {
+                    IntList rows = new IntList();
+                    for (int i = 0; i < pattern.Count(); i++)
+                    {
+                        int size = problem.Sizes().GetItem(pattern.GetItem(i)) - kerf;
+                        rows.AddValue(chosen == -1 ? free[problem.Items().GetItem(pattern.GetItem(i))] : free.Find(r => Scale(items.GetAt(r).GetLength()) == size));
+                        if (chosen != -1)
+                            free.Remove(rows.GetItem(i));
+                    }
+                    binKeys.Add(problem.BinCapacities().GetItem(b));
+                    binRows.Add(rows);
+                    groupCounts[groupKeys.IndexOf(problem.BinCapacities().GetItem(b))]--;
+                }
+            }
+            foreach (IntList rows in binRows)
+                for (int i = 0; i < rows.Count(); i++)
+                    free.Remove(rows.GetItem(i));
+            if (chosen == -1)
+                break;
         }
-        problem.SetKerf(kerf);
-        problem.LimitItems(maxCuts, counted);
-        problem.BeginSearch();
 
-        ParallelSolver search = new ParallelSolver();
-        search.input = problem;
-        search.SetTimeLimit(timeLimit);
-        search.GetMonitor().SetCallback(callback);
-        search.RunTimed();
-        if (problem.OverLimit())
+        if (free.Count > 0 && mode == CalcMode.Strict)
         {
-            // The exchanges of ChainSearch do not count pieces: keep to the limit with best fit alone.
-            problem.ClearBins();
-            CutPool pool = new CutPool();
-            pool.workspace = problem;
-            pool.Run();
-        }
-
-        if (problem.Unassigned() > 0 && mode == CalcMode.Strict)
-        {
-            int item = problem.FirstItem();
             int longest = 0;
             for (int g = 0; g < groupKeys.Count; g++)
                 longest = Math.Max(longest, groupKeys[g] - kerf);
-            errorMessage = string.Format(StringTable.GetString(-142427691), items.GetAt(problem.Items().GetItem(item)).GetLength(), User(longest));
+            errorMessage = string.Format(StringTable.GetString(-142427691), items.GetAt(free[0]).GetLength(), User(longest));
             return false;
         }
 
         // Bars of one length take the sheets of that length in order (waste stock first), grouped by pattern.
         List<List<Piece>> chains = new List<List<Piece>>();
         List<string> signatures = new List<string>();
-        for (int b = 0; b < problem.BinCount(); b++)
+        for (int b = 0; b < binRows.Count; b++)
         {
-            IntList rows = problem.BinItems(b);
-            for (int i = 0; i < rows.Count(); i++)
-                rows.SetItem(i, problem.Items().GetItem(rows.GetItem(i)));
-            chains.Add(Chain(rows));
+            chains.Add(Chain(binRows[b]));
             signatures.Add(Signature(chains[b]));
         }
         List<int> bins = new List<int>();
@@ -189,7 +263,7 @@ public sealed class LinearCalc : CalcSuccess
         {
             int sheet = -1;
             for (int s = 0; s < sheetCount; s++)
-                if (!used[s] && keys.GetItem(s) == problem.BinCapacities().GetItem(b)
+                if (!used[s] && keys.GetItem(s) == binKeys[b]
                     && (sheet == -1 || layout.GetSheet(s).GetKind() == 1 && layout.GetSheet(sheet).GetKind() != 1))
                     sheet = s;
             used[sheet] = true;
