@@ -194,16 +194,19 @@ public sealed class LinearCalc : CalcSuccess
             free.Add(i);
         List<int> binKeys = new List<int>();
         List<IntList> binRows = new List<IntList>();
-        // Layout minimisation: keep as many copies of one bar of the solution as the pieces and bars
-        // allow, then solve what is left again. Otherwise the solution is kept as it is.
+        // Layout minimisation: keep as many copies of one well filled bar of the solution as the pieces
+        // and bars allow, then solve what is left again. Otherwise the solution is kept as it is.
         while (free.Count > 0)
         {
             ProblemData problem = Solve(free, groupKeys, groupCounts, groupOrders, kerf, monitor);
-            int chosen = -1, copies = 0;
+            int chosen = -1, copies = 0, fullest = 0;
+            for (int b = 0; b < problem.BinCount(); b++)
+                fullest = Math.Max(fullest, problem.BinLoads().GetItem(b));
             for (int b = 0; b < problem.BinCount() && priority > 0 && !monitor.IsCancelled(); b++)
             {
+                // Among the bars filled within 5% of the fullest, the one with most copies.
                 int count = Copies(problem, b, groupCounts[groupKeys.IndexOf(problem.BinCapacities().GetItem(b))]);
-                if (chosen == -1 || (long)count * problem.BinLoads().GetItem(b) > (long)copies * problem.BinLoads().GetItem(chosen))
+                if (problem.BinLoads().GetItem(b) * 20L >= fullest * 19L && count > copies)
                 {
                     chosen = b;
                     copies = count;
