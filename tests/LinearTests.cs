@@ -48,6 +48,11 @@ public class LinearTests
             Assert.True(engine.GetLinearCut(i, out int stock, out double location));
             cuts.Add(stock + ":" + location);
         }
+        var stockCuts = new List<string>();
+        for (int stock = 0; stock < engine.LinearStockCount; stock++)
+            for (int k = 0; engine.GetLinearStockCut(stock, k, out double location); k++)
+                stockCuts.Add(stock + ":" + location);
+        Assert.Equal(cuts, stockCuts);
         var onStock = new SortedDictionary<int, SortedDictionary<double, double>>();
         for (int i = 0; i < 8; i++)
         {
