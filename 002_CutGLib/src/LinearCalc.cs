@@ -160,7 +160,6 @@ public sealed class LinearCalc : CalcSuccess
     }
 
     public override bool Execute()
-
     {
         snapshots.Clear();
         int kerf = Scale(sawKerf), left = Scale(trimLeft), right = Scale(trimRight);
