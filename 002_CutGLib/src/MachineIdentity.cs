@@ -104,3 +104,62 @@ public sealed class MachineIdentity
         encodedIdentifier = IdFormatter.Format(machineHash, true);
     }
 }
+
+[System.Runtime.InteropServices.ComVisible(false)]
+public static class RegistryReader
+{
+    /// <summary>
+    /// Reads a text value under HKLM through the 64-bit view; null when the key or value is missing
+    /// or the registry cannot be read.
+    /// </summary>
+    public static string ReadValue(string keyPath, string valueName)
+    {
+        try
+        {
+            using (RegistryKey root = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+            using (RegistryKey key = root.OpenSubKey(keyPath))
+            {
+                return key == null ? null : key.GetValue(valueName) as string;
+            }
+        }
+        catch
+        {
+            return null;
+        }
+    }
+}
+
+[System.Runtime.InteropServices.ComVisible(false)]
+public static class HashCalculator
+{
+    /// <summary>
+    /// 64-bit FNV-1a hash of the UTF-8 bytes of the text.
+    /// </summary>
+    public static ulong ComputeHash(string text)
+    {
+        ulong hash = 14695981039346656037UL;
+        foreach (byte b in System.Text.Encoding.UTF8.GetBytes(text ?? string.Empty))
+        {
+            hash ^= b;
+            hash *= 1099511628211UL;
+        }
+        return hash;
+    }
+}
+
+[System.Runtime.InteropServices.ComVisible(false)]
+public static class IdFormatter
+{
+    /// <summary>
+    /// Sixteen upper-case hex digits, in groups of four joined by '-' when grouped.
+    /// </summary>
+    public static string Format(ulong hash, bool grouped)
+    {
+        string text = hash.ToString("X16", System.Globalization.CultureInfo.InvariantCulture);
+        if (!grouped)
+        {
+            return text;
+        }
+        return text.Substring(0, 4) + "-" + text.Substring(4, 4) + "-" + text.Substring(8, 4) + "-" + text.Substring(12, 4);
+    }
+}
