@@ -244,6 +244,12 @@ public sealed class ConstraintSolver
 		this.CalcCache().Clear();
 		this.Layout().Clear();
 		this.Snapshots().Clear();
+		this.primaryGroups.Clear();
+		this.secondaryGroups.Clear();
+		this.primaryLookup.Clear();
+		this.secondaryLookup.Clear();
+		this.lastResult = null;
+		this.segmentCount = 0;
 		// Size sets are cleared so the distinct-size limits start again from zero.
 		this.pairKeys.Clear();
 		this.secondaryPairKeys.Clear();
