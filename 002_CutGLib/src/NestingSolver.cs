@@ -1187,9 +1187,10 @@ public class NestingSolver : NestingBase
             // retried in a smaller region, first narrower and then lower.
             if (spec.PlacedCount() == this.remainingCount && score < 0.75)
             {
-                LayoutNode node = this.nodeBuilder.Build(spec, false, width, height, this.kerf);
-                int usedWidth = this.nodeBuilder.GetWidth(node);
-                int usedHeight = this.nodeBuilder.GetHeight(node);
+                // TreeLayout's first limit bounds the height, its second the width.
+                LayoutNode node = this.nodeBuilder.Layout(spec, false, height, width, this.kerf);
+                int usedWidth = this.nodeBuilder.GetRightExtent(node);
+                int usedHeight = this.nodeBuilder.GetLeftExtent(node);
                 this.Shrink(ref spec, depth, usedWidth, height, both, true, ref score);
                 this.Shrink(ref spec, depth, width, usedHeight, both, false, ref score);
             }

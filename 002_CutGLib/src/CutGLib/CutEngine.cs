@@ -1016,7 +1016,7 @@ namespace CutGLib
             aEnd_X = 0;
             aEnd_Y = 0;
             int p = Inp2ResPartIndex(aPart);
-            if ((p < 0) || (p >= Manager.LastResult().Count()))
+            if ((Manager.LastResult() == null) || (p < 0) || (p >= Manager.LastResult().Count()))
             {//Invalid part index
                 return false;
             }
