@@ -28,18 +28,27 @@ public sealed class SheetCalc : CalcSuccess
         {
             this.free.Add(i);
         }
-        foreach (int[] entry in this.StockEntries())
+        try
         {
-            int used = 0;
-            while (this.free.Count > 0 && used < entry[1])
+            foreach (int[] entry in this.StockEntries())
             {
-                int sheets = this.FillSheets(entry[0] + used, entry[1] - used);
-                if (sheets == 0)
+                int used = 0;
+                while (this.free.Count > 0 && used < entry[1])
                 {
-                    break;
+                    int sheets = this.FillSheets(entry[0] + used, entry[1] - used);
+                    if (sheets == 0)
+                    {
+                        break;
+                    }
+                    used += sheets;
                 }
-                used += sheets;
             }
+        }
+        catch (Exception e)
+        {
+            // NestingSolver throws when a strip comes out larger than the sheet.
+            this.errorMessage = e.Message;
+            return false;
         }
         this.snapshots.Sort((a, b) => a.FirstSheetIndex.CompareTo(b.FirstSheetIndex));
         if (this.mode == CalcMode.Strict && this.free.Count > 0)
@@ -147,7 +156,7 @@ public sealed class SheetCalc : CalcSuccess
         {
             depth = Math.Min(depth, 2);
         }
-        List<int[]> best = null;
+        Layout2 best = null;
         NestingSolver chosen = null;
         bool verticalFirst = true;
         for (int s = 0; s < solvers.Length; s++)
@@ -157,10 +166,10 @@ public sealed class SheetCalc : CalcSuccess
             solvers[s].Setup(kerf, this.Scale(this.minRemnant), true, true, columns, depth, count, this.maxStockUse, this.priority > 0, false,
                 (int)Math.Max(1L, this.timeLimit - this.clock.ElapsedMilliseconds), this.callback);
             solvers[s].Run(width, height);
-            List<int[]> kept = this.ValidSlots(solvers[s], width, height);
-            if (best == null || Placed(kept) > Placed(best) || Placed(kept) == Placed(best) && kept.Count < best.Count)
+            Layout2 found = solvers[s].GetLayout();
+            if (best == null || Placed(found) > Placed(best) || Placed(found) == Placed(best) && found.Count() < best.Count())
             {
-                best = kept;
+                best = found;
                 chosen = solvers[s];
                 verticalFirst = columns;
             }
@@ -169,16 +178,13 @@ public sealed class SheetCalc : CalcSuccess
         {
             return 0;
         }
-        Layout2 patterns = new Layout2();
-        patterns.SetCount(best.Count);
-        for (int i = 0; i < best.Count; i++)
+        for (int i = 0; i < best.Count(); i++)
         {
-            patterns.SetSpec(i, chosen.GetLayout().GetSpec(best[i][0]));
-            this.CutSheet(chosen, patterns.GetSpec(i), firstSheet + i, width, height, verticalFirst, rows);
+            this.CutSheet(chosen, best.GetSpec(i), firstSheet + i, width, height, verticalFirst, rows);
         }
         TreeWalker walker = new TreeWalker();
         List<Candidate> candidates = new List<Candidate>();
-        walker.Layout = patterns;
+        walker.Layout = best;
         walker.SetOutput(candidates);
         walker.Limit = this.maxStockUse;
         walker.Walk(0, false);
@@ -187,44 +193,17 @@ public sealed class SheetCalc : CalcSuccess
             candidate.FirstSheetIndex += firstSheet;
             this.snapshots.Add(candidate);
         }
-        return best.Count;
+        return best.Count();
     }
 
-    private static int Placed(List<int[]> slots)
+    private static int Placed(Layout2 found)
     {
         int placed = 0;
-        foreach (int[] slot in slots)
-        {
-            placed += slot[1];
-        }
-        return placed;
-    }
-
-    /// <summary>
-    /// The patterns of the solver's layout that are valid and use no part of an earlier one, as
-    /// {slot, parts}.
-    /// </summary>
-    private List<int[]> ValidSlots(NestingSolver nesting, int width, int height)
-    {
-        List<int[]> kept = new List<int[]>();
-        HashSet<int> used = new HashSet<int>();
-        Layout2 found = nesting.GetLayout();
         for (int i = 0; i < found.Count(); i++)
         {
-            LayoutSpec spec = found.GetSpec(i);
-            if (spec == null || !nesting.IsValid(spec, width, height))
-            {
-                continue;
-            }
-            List<int[]> parts = new List<int[]>();
-            nesting.Place(spec, width, height, true, parts, new List<int[]>(), new List<int[]>());
-            if (parts.Count > 0 && parts.TrueForAll(p => !used.Contains(p[0])))
-            {
-                parts.ForEach(p => used.Add(p[0]));
-                kept.Add(new int[] { i, parts.Count });
-            }
+            placed += found.GetSpec(i).PlacedCount();
         }
-        return kept;
+        return placed;
     }
 
     /// <summary>
