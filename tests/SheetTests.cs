@@ -112,9 +112,9 @@ public class SheetTests
     {
         CutEngine engine = Engine();
         engine.AddStock(SheetW, SheetH, 5);
-        engine.AddPart(1000, 500, 12, false);
+        engine.AddPart(2000, 1000, 3, false);
         Assert.Equal("", Manager(engine).RunCalculation(false));
-        // Four parts a sheet: three sheets cut alike.
+        // One part a sheet: three sheets cut alike.
         Assert.Equal(3, engine.UsedStockCount);
         Assert.Equal(1, engine.LayoutCount);
         int first, count;
