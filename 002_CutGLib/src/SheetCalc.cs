@@ -150,8 +150,9 @@ public sealed class SheetCalc : CalcSuccess
         {
             return 0;
         }
-        // More than two cut levels need turning the sheet more than once.
-        int depth = this.maxLayers > 0 ? this.maxLayers : 3;
+        // MaxCutLevel 0 leaves the levels open; 8 is deeper than sheets of real parts go. More
+        // than two levels need turning the sheet more than once (MinimizeSheetRotation).
+        int depth = this.maxLayers > 0 ? this.maxLayers : 8;
         if (this.guillotine)
         {
             depth = Math.Min(depth, 2);
