@@ -44,10 +44,6 @@ public sealed class DoubleList
 public sealed class Layout2
 {
     public int CandidateCount;
-    /// <summary>
-    /// Parts of the problem; the layout is complete when its patterns place all of them.
-    /// </summary>
-    public int PartCount;
     private readonly List<LayoutSpec> specs = new List<LayoutSpec>();
     private readonly DoubleList ratios = new DoubleList();
 
@@ -111,14 +107,19 @@ public sealed class Layout2
         }
     }
 
+    /// <summary>
+    /// Every sheet of the layout is full (ratio 1), so no other layout can beat it.
+    /// </summary>
     public bool IsComplete()
     {
-        int placed = 0;
-        foreach (LayoutSpec spec in this.specs)
+        for (int i = 0; i < this.ratios.Count(); i++)
         {
-            placed += spec != null ? spec.PlacedCount() : 0;
+            if (this.ratios.GetValue(i) < 1d - 1e-9)
+            {
+                return false;
+            }
         }
-        return placed == this.PartCount;
+        return this.ratios.Count() > 0;
     }
 
     public void Reset()
@@ -126,7 +127,6 @@ public sealed class Layout2
         this.specs.Clear();
         this.ratios.SetCount(0);
         this.CandidateCount = 0;
-        this.PartCount = 0;
     }
 
     /// <summary>
@@ -136,7 +136,6 @@ public sealed class Layout2
     {
         this.Reset();
         this.CandidateCount = other.CandidateCount;
-        this.PartCount = other.PartCount;
         this.ratios.SetCount(other.ratios.Count());
         for (int i = 0; i < other.ratios.Count(); i++)
         {
