@@ -39,26 +39,26 @@ public sealed class GridRowBuilder : ReportBase
             _2dsub2 = _2dtext;
             _2dsub3 = ( ln.GetY() + ln.GetHeight() ).ToString( CultureSettings.Invariant );
         }
-        PutLine( _2dtext, _2dsub1, _2dsub2, _2dsub3 );
+        WriteRow( _2dtext, _2dsub1, _2dsub2, _2dsub3 );
         // The numeric line takes the full width and height together, so it is not split into
         // horizontal or vertical like the text values.
-        PutLine( ln.GetX(), ln.GetY(), ( ln.GetX() + ln.GetWidth() ), ( ln.GetY() + ln.GetHeight() ), ln.GetLevel() );
+        WriteLabelBox( ln.GetX(), ln.GetY(), ( ln.GetX() + ln.GetWidth() ), ( ln.GetY() + ln.GetHeight() ), ln.GetLabel() );
     }
 
-    protected override void BuildRows( int layerIndex )
+    protected override void RenderSection( int layerIndex )
     {
-        IntList lrThisLayer = RowSource.GetIndices(Source.GetCurrent());
-        layerChangeStr = string.Format(StringTable.GetString(-142432893), (object)StringTable.GetString(-142432650), (object)(layerIndex + 1));
+        IntList lrThisLayer = RowSource.GetRows(Source.GetKind());
+        Title = string.Format(StringTable.GetString(-142432893), (object)StringTable.GetString(-142432650), (object)(layerIndex + 1));
 
         // The blank entry is written before the group's rows.
         if (blankLayer)
         {
-            WriteBlankLayer();
+            WriteStatistics();
         }
 
         for (int ln = 0; ln < lrThisLayer.Count(); ln++)
         {
-            ReportRow lineThis = (ReportRow)GetItems().GetAt( lrThisLayer.GetItem( ln ) );
+            ReportRow lineThis = (ReportRow)GetItemList().GetAt( lrThisLayer.GetItem( ln ) );
 
             put( lineThis );
         }
@@ -68,6 +68,6 @@ public sealed class GridRowBuilder : ReportBase
     {
         base.ScaleDown();
 
-        paperHeight /= 2;
+        MinGap /= 2;
     }
 }

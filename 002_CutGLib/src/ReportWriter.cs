@@ -52,7 +52,7 @@ public sealed class ReportWriter : ReportBase {
 		WriteShape(ich);
 		WriteEdges(ich);
 		// Unlike the edges, this call takes numbers rather than strings and passes the row's tag.
-		DrawLine(ich.GetX(), ich.GetY(), ich.GetX() + ich.GetWidth(), ich.GetY() + ich.GetHeight(), ich.GetTag());
+		WriteLabelBox(ich.GetX(), ich.GetY(), ich.GetX() + ich.GetWidth(), ich.GetY() + ich.GetHeight(), ich.GetLabel());
 	}
 	/// <summary>
 	/// Writes every row that RowSource lists for the current source. iLayer is zero-based, while
@@ -60,9 +60,9 @@ public sealed class ReportWriter : ReportBase {
 	/// </summary>
 	protected override void RenderSection(int iLayer)
 	{
-		IntList iDT = RowSource.GetRows(Source.GetCurrent());
+		IntList iDT = RowSource.GetRows(Source.GetKind());
 		titleText = string.Format(StringTable.Get(-142432893), StringTable.Get(-142432650), iLayer+1);
-		StartSection();
+		WriteStatistics();
 		{
 			ReportRow iCH;
 			int i = 0;
