@@ -51,7 +51,7 @@ public sealed class ReportWriter : ReportBase {
 		sumSecondValue = (ich.GetY() + ich.GetHeight()).ToString(CultureSettings.FormatProvider);
 		WriteShape(ich);
 		WriteEdges(ich);
-		// Unlike the edges, this call takes numbers rather than strings and passes the row's tag.
+		// Unlike the edges, this call takes numbers rather than strings and passes the row's label.
 		WriteLabelBox(ich.GetX(), ich.GetY(), ich.GetX() + ich.GetWidth(), ich.GetY() + ich.GetHeight(), ich.GetLabel());
 	}
 	/// <summary>
