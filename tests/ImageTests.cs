@@ -1,0 +1,126 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using CutGLib;
+using Xunit;
+
+public class ImageTests
+{
+    // Behind the licence check: lift the unlicensed limits on the private Manager and compute with RunCalculation.
+    static ConstraintSolver Manager(CutEngine e)
+    {
+        return (ConstraintSolver)typeof(CutEngine).GetField("Manager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(e);
+    }
+
+    static CutEngine Engine()
+    {
+        var e = new CutEngine();
+        Manager(e).SetMaxPairCount(1000);
+        Manager(e).SetMaxSecondaryPairCount(1000);
+        return e;
+    }
+
+    static string TempPng()
+    {
+        return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+    }
+
+    static int Argb(Bitmap b, double x, double y)
+    {
+        return b.GetPixel((int)Math.Round(x), (int)Math.Round(y)).ToArgb();
+    }
+
+    [Fact]
+    public void StockImageDrawsStockPartsAndRemaindersToScale()
+    {
+        var e = Engine();
+        e.AddStock(1250, 2440);
+        e.AddPart(600, 1000, 2, false);
+        Assert.Equal("", Manager(e).RunCalculation(false));
+        string file = TempPng();
+        Assert.True(e.CreateStockImage(0, file, 1000));
+        using (var b = new Bitmap(file))
+        {
+            Assert.Equal(1000, Math.Max(b.Width, b.Height));
+            double scale = Math.Min((b.Width - 1) / 1250.0, (b.Height - 1) / 2440.0);
+            // The stock outline reaches the last row and column: nothing is cut off.
+            Assert.Equal(Color.Navy.ToArgb(), Argb(b, b.Width - 1, b.Height - 1));
+            Assert.Equal(Color.Navy.ToArgb(), Argb(b, b.Width / 2, b.Height - 1));
+            int stock, count = e.GetPartCountOnStock(0);
+            double w, h, x, y;
+            bool rotated;
+            Assert.Equal(2, count);
+            for (int i = 0; i < count; i++)
+            {
+                Assert.True(e.GetResultPart(e.GetPartIndexOnStock(0, i), out stock, out w, out h, out x, out y, out rotated));
+                Assert.Equal(Color.LightBlue.ToArgb(), Argb(b, (x + w / 4) * scale, (y + h / 4) * scale));
+            }
+            count = e.GetRemainingPartCountOnStock(0);
+            Assert.True(count > 0);
+            for (int i = 0; i < count; i++)
+            {
+                Assert.True(e.GetRemainingPart(e.GetRemainingPartIndexOnStock(0, i), out stock, out w, out h, out x, out y));
+                Assert.Equal(Color.Azure.ToArgb(), Argb(b, (x + w / 4) * scale, (y + h / 4) * scale));
+            }
+        }
+        File.Delete(file);
+    }
+
+    [Fact]
+    public void LinearStockImageIsABandWithThePiecesAlongIt()
+    {
+        var e = Engine();
+        e.AddLinearStock(6000, 1);
+        e.AddLinearPart(1500, 2);
+        Assert.Equal("", Manager(e).RunCalculation(true));
+        string file = TempPng();
+        Assert.True(e.CreateLinearStockImage(0, file));
+        using (var b = new Bitmap(file))
+        {
+            Assert.Equal(1000, b.Width);
+            Assert.InRange(b.Height, 58, 62);
+            double scale = (b.Width - 1) / 6000.0;
+            int stock, count = e.GetPartCountOnStock(0);
+            double length, location;
+            Assert.Equal(2, count);
+            for (int i = 0; i < count; i++)
+            {
+                Assert.True(e.GetResultLinearPart(e.GetPartIndexOnStock(0, i), out stock, out length, out location));
+                Assert.Equal(Color.LightBlue.ToArgb(), Argb(b, (location + length / 4) * scale, b.Height / 4));
+            }
+            Assert.True(e.GetRemainingLinearPart(e.GetRemainingPartIndexOnStock(0, 0), out stock, out length, out location));
+            Assert.Equal(Color.Azure.ToArgb(), Argb(b, (location + length / 4) * scale, b.Height / 4));
+        }
+        File.Delete(file);
+    }
+
+    [Fact]
+    public void UnknownStockReturnsFalseAndWritesNothing()
+    {
+        var e = Engine();
+        e.AddStock(1000, 500);
+        e.AddPart(300, 100);
+        Assert.Equal("", Manager(e).RunCalculation(false));
+        string file = TempPng();
+        Assert.False(e.CreateStockImage(1, file));
+        Assert.False(File.Exists(file));
+    }
+
+    [Fact]
+    public void ExistingFileIsReplaced()
+    {
+        var e = Engine();
+        e.AddStock(1000, 500);
+        e.AddPart(300, 100);
+        Assert.Equal("", Manager(e).RunCalculation(false));
+        string file = TempPng();
+        File.WriteAllText(file, "old");
+        Assert.True(e.CreateStockImage(0, file, 10));
+        using (var b = new Bitmap(file))
+        {
+            Assert.Equal(50, b.Width);
+        }
+        File.Delete(file);
+    }
+}
