@@ -43,7 +43,7 @@ public class ImageTests
         using (var b = new Bitmap(file))
         {
             Assert.Equal(1000, Math.Max(b.Width, b.Height));
-            double scale = Math.Min((b.Width - 1) / 1250.0, (b.Height - 1) / 2440.0);
+            double scale = Math.Min(b.Width / 1250.0, b.Height / 2440.0);
             // The stock outline reaches the last row and column: nothing is cut off.
             Assert.Equal(Color.Navy.ToArgb(), Argb(b, b.Width - 1, b.Height - 1));
             Assert.Equal(Color.Navy.ToArgb(), Argb(b, b.Width / 2, b.Height - 1));
@@ -80,7 +80,7 @@ public class ImageTests
         {
             Assert.Equal(1000, b.Width);
             Assert.InRange(b.Height, 58, 62);
-            double scale = (b.Width - 1) / 6000.0;
+            double scale = b.Width / 6000.0;
             int stock, count = e.GetPartCountOnStock(0);
             double length, location;
             Assert.Equal(2, count);

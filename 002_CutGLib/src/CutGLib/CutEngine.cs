@@ -769,11 +769,11 @@ namespace CutGLib
             }
             cad.CutG_Draw();
             cad.Viewport().SetDisplayArea(new Rectangle(0, 0, Lx - 1, Ly - 1));
-            // World units per pixel, taken along the length so the image fits Lx.
-            cad.Viewport().SetPixelSize(SLength / ((double)Lx));
+            // World units per pixel, taken along the side that needs more, so the image fits Lx × Ly.
+            cad.Viewport().SetPixelSize(Math.Max(SLength / Lx, SWidth / Ly));
             cad.CutG_DrawInit();
             cad.CutG_DrawExecute();
-            using (Bitmap img = new Bitmap(Lx + 1, Ly + 1))
+            using (Bitmap img = new Bitmap(Lx, Ly))
             {
                 using (Graphics g = Graphics.FromImage(img))
                 {
