@@ -124,7 +124,7 @@ namespace Optimizer
                     aX += 3; aY += 2;
                     Part_Base.Rect aRect = new Part_Base.Rect(0, 0, 0, 0);
                     // 1024 is DT_CALCRECT: it only measures into aRect, starting from 0,0.
-                    DrawText(hdc, aText, aText.Length + 2, ref aRect, 1024);
+                    DrawText(hdc, aText, aText.Length, ref aRect, 1024);
                     if ((aRect.Bottom <= aLength) && (aRect.Right <= aWidth))
                     {
                         SetTextColor(hdc, ColorTranslator.ToWin32(fTextPen.Color));
@@ -132,7 +132,7 @@ namespace Optimizer
                         aRect = new Part_Base.Rect(aX, aY, aWidth, aLength);
                         // Format 0 is top-left. Line breaks in the caption start new lines because
                         // DT_SINGLELINE is not set.
-                        DrawText(hdc, aText, aText.Length + 2, ref aRect, 0);
+                        DrawText(hdc, aText, aText.Length, ref aRect, 0);
                     }
                 }
                 finally
