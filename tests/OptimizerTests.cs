@@ -142,7 +142,7 @@ public class OptimizerTests
             var ce = form.cedic[Alu60];
             Call(form, "p_Click", ((Control)Field(form, "flowLayoutPanel1")).Controls[1], EventArgs.Empty);
             var lines = ((ListBox)Field(form, "lstResult1D")).Items.Cast<string>().ToList();
-            int stock, count, part, bar;
+            int stock, count, bar;
             double length, len, pos;
             bool waste;
             ce.GetLayoutInfo(0, out stock, out count);
