@@ -86,11 +86,6 @@ public class ScoredItem
     public double aim() { return Width * Height; }
     public double ain() { return System.Math.Max(Width, Height); }
     public double cbh() { return id; }
-
-    // Read by ReportWriter/GridRowBuilder until the export writers read ReportRow.GetLabel()
-    // (issue 6); drop these two then.
-    public object GetTag() { throw new System.NotImplementedException(); }
-    public int GetLevel() { throw new System.NotImplementedException(); }
 }
 
 [ComVisible(false)]
