@@ -188,6 +188,8 @@ public sealed class LinearCalc : CalcSuccess
         SearchMonitor monitor = new SearchMonitor();
         monitor.SetTimeLimit(timeLimit);
         monitor.SetCallback(callback);
+        // The caller is asked once before the search; the jobs' threads only read its answer.
+        monitor.IsCancelled();
         List<int> free = new List<int>();
         for (int i = 0; i < items.GetCount(); i++)
             free.Add(i);

@@ -3,7 +3,8 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// Deadline and cancel flag of one run, shared by a search and every helper it drives (Attach).
-/// The OnCalcState callback is polled at most every 50 ms; once it sets stop the flag stays set.
+/// The OnCalcState callback is polled at most every 50 ms, only on the thread that set it (the
+/// caller's); once it sets stop the flag stays set for every thread.
 /// </summary>
 [ComVisible(false)]
 public sealed class SearchMonitor
@@ -12,6 +13,7 @@ public sealed class SearchMonitor
     private long nextPoll;
     private volatile bool stopped;
     private CalcCallbackArgs callback;
+    private int owner;
 
     public void SetTimeLimit(int ms)
     {
@@ -21,6 +23,7 @@ public sealed class SearchMonitor
     public void SetCallback(CalcCallbackArgs args)
     {
         callback = args;
+        owner = System.Threading.Thread.CurrentThread.ManagedThreadId;
     }
 
     public bool IsTimedOut()
@@ -30,17 +33,13 @@ public sealed class SearchMonitor
 
     public bool IsCancelled()
     {
-        if (stopped || callback == null || callback.Callback == null || DateTime.UtcNow.Ticks < nextPoll)
+        if (stopped || callback == null || callback.Callback == null || DateTime.UtcNow.Ticks < nextPoll
+            || System.Threading.Thread.CurrentThread.ManagedThreadId != owner)
             return stopped;
-        // Jobs of ParallelSolver poll from several threads; the caller's delegate runs on one at a time.
-        lock (this)
-        {
-            nextPoll = DateTime.UtcNow.Ticks + 50 * TimeSpan.TicksPerMillisecond;
-            bool stop = false;
-            callback.Callback(ref stop);
-            if (stop)
-                stopped = true;
-        }
+        nextPoll = DateTime.UtcNow.Ticks + 50 * TimeSpan.TicksPerMillisecond;
+        bool stop = false;
+        callback.Callback(ref stop);
+        stopped = stop;
         return stopped;
     }
 }
