@@ -162,6 +162,28 @@ public class LinearTests
     }
 
     [Fact]
+    public void WasteStockFirstPiecesPerBarLayoutSizeAndShortRemainders()
+    {
+        CutEngine engine = Engine();
+        engine.AddLinearStock(6000, 4);
+        engine.AddLinearStock(2000, 1, "W", true);
+        engine.AddLinearPart(900, 10);
+        engine.LinearMaxSizePerStock = 3;
+        engine.MaxLayoutSize = 2;
+        engine.WasteSizeMin = 500;
+        Assert.Equal("", Run(engine));
+        Assert.Equal(10, engine.PlacedPartCount);
+        Assert.True(engine.GetLinearStockInfo(4, out double length, out bool active) && active);
+        Assert.Equal(2, engine.GetPartCountOnStock(4));
+        // 200 left on the waste bar is shorter than WasteSizeMin: no remainder.
+        Assert.Equal(0, engine.GetRemainingPartCountOnStock(4));
+        for (int stock = 0; stock < 4; stock++)
+            Assert.True(engine.GetPartCountOnStock(stock) <= 3);
+        for (int layout = 0; layout < engine.LayoutCount; layout++)
+            Assert.True(engine.GetLayoutInfo(layout, out int first, out int count) && count <= 2);
+    }
+
+    [Fact]
     public void CallbackThatSetsStopEndsTheRun()
     {
         int calls = 0;
