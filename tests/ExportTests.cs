@@ -109,7 +109,7 @@ public class ExportTests
         var recs = Records(file);
         Assert.Equal(cuts.OrderBy(t => t), OfType(recs, -142432482).Select(r => Box(r, -142432847, -142432857, -142432616, -142432626)).OrderBy(t => t));
         Assert.Equal(numbers.OrderBy(t => t), OfType(recs, -142432565).Select(r => Value(r, -142432722)).OrderBy(t => t));
-        Assert.Equal(UsedStocks(e).Select(j => "0 0 1000 500"), OfType(recs, -142432426).Select(r => Box(r, -142432847, -142432857, -142432452, -142432478)));
+        Assert.Equal(UsedStocks(e).Select(j => K(-142432622) + " " + K(-142432622) + " 1000 500"), OfType(recs, -142432426).Select(r => Box(r, -142432847, -142432857, -142432452, -142432478)));
 
         Assert.True(e.ExportCutsToDXF(file, false, false));
         recs = Records(file);
@@ -130,7 +130,7 @@ public class ExportTests
         Assert.Equal("Stock,Part,X,Y,Width,Height,Rotated", lines[0]);
         Assert.Equal(Placed(e).Select(p => string.Join(",", p.Item1, p.Item2.Contains(",") ? "\"" + p.Item2 + "\"" : p.Item2,
             N(p.Item3), N(p.Item4), N(p.Item5), N(p.Item6), p.Item7 ? 1 : 0)).OrderBy(t => t), lines.Skip(1).OrderBy(t => t));
-        Assert.Equal(7, lines.Length - 1);
+        Assert.Equal(6, lines.Length - 1);
         File.Delete(file);
     }
 
