@@ -85,15 +85,22 @@ public class CoreTests
     }
 
     [Fact]
-    public void ClearEmptiesTheInput()
+    public void ClearEmptiesTheInputAndTheLastResult()
     {
-        CutEngine engine = new CutEngine();
+        CutEngine engine = Unlimited();
         engine.SawWidth = 4;
-        engine.AddStock(1000, 500, 2);
-        engine.AddPart(100, 50, 3);
+        engine.AddLinearStock(1000, 2);
+        engine.AddLinearPart(300, 3);
         Assert.Equal(3, engine.PartCount);
+        Assert.Equal("", Manager(engine).RunCalculation(true));
+        Assert.Equal(3, engine.PlacedPartCount);
+        Assert.True(engine.GetPartCountOnStock(0) > 0);
         engine.Clear();
         Assert.Equal(0, engine.PartCount);
+        Assert.Equal(0, engine.PlacedPartCount);
+        Assert.Equal(0, engine.StockCount);
+        Assert.Equal(0, engine.GetPartCountOnStock(0));
+        Assert.Equal(0, engine.GetLinearCutsCount());
         Assert.Equal(0, Manager(engine).Session().GetStocks().GetCount());
         Assert.Equal(StringTable.GetString(-142427448), Manager(engine).RunCalculation(false));
         Assert.Equal(4, engine.SawWidth);
