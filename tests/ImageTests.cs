@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using CutGLib;
 using Xunit;
@@ -37,6 +38,7 @@ public class ImageTests
         var e = Engine();
         e.AddStock(1250, 2440);
         e.AddPart(600, 1000, 2, false);
+        e.SawWidth = 50;
         Assert.Equal("", Manager(e).RunCalculation(false));
         string file = TempPng();
         Assert.True(e.CreateStockImage(0, file, 1000));
@@ -47,6 +49,8 @@ public class ImageTests
             // The stock outline reaches the last row and column: nothing is cut off.
             Assert.Equal(Color.Navy.ToArgb(), Argb(b, b.Width - 1, b.Height - 1));
             Assert.Equal(Color.Navy.ToArgb(), Argb(b, b.Width / 2, b.Height - 1));
+            // The stock shows in the saw kerfs.
+            Assert.True(Enumerable.Range(0, b.Width).Any(px => Enumerable.Range(0, b.Height).Any(py => Argb(b, px, py) == Color.LightGray.ToArgb())));
             int stock, count = e.GetPartCountOnStock(0);
             double w, h, x, y;
             bool rotated;
@@ -91,6 +95,25 @@ public class ImageTests
             }
             Assert.True(e.GetRemainingLinearPart(e.GetRemainingPartIndexOnStock(0, 0), out stock, out length, out location));
             Assert.Equal(Color.Azure.ToArgb(), Argb(b, (location + length / 4) * scale, b.Height / 4));
+        }
+        File.Delete(file);
+    }
+
+    [Fact]
+    public void PortraitStockIsScaledByItsHeight()
+    {
+        var e = Engine();
+        e.AddStock(505, 2000);
+        e.AddPart(505, 1000, 2, false);
+        Assert.Equal("", Manager(e).RunCalculation(false));
+        string file = TempPng();
+        Assert.True(e.CreateStockImage(0, file, 100));
+        using (var b = new Bitmap(file))
+        {
+            Assert.Equal(100, b.Height);
+            // 20 units per pixel: the parts meet on row 50, not on row 51 as with 505 / 26 units per pixel.
+            Assert.Equal(Color.Navy.ToArgb(), Argb(b, b.Width / 2, 50));
+            Assert.Equal(Color.LightBlue.ToArgb(), Argb(b, b.Width / 2, 60));
         }
         File.Delete(file);
     }
