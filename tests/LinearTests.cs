@@ -48,6 +48,11 @@ public class LinearTests
             Assert.True(engine.GetLinearCut(i, out int stock, out double location));
             cuts.Add(stock + ":" + location);
         }
+        var stockCuts = new List<string>();
+        for (int stock = 0; stock < engine.LinearStockCount; stock++)
+            for (int k = 0; engine.GetLinearStockCut(stock, k, out double location); k++)
+                stockCuts.Add(stock + ":" + location);
+        Assert.Equal(cuts, stockCuts);
         var onStock = new SortedDictionary<int, SortedDictionary<double, double>>();
         for (int i = 0; i < 8; i++)
         {
@@ -154,6 +159,28 @@ public class LinearTests
         Assert.Equal(955, starts[1], 6);
         Assert.Equal(990, rests[0], 6);
         Assert.Equal(1090, rests[1], 6);
+    }
+
+    [Fact]
+    public void WasteStockFirstPiecesPerBarLayoutSizeAndShortRemainders()
+    {
+        CutEngine engine = Engine();
+        engine.AddLinearStock(6000, 4);
+        engine.AddLinearStock(2000, 1, "W", true);
+        engine.AddLinearPart(900, 10);
+        engine.LinearMaxSizePerStock = 3;
+        engine.MaxLayoutSize = 2;
+        engine.WasteSizeMin = 500;
+        Assert.Equal("", Run(engine));
+        Assert.Equal(10, engine.PlacedPartCount);
+        Assert.True(engine.GetLinearStockInfo(4, out double length, out bool active) && active);
+        Assert.Equal(2, engine.GetPartCountOnStock(4));
+        // 200 left on the waste bar is shorter than WasteSizeMin: no remainder.
+        Assert.Equal(0, engine.GetRemainingPartCountOnStock(4));
+        for (int stock = 0; stock < 4; stock++)
+            Assert.True(engine.GetPartCountOnStock(stock) <= 3);
+        for (int layout = 0; layout < engine.LayoutCount; layout++)
+            Assert.True(engine.GetLayoutInfo(layout, out int first, out int count) && count <= 2);
     }
 
     [Fact]
