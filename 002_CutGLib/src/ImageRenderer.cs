@@ -103,7 +103,7 @@ public sealed class RenderViewport
 public class ShapeGroup
 {
     private static readonly Font LabelFont = new Font("Arial", 8f);
-    private readonly List<object> shapes = new List<object>();
+    private readonly List<ScoredItem> shapes = new List<ScoredItem>();
     private readonly List<Point[]> outlines = new List<Point[]>();
     private readonly List<Tuple<string, Rectangle, StringAlignment>> labels = new List<Tuple<string, Rectangle, StringAlignment>>();
     private readonly Color fill;
@@ -117,7 +117,7 @@ public class ShapeGroup
 
     public void AddShape(object s)
     {
-        shapes.Add(s);
+        shapes.Add((ScoredItem)s);
     }
 
     /// <summary>
@@ -135,7 +135,7 @@ public class ShapeGroup
 
     internal void Recalculate(double scale)
     {
-        foreach (ScoredItem s in shapes.OfType<ScoredItem>())
+        foreach (ScoredItem s in shapes)
         {
             s.Recalculate(scale);
         }
@@ -150,9 +150,9 @@ public class ShapeGroup
         outlines.Clear();
         labels.Clear();
         int textHeight = (int)Math.Ceiling(LabelFont.GetHeight(96f));
-        foreach (object s in shapes)
+        foreach (ScoredItem s in shapes)
         {
-            int[] p = ((ScoredItem)s).GetOutline().Select((v, i) => i % 2 == 0 ? Math.Min(area.X + v, area.Right) : Math.Min(area.Y + v, area.Bottom)).ToArray();
+            int[] p = s.GetOutline().Select((v, i) => i % 2 == 0 ? Math.Min(area.X + v, area.Right) : Math.Min(area.Y + v, area.Bottom)).ToArray();
             Point[] pts = new Point[4];
             for (int i = 0; i < 4; i++)
             {
