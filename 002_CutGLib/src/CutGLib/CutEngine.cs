@@ -585,7 +585,7 @@ namespace CutGLib
             aHeight = 0;
             aActive = false;
             aID = String.Empty;
-            if ((!Manager.HasItems())||(aStock >= Manager.Layout().SheetCount()))
+            if ((!Manager.HasItems())||(aStock < 0)||(aStock >= Manager.Layout().SheetCount()))
             {
                 return false;
             }
