@@ -226,6 +226,28 @@ public class SheetTests
     }
 
     [Fact]
+    public void WasteSizeMinLeavesNoShorterLeftoverAndPlacesOnlyWhatMeetsIt()
+    {
+        // Two 600 × 1000 parts side by side leave 50 of the 1250 width, one above the other 440 of
+        // the 2440 height: under a minimum of 450 one part is placed and the other is not.
+        CutEngine engine = new CutEngine();
+        ConstraintSolver manager = Manager(engine);
+        engine.WasteSizeMin = 450;
+        engine.AddStock(1250, 2440);
+        engine.AddPart(600, 1000, 2, false);
+        Assert.Equal("", manager.RunCalculation(false));
+        Assert.Equal(1, engine.PlacedPartCount);
+        Assert.True(engine.RemainingPartCount > 0);
+        for (int i = 0; i < engine.RemainingPartCount; i++)
+        {
+            int stock;
+            double w, h, x, y;
+            Assert.True(engine.GetRemainingPart(i, out stock, out w, out h, out x, out y));
+            Assert.True(w >= 450 && h >= 450);
+        }
+    }
+
+    [Fact]
     public void CompleteModeFailsWhenTheSheetsRunOut()
     {
         CutEngine engine = Engine();

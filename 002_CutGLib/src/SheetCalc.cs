@@ -28,27 +28,18 @@ public sealed class SheetCalc : CalcSuccess
         {
             this.free.Add(i);
         }
-        try
+        foreach (int[] entry in this.StockEntries())
         {
-            foreach (int[] entry in this.StockEntries())
+            int used = 0;
+            while (this.free.Count > 0 && used < entry[1])
             {
-                int used = 0;
-                while (this.free.Count > 0 && used < entry[1])
+                int sheets = this.FillSheets(entry[0] + used, entry[1] - used);
+                if (sheets == 0)
                 {
-                    int sheets = this.FillSheets(entry[0] + used, entry[1] - used);
-                    if (sheets == 0)
-                    {
-                        break;
-                    }
-                    used += sheets;
+                    break;
                 }
+                used += sheets;
             }
-        }
-        catch (Exception e)
-        {
-            // NestingSolver throws when a strip comes out larger than the sheet.
-            this.errorMessage = e.Message;
-            return false;
         }
         this.snapshots.Sort((a, b) => a.FirstSheetIndex.CompareTo(b.FirstSheetIndex));
         if (this.mode == CalcMode.Strict && this.free.Count > 0)
@@ -166,7 +157,16 @@ public sealed class SheetCalc : CalcSuccess
             bool columns = this.cutDirection == CalcMode.Automatic ? s == 0 : this.cutDirection == CalcMode.Vertical;
             solvers[s].Setup(kerf, this.Scale(this.minRemnant), true, true, columns, depth, count, this.maxStockUse, this.priority > 0, false,
                 (int)Math.Max(1L, this.timeLimit - this.clock.ElapsedMilliseconds), this.callback);
-            solvers[s].Run(width, height);
+            try
+            {
+                solvers[s].Run(width, height);
+            }
+            catch (Exception e) when (e.GetType() == typeof(Exception))
+            {
+                // NestingSolver throws when a strip comes out larger than the sheet (a leftover
+                // that IsValidGap rejects): this direction places nothing.
+                continue;
+            }
             Layout2 found = solvers[s].GetLayout();
             if (best == null || Placed(found) > Placed(best) || Placed(found) == Placed(best) && found.Count() < best.Count())
             {
@@ -175,7 +175,7 @@ public sealed class SheetCalc : CalcSuccess
                 verticalFirst = columns;
             }
         }
-        if (Placed(best) == 0)
+        if (best == null || Placed(best) == 0)
         {
             return 0;
         }
