@@ -70,6 +70,7 @@ public class OptimizerTests
         form.Show();
         form.cedic = Linear(Sample, 5, 100);
         var lv = (ListView)Field(form, "lv_item");
+        Assert.Empty(lv.Items); // unlicensed, every ExecuteLinear is refused
         lv.Items.Add(Alu60);
         lv.Items.Add(Alu40);
         return form;
