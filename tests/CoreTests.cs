@@ -39,8 +39,8 @@ public class CoreTests
         engine.SetSiteLicenseKey("AAAA-BBBB-CCCC-DDDD");
         engine.RegisterComputerLicenseKey(engine.ComputerHardwareCode(), "AAAA-BBBB-CCCC-DDDD");
         Assert.True(engine.LoadRegisteredComputerLicenseKey());
-        Assert.True(engine.AddStock(1000, 500));
-        Assert.True(engine.AddPart(100, 100));
+        Assert.False(engine.AddStock(1000, 500));
+        Assert.False(engine.AddPart(100, 100));
         Assert.Equal(StringTable.GetString(-142441729), engine.Execute());
         Assert.Equal(StringTable.GetString(-142441729), engine.ExecuteLinear());
         Assert.Equal(0, engine.PlacedPartCount);
@@ -52,8 +52,8 @@ public class CoreTests
     public void UnlicensedLimits()
     {
         CutEngine engine = new CutEngine();
-        Assert.Equal(5, engine.MaxPartSizes);
-        Assert.Equal(2, engine.MaxSizeSizes);
+        Assert.Equal(0, engine.MaxPartSizes);
+        Assert.Equal(0, engine.MaxSizeSizes);
     }
 
     [Fact]
@@ -116,6 +116,8 @@ public class CoreTests
     public void AddRefusesBadSizesAndSizesPastTheLimit()
     {
         CutEngine engine = new CutEngine();
+        Manager(engine).SetMaxPairCount(5);
+        Manager(engine).SetMaxSecondaryPairCount(2);
         Assert.False(engine.AddPart(0, 10));
         Assert.False(engine.AddPart(10, -1));
         Assert.False(engine.AddPart(double.NaN, 10));
