@@ -24,7 +24,8 @@ public class OptimizerTests
     static OptimizerTests()
     {
         // xunit runs a shadow copy of Optimizer.exe; its dllmap looks for the native stand-in beside that copy.
-        File.Copy(Path.Combine(Dir, "libwinstub.so"), Path.Combine(Path.GetDirectoryName(typeof(OptimizerForm).Assembly.Location), "libwinstub.so"), true);
+        string copy = Path.Combine(Path.GetDirectoryName(typeof(OptimizerForm).Assembly.Location), "libwinstub.so");
+        if (!File.Exists(copy)) File.Copy(Path.Combine(Dir, "libwinstub.so"), copy);
     }
 
     /// <summary>An engine filled by add and computed behind the licence check.</summary>
