@@ -21,13 +21,6 @@ public class OptimizerTests
         { 1200, new[] { "SO-001", "W1" } }, { 800, new[] { "SO-001", "W2" } }, { 2500, new[] { "SO-002", "W3" } },
         { 1500, new[] { "SO-003", "F1" } }, { 900, new[] { "SO-003", "F2" } } };
 
-    static OptimizerTests()
-    {
-        // xunit runs a shadow copy of Optimizer.exe; its dllmap looks for the native stand-in beside that copy.
-        string copy = Path.Combine(Path.GetDirectoryName(typeof(OptimizerForm).Assembly.Location), "libwinstub.so");
-        if (!File.Exists(copy)) File.Copy(Path.Combine(Dir, "libwinstub.so"), copy);
-    }
-
     /// <summary>An engine filled by add and computed behind the licence check.</summary>
     static CutEngine Behind(Action<CutEngine> add, bool linear)
     {
