@@ -198,4 +198,23 @@ public class LinearTests
         Assert.Equal("", Run(engine));
         Assert.Equal(100, engine.PlacedPartCount);
     }
+
+    [Theory]
+    [InlineData(2, new[] { 543, 453, 402 })]
+    [InlineData(1, new[] { 600, 400 })]
+    [InlineData(2, new[] { 700, 700, 300, 300 })]
+    [InlineData(3, new[] { 600, 600, 600 })]
+    [InlineData(3, new[] { 800, 600, 400, 300 })]
+    public void PartitionBoundIsTheL2BoundOfTheFreeItemsPlusTheUsedBars(int bound, int[] sizes)
+    {
+        // As PathSearch.Step: the reduction first (800 cannot share with 300 and takes a bar), then the bound.
+        SolutionState state = new SolutionState(1000);
+        foreach (int size in sizes)
+            state.Add(size);
+        state.BeginSearch();
+        new CostModel { State = state }.Compute();
+        PartitionCalculator partitioner = new PartitionCalculator { State = state };
+        partitioner.Compute();
+        Assert.Equal(bound, partitioner.GetResult());
+    }
 }

@@ -69,10 +69,10 @@ public sealed class PartitionCalculator : SheetSeriesBase
         return largeCount + (int)(bound);
     }
 
-    int FindLastAtLeast(int index, int minSize)
+    int FindLastAtMost(int index, int maxSize)
     {
         int found = index;
-        for (; index != -1 && Sheet.bux().GetItem(index) >= minSize; index = Sheet.vv(index))
+        for (; index != -1 && Sheet.bux().GetItem(index) <= maxSize; index = Sheet.vv(index))
         {
             found = index;
         }
@@ -90,7 +90,7 @@ public sealed class PartitionCalculator : SheetSeriesBase
         }
         largeCount = Sheet.vx(split);
         remainingSum = SumRange(split, Sheet.vp() - 1, ref remainingCount);
-        int candidate = FindLastAtLeast(split, Sheet.bwc() - Sheet.bux().GetItem(split));
+        int candidate = FindLastAtMost(split, Sheet.bwc() - Sheet.bux().GetItem(split));
         fittingSum = SumRange(candidate, split - 1, ref fittingCount);
         int current = split;
         groupSum = SumEqualSizes(ref current);
