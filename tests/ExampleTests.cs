@@ -30,7 +30,7 @@ public class ExampleTests
 
     static CutEngine Linear()
     {
-        return Run(true, e => { e.AddLinearStock(6000, 3); e.AddLinearPart(2500, 2); e.AddLinearPart(1200, 3); e.AddLinearPart(800, 4); });
+        return Run(true, e => { e.AddLinearStock(6000, 3); e.AddLinearPart(2500, 2); e.AddLinearPart(1100, 3); e.AddLinearPart(700, 3); });
     }
 
     static Bitmap Paint(MainForm form, int layout)
@@ -69,7 +69,7 @@ public class ExampleTests
         using (MainForm form = ExampleCutGLib.Program.CreateForm())
         {
             Assert.Contains(new CutEngine().Execute(), form.fMessage.Text);
-            Assert.Equal(0, form.fList.Items.Count);
+            Assert.Empty(form.fList.Items);
         }
     }
 

@@ -21,8 +21,8 @@ namespace ExampleCutGLib {
             CutEngine linear = new CutEngine();
             linear.AddLinearStock(6000, 3);
             linear.AddLinearPart(2500, 2);
-            linear.AddLinearPart(1200, 3);
-            linear.AddLinearPart(800, 4);
+            linear.AddLinearPart(1100, 3);
+            linear.AddLinearPart(700, 3);
             return new MainForm(sheet, sheet.Execute(), linear, linear.ExecuteLinear());
         }
     }
