@@ -19,6 +19,7 @@ namespace ExampleCutGLib {
             fMessage.Dock = DockStyle.Top;
             fMessage.AutoSize = true;
             fMessage.Text = (aSheetResult + "\n" + aLinearResult).Trim();
+            fMessage.Visible = fMessage.Text != "";
             fList.Dock = DockStyle.Left;
             fList.Width = 300;
             fCanvas.Dock = DockStyle.Fill;
