@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using CutGLib;
 using Xunit;
+using static Behind;
 
 /// <summary>
 /// Issue 3: input, settings, licence, hardware code, Clear and Version through CutEngine. Runs
@@ -9,19 +10,6 @@ using Xunit;
 /// </summary>
 public class CoreTests
 {
-    private static ConstraintSolver Manager(CutEngine engine)
-    {
-        return (ConstraintSolver)typeof(CutEngine).GetField("Manager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
-    }
-
-    private static CutEngine Unlimited()
-    {
-        CutEngine engine = new CutEngine();
-        Manager(engine).SetMaxPairCount(1000);
-        Manager(engine).SetMaxSecondaryPairCount(100);
-        return engine;
-    }
-
     [Fact]
     public void HardwareCodeIsStable()
     {
@@ -87,7 +75,7 @@ public class CoreTests
     [Fact]
     public void ClearEmptiesTheInputAndTheLastResult()
     {
-        CutEngine engine = Unlimited();
+        CutEngine engine = Engine();
         engine.SawWidth = 4;
         engine.AddLinearStock(1000, 2);
         engine.AddLinearPart(300, 3);
@@ -138,7 +126,7 @@ public class CoreTests
     [Fact]
     public void RunWithoutPartsReturnsTheNoPartsText()
     {
-        CutEngine engine = Unlimited();
+        CutEngine engine = Engine();
         engine.AddStock(1000, 500);
         Assert.Equal(StringTable.GetString(-142427448), Manager(engine).RunCalculation(false));
     }
@@ -146,7 +134,7 @@ public class CoreTests
     [Fact]
     public void PartCountCountsQuantities()
     {
-        CutEngine engine = Unlimited();
+        CutEngine engine = Engine();
         engine.AddPart(100, 50, 3);
         engine.AddLinearPart(700, 2);
         engine.AddLinearPart(500, 4, 45, 90);
@@ -156,7 +144,7 @@ public class CoreTests
     [Fact]
     public void PartLargerThanEveryStockFails()
     {
-        CutEngine engine = Unlimited();
+        CutEngine engine = Engine();
         engine.AddPart(100, 50);
         Assert.Equal("-142427691", Manager(engine).RunCalculation(false));
         engine.AddStock(1000, 500);
@@ -164,7 +152,7 @@ public class CoreTests
         Assert.Equal("-142427736", Manager(engine).RunCalculation(false));
         Assert.Equal(0, engine.PlacedPartCount);
 
-        CutEngine linear = Unlimited();
+        CutEngine linear = Engine();
         linear.TrimLeft = 10;
         linear.AddLinearStock(6000);
         linear.AddLinearPart(5995);
@@ -174,7 +162,7 @@ public class CoreTests
     [Fact]
     public void SessionPreparesTheRunData()
     {
-        CutEngine engine = Unlimited();
+        CutEngine engine = Engine();
         engine.MaxDecimalPoint = 3;
         engine.TrimLeft = 5;
         engine.TrimTop = 8;

@@ -11,26 +11,14 @@ using Xunit;
 
 public class ExampleTests
 {
-    // Behind the licence check: lift the pair limits on the engine's own solver and run it directly.
-    static CutEngine Run(bool linear, Action<CutEngine> add)
-    {
-        var engine = new CutEngine();
-        var manager = (ConstraintSolver)typeof(CutEngine).GetField("Manager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
-        manager.SetMaxPairCount(1000);
-        manager.SetMaxSecondaryPairCount(1000);
-        add(engine);
-        Assert.Equal("", manager.RunCalculation(linear));
-        return engine;
-    }
-
     static CutEngine Sheet()
     {
-        return Run(false, e => { e.AddStock(1000, 500, 2); e.AddPart(400, 300, 2, true, "A"); e.AddPart(300, 200, 3, true, "B"); });
+        return Behind.Run(false, e => { e.AddStock(1000, 500, 2); e.AddPart(400, 300, 2, true, "A"); e.AddPart(300, 200, 3, true, "B"); });
     }
 
     static CutEngine Linear()
     {
-        return Run(true, e => { e.AddLinearStock(6000, 3); e.AddLinearPart(2500, 2); e.AddLinearPart(1100, 3); e.AddLinearPart(700, 3); });
+        return Behind.Run(true, e => { e.AddLinearStock(6000, 3); e.AddLinearPart(2500, 2); e.AddLinearPart(1100, 3); e.AddLinearPart(700, 3); });
     }
 
     static Bitmap Paint(MainForm form, int layout)

@@ -12,16 +12,13 @@ public class ExportTests
     // A sheet result computed behind the licence check: two 700x400 parts need a stock each.
     static CutEngine Calculated()
     {
-        var e = new CutEngine();
-        object m = typeof(CutEngine).GetField("Manager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(e);
-        m.GetType().GetMethod("SetMaxPairCount").Invoke(m, new object[] { 1000 });
-        m.GetType().GetMethod("SetMaxSecondaryPairCount").Invoke(m, new object[] { 1000 });
-        e.AddStock(1000, 500, 3, "S");
-        e.AddPart(700, 400, 2, false, "C");
-        e.AddPart(300, 100, 3, false, "A");
-        e.AddPart(200, 150, 1, true, "B,1");
-        Assert.Equal("", m.GetType().GetMethod("RunCalculation").Invoke(m, new object[] { false }));
-        return e;
+        return Behind.Run(false, e =>
+        {
+            e.AddStock(1000, 500, 3, "S");
+            e.AddPart(700, 400, 2, false, "C");
+            e.AddPart(300, 100, 3, false, "A");
+            e.AddPart(200, 150, 1, true, "B,1");
+        });
     }
 
     static string N(double v) { return v.ToString(CultureInfo.InvariantCulture); }

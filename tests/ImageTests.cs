@@ -5,23 +5,10 @@ using System.Linq;
 using System.Reflection;
 using CutGLib;
 using Xunit;
+using static Behind;
 
 public class ImageTests
 {
-    // Behind the licence check: lift the unlicensed limits on the private Manager and compute with RunCalculation.
-    static ConstraintSolver Manager(CutEngine e)
-    {
-        return (ConstraintSolver)typeof(CutEngine).GetField("Manager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(e);
-    }
-
-    static CutEngine Engine()
-    {
-        var e = new CutEngine();
-        Manager(e).SetMaxPairCount(1000);
-        Manager(e).SetMaxSecondaryPairCount(1000);
-        return e;
-    }
-
     static string TempPng()
     {
         return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");

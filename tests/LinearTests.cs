@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using CutGLib;
 using Xunit;
+using static Behind;
 
 /// <summary>
 /// Issue 4: ExecuteLinear's jobs, run behind the licence check through the engine's own
@@ -9,19 +10,6 @@ using Xunit;
 /// </summary>
 public class LinearTests
 {
-    private static ConstraintSolver Manager(CutEngine engine)
-    {
-        return (ConstraintSolver)typeof(CutEngine).GetField("Manager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
-    }
-
-    private static CutEngine Engine()
-    {
-        CutEngine engine = new CutEngine();
-        Manager(engine).SetMaxPairCount(1000);
-        Manager(engine).SetMaxSecondaryPairCount(100);
-        return engine;
-    }
-
     private static string Run(CutEngine engine)
     {
         return Manager(engine).RunCalculation(true);

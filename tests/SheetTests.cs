@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using CutGLib;
 using Xunit;
+using static Behind;
 
 /// <summary>
 /// The sheet job (Execute) behind the licence check: the engine's own ConstraintSolver runs the
@@ -12,18 +13,9 @@ public class SheetTests
 {
     private const double Saw = 4, Trim = 10, SheetW = 2440, SheetH = 1220;
 
-    private static ConstraintSolver Manager(CutEngine engine)
-    {
-        ConstraintSolver manager = (ConstraintSolver)typeof(CutEngine).GetField("Manager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(engine);
-        manager.SetMaxPairCount(1000);
-        manager.SetMaxSecondaryPairCount(1000);
-        return manager;
-    }
-
     private static CutEngine Engine()
     {
-        CutEngine engine = new CutEngine();
-        Manager(engine);
+        CutEngine engine = Behind.Engine();
         engine.SawWidth = Saw;
         engine.TrimLeft = engine.TrimRight = engine.TrimTop = engine.TrimBottom = Trim;
         return engine;
