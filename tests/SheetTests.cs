@@ -222,12 +222,12 @@ public class SheetTests
     {
         // Two 600 × 1000 parts side by side leave 50 of the 1250 width, one above the other 440 of
         // the 2440 height: under a minimum of 450 one part is placed and the other is not.
-        CutEngine engine = new CutEngine();
-        ConstraintSolver manager = Manager(engine);
-        engine.WasteSizeMin = 450;
-        engine.AddStock(1250, 2440);
-        engine.AddPart(600, 1000, 2, false);
-        Assert.Equal("", manager.RunCalculation(false));
+        CutEngine engine = Run(false, e =>
+        {
+            e.WasteSizeMin = 450;
+            e.AddStock(1250, 2440);
+            e.AddPart(600, 1000, 2, false);
+        });
         Assert.Equal(1, engine.PlacedPartCount);
         Assert.True(engine.RemainingPartCount > 0);
         for (int i = 0; i < engine.RemainingPartCount; i++)
