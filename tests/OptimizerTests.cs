@@ -163,7 +163,7 @@ public class OptimizerTests
             using (var form = Form())
             {
                 var lv = (ListView)Field(form, "lv_item");
-                lv.Items[0].Selected = true;
+                lv.Items[bulk ? 1 : 0].Selected = true;
                 var printed = new List<string>();
                 lv.SelectedIndexChanged += (s, a) => { if (lv.SelectedItems.Count > 0) printed.Add(lv.SelectedItems[0].Text); };
                 form.GetType().GetField("IsBulk", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, bulk);
@@ -180,10 +180,17 @@ public class OptimizerTests
                     } while (e.HasMorePages && ++pages < 50);
                 }
                 Assert.False(e.HasMorePages);
+                // The panels of the materials walked past are gone: none of them paints after the job.
+                var errors = new List<Exception>();
+                System.Threading.ThreadExceptionEventHandler onError = (s, a) => errors.Add(a.Exception);
+                Application.ThreadException += onError;
+                for (int i = 0; i < 10; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+                Application.ThreadException -= onError;
+                Assert.Empty(errors);
                 Assert.Equal(form.ce.LayoutCount, Field(form, "printindex"));
                 Assert.True(Pixels(page, c => c.ToArgb() == Color.LightBlue.ToArgb()) > 0);
                 Assert.True(Pixels(page, c => c.R < 60 && c.G < 60 && c.B < 60) > 100);
-                Assert.Equal(bulk ? new[] { Alu40 } : new string[0], printed.Distinct().ToArray());
+                Assert.Equal(bulk ? new[] { Alu60, Alu40 } : new string[0], printed.Distinct().ToArray());
             }
     }
 

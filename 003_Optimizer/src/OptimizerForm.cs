@@ -174,7 +174,9 @@ namespace Optimizer
         {
             this.label1.Text = string.Format("共 {0} 种不同的切割方法，共需要 {1} 块型材。",ce.LayoutCount, ce.UsedLinearStockCount);
 
-            this.flowLayoutPanel1.Controls.Clear();
+            // Disposed, not only removed: under Mono a removed panel still gets its queued paint, for a layout index
+            // the next material may not have.
+            foreach (Control c in this.flowLayoutPanel1.Controls.Cast<Control>().ToList()) c.Dispose();
             lstResult1D.Items.Clear();
             fLayout1d.Clear();
 
