@@ -3,6 +3,10 @@ using System.Reflection;
 using CutGLib;
 using Xunit;
 
+// One test at a time: Mono's WinForms and libgdiplus (pango) are not safe across threads, and two programs
+// started at once under xvfb-run can fail to open the display.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// Tests begin behind the licence check: the engine's own ConstraintSolver (CutEngine's private
 /// Manager field), with its size limits lifted, runs the calculation in place of Execute.
