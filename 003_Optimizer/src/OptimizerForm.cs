@@ -317,8 +317,9 @@ namespace Optimizer
         /// </summary>
         private void SetListBoxInfo(CutEngine ce, List<Material> listMaterial, int CurrentIndex)
         {
-            // Replays the earlier layouts so the order numbers shown for this layout continue from
-            // where those left off.
+            // From full counts, replays the earlier layouts so the order numbers shown for this layout
+            // continue from where those left off.
+            addTempCount();
             removeCount(ce, listMaterial, CurrentIndex);
             int idx, num1, partindex, partindex2;
             double len1, len2, partlen, pos;
