@@ -149,9 +149,25 @@ public class OptimizerTests
         using (var form = Form())
         {
             ((ListView)Field(form, "lv_item")).Items[0].Selected = true;
-            var panel = ((Control)Field(form, "flowLayoutPanel1")).Controls[1];
+            var ce = form.cedic[Alu60];
+            int last = ce.LayoutCount - 1, stock, count, bar;
+            double length, len, pos;
+            bool waste;
+            var panel = ((Control)Field(form, "flowLayoutPanel1")).Controls[2 * last + 1];
             var bmp = Paint(panel, (s, e) => Call(form, "p2_Paint", s, e));
-            Assert.True(Pixels(bmp, c => c.ToArgb() == Color.LightBlue.ToArgb()) > 0);
+            ce.GetLayoutInfo(last, out stock, out count);
+            ce.GetLinearStockInfo(stock, out length, out waste);
+            double scale = (panel.Width - 1) / length;
+            for (int i = 0; i < ce.GetPartCountOnStock(stock); i++)
+            {
+                ce.GetResultLinearPart(ce.GetPartIndexOnStock(stock, i), out bar, out len, out pos);
+                Assert.Equal(Color.LightBlue.ToArgb(), bmp.GetPixel((int)((pos + len / 2) * scale), 40).ToArgb());
+            }
+            for (int i = 0; i < ce.GetRemainingPartCountOnStock(stock); i++)
+            {
+                ce.GetRemainingLinearPart(ce.GetRemainingPartIndexOnStock(stock, i), out bar, out len, out pos);
+                Assert.Equal(Color.Azure.ToArgb(), bmp.GetPixel((int)((pos + len / 2) * scale), 40).ToArgb());
+            }
             Assert.True(Pixels(bmp, c => c.R < 60 && c.G < 60 && c.B < 60) > 20);
         }
     }
