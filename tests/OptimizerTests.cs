@@ -123,14 +123,14 @@ public class OptimizerTests
             var lv = (ListView)Field(form, "lv_item");
             lv.Items[0].Selected = true;
             var ce = form.cedic[Alu60];
-            Call(form, "p_Click", ((Control)Field(form, "flowLayoutPanel1")).Controls[1], EventArgs.Empty);
+            int last = ce.LayoutCount - 1, stock, count, bar;
+            Call(form, "p_Click", ((Control)Field(form, "flowLayoutPanel1")).Controls[2 * last + 1], EventArgs.Empty);
             var lines = ((ListBox)Field(form, "lstResult1D")).Items.Cast<string>().ToList();
-            int stock, count, bar;
             double length, len, pos;
             bool waste;
-            ce.GetLayoutInfo(0, out stock, out count);
+            ce.GetLayoutInfo(last, out stock, out count);
             ce.GetLinearStockInfo(stock, out length, out waste);
-            Assert.Equal("此为第 1 种方法 ", lines[0]);
+            Assert.Equal(string.Format("此为第 {0} 种方法 ", last + 1), lines[0]);
             Assert.Contains(string.Format("需要 {0} 块长度为 {1} 的型材", count, length), lines);
             Assert.Contains(lines, l => l.StartsWith("利用率: "));
             for (int i = 0; i < ce.GetPartCountOnStock(stock); i++)
