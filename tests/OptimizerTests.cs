@@ -240,6 +240,7 @@ public class OptimizerTests
         string sheets = "[{\"Item\":\"MDF\",\"Thick\":18,\"Color\":\"oak\",\"Info\":[{\"Len\":2440,\"Wid\":1220,\"Count\":5}]}]|"
             + "[{\"OrderId\":7,\"Order_Code\":\"SO-101\",\"Info\":[{\"Len\":600,\"Wid\":400,\"Count\":4}]}]";
         sheets = sheets + "&" + sheets.Replace("MDF", "PB");
+        Cut.cutEngine2d(sheets, "5", "10", true);
         Assert.Equal(2, Cut.cutEngine2d(sheets, "5", "10", true).Count);
         var entries = Cut.cutEngine2dString(sheets, "5", "10", true).Split('|');
         Assert.Equal(2, entries.Length);

@@ -37,6 +37,7 @@ namespace Optimizer
 
             #region 开始计算
 
+            result2d = "";
             foreach (KeyValuePair<string, List<Material>> prod in dictProd)
             {
                 #region 单物料优化
@@ -182,7 +183,7 @@ namespace Optimizer
             #endregion
         }
         /// <summary>
-        /// Returns what cutEngine2d has accumulated, without the trailing '|'.
+        /// Returns what the last cutEngine2d wrote, without the trailing '|'.
         /// </summary>
         public static string cutEngine2dString(string material, string _blade, string _remnant, bool _rotate)
         {
