@@ -187,6 +187,23 @@ public class LinearTests
         Assert.Equal(100, engine.PlacedPartCount);
     }
 
+    [Fact]
+    public void PartCutsFollowThePiecesOrderedByLabel()
+    {
+        CutEngine engine = Engine();
+        engine.SawWidth = 5;
+        engine.AddLinearStock(3000, 1);
+        engine.AddLinearPart(1400, 1, "X");
+        engine.AddLinearPart(1400, 1, "A");
+        Assert.Equal("", Run(engine));
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.True(engine.GetResultLinearPart(i, out int stock, out double length, out double x));
+            Assert.True(engine.GetPartCut(i, 0, out int cutStock, out double x1, out double y1, out double x2, out double y2));
+            Assert.Equal(x, x1, 6);
+        }
+    }
+
     [Theory]
     [InlineData(2, new[] { 543, 453, 402 })]
     [InlineData(1, new[] { 600, 400 })]

@@ -119,6 +119,8 @@ public sealed class ConstraintSolver
 					row.SetKind(other.GetKind());
 					other.SetX(temp.GetX());
 					other.SetKind(temp.GetKind());
+					// The part cuts (GetPartCut) follow the positions.
+					this.lastResult.Swap((int)row.GetId(), (int)other.GetId());
 					locked[j] = row;
 					row = other;
 					locked[k] = row;
