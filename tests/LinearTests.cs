@@ -116,13 +116,16 @@ public class LinearTests
         CutEngine engine = Engine();
         engine.AddLinearStock(1000, 1);
         engine.AddLinearPart(600, 2);
-        engine.CompleteMode = true;
-        Assert.NotEqual("", Run(engine));
-        engine.CompleteMode = false;
         Assert.Equal("", Run(engine));
         Assert.Equal(1, engine.PlacedPartCount);
         Assert.NotEqual(engine.GetResultLinearPart(0, out int stock, out double length, out double x),
             engine.GetResultLinearPart(1, out stock, out length, out x));
+        engine.CompleteMode = true;
+        Assert.NotEqual("", Run(engine));
+        // Nothing of the run before stays.
+        Assert.Equal(0, engine.PlacedPartCount);
+        Assert.Equal(0, engine.GetPartCountOnStock(0));
+        Assert.Equal(0, engine.GetRemainingPartCountOnStock(0));
     }
 
     [Fact]

@@ -233,8 +233,15 @@ public sealed class ConstraintSolver
 			// An empty string means success. Any other value is the error text.
 			return string.Empty;
 		}
-		// After a failure, HasItems is false, so every detail getter returns false.
+		// After a failure, HasItems is false, so every detail getter returns false, and no count
+		// keeps an earlier run's value.
 		this.Items().Clear();
+		this.SecondaryItems().Clear();
+		this.Snapshots().Clear();
+		this.CalcCache().Clear();
+		this.primaryGroups.Clear();
+		this.secondaryGroups.Clear();
+		this.segmentCount = 0;
 		return outcome.GetErrorMessage();
 	}
 	public void Reset()
