@@ -142,6 +142,13 @@ public class LinearTests
             Assert.Equal("", Run(engine));
             Assert.Equal(2, engine.PlacedPartCount);
             Assert.True(engine.GetResultLinearPart(1, out int stock, out double length, out starts[pass]));
+            // Both cuts of a piece, 45 and 135 degrees, run inside it.
+            for (int cut = 0; cut < 2; cut++)
+            {
+                Assert.True(engine.GetPartCut(1, cut, out stock, out double x1, out double y1, out double x2, out double y2));
+                Assert.InRange(System.Math.Min(x1, x2), starts[pass], starts[pass] + length);
+                Assert.InRange(System.Math.Max(x1, x2), starts[pass], starts[pass] + length);
+            }
             Assert.True(engine.GetRemainingLinearPart(0, out stock, out rests[pass], out double x));
         }
         // Through a 50 high profile the 135/45 cut runs 50: the second piece starts 50 earlier and

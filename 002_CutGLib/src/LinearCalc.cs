@@ -309,8 +309,10 @@ public sealed class LinearCalc : CalcSuccess
                 if (piece.Shared == 0 && Run(piece.Start) != 0)
                     solver.AddPoint(sheet, User(position), piece.Start);
                 solver.AddPoint(sheet, User(end), piece.End);
-                result.Add(piece.Row, sheet, User(position), 0.0, User(position) + Distance.Run(piece.Start, settings.CrossSection), height);
-                result.Add(piece.Row, sheet, User(end), 0.0, User(end) - Distance.Run(piece.End, settings.CrossSection), height);
+                // Each cut runs from the piece's long point inward (y = 0 side below 90 degrees, the other side past 90).
+                double startRun = Distance.Run(piece.Start, settings.CrossSection), cutRun = Distance.Run(piece.End, settings.CrossSection);
+                result.Add(piece.Row, sheet, User(position) + Math.Max(0.0, -startRun), 0.0, User(position) + Math.Max(0.0, startRun), height);
+                result.Add(piece.Row, sheet, User(end) - Math.Max(0.0, -cutRun), 0.0, User(end) - Math.Max(0.0, cutRun), height);
                 endAngle = piece.End;
             }
             // The end remainder starts one kerf after the short point of the last cut.
