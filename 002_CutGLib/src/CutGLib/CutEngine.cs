@@ -1020,7 +1020,7 @@ namespace CutGLib
             {//Invalid part index
                 return false;
             }
-            if (aCut >= GetPartCutsCount(aPart))
+            if ((aCut < 0) || (aCut >= GetPartCutsCount(aPart)))
             {//Invalid Cut for part
                 return false;
             }
