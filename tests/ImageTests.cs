@@ -87,6 +87,30 @@ public class ImageTests
     }
 
     [Fact]
+    public void ChainedAngledPiecesShareOneSlantedCutLine()
+    {
+        var e = Engine();
+        e.CrossSection = 60;
+        e.LinearAllowFlipping = true;
+        e.AddLinearStock(1000, 1);
+        e.AddLinearPart(300, 2, 45, 135);
+        Assert.Equal("", Manager(e).RunCalculation(true));
+        string file = TempPng();
+        Assert.True(e.CreateLinearStockImage(0, file));
+        using (var b = new Bitmap(file))
+        {
+            // One pixel per unit and a 60 high band: the 135 degree end of the first piece is the
+            // flipped second piece's start, one line from (240, 0) to (300, 60) and no other.
+            Assert.True(e.GetResultLinearPart(1, out int stock, out double length, out double location));
+            Assert.Equal(240, location, 6);
+            foreach (int y in new[] { 10, 30, 50 })
+                for (int x = 200; x < 340; x++)
+                    Assert.True(Math.Abs(x - 240 - y) <= 2 || Argb(b, x, y) != Color.Navy.ToArgb(), x + "," + y);
+        }
+        File.Delete(file);
+    }
+
+    [Fact]
     public void PortraitStockIsScaledByItsHeight()
     {
         var e = Engine();

@@ -129,7 +129,7 @@ public class LinearTests
     }
 
     [Fact]
-    public void ComplementaryAngledEndsShareACutWithCrossSection()
+    public void EqualAngledEndsShareACutWithCrossSection()
     {
         double[] starts = new double[2], rests = new double[2];
         for (int pass = 0; pass < 2; pass++)
@@ -138,25 +138,49 @@ public class LinearTests
             engine.SawWidth = 5;
             engine.CrossSection = pass == 0 ? 0 : 50;
             engine.AddLinearStock(3000, 1);
-            engine.AddLinearPart(1000, 2, 45, 135);
+            engine.AddLinearPart(1000, 2, 45, 45);
             Assert.Equal("", Run(engine));
             Assert.Equal(2, engine.PlacedPartCount);
             Assert.True(engine.GetResultLinearPart(1, out int stock, out double length, out starts[pass]));
-            // Both cuts of a piece, 45 and 135 degrees, run inside it.
+            // Both cuts of a piece run inside it.
             for (int cut = 0; cut < 2; cut++)
             {
                 Assert.True(engine.GetPartCut(1, cut, out stock, out double x1, out double y1, out double x2, out double y2));
                 Assert.InRange(System.Math.Min(x1, x2), starts[pass], starts[pass] + length);
                 Assert.InRange(System.Math.Max(x1, x2), starts[pass], starts[pass] + length);
             }
+            // The second piece's start cut is the first piece's end cut one kerf on.
+            Assert.True(engine.GetPartCut(0, 1, out stock, out double u1, out double v1, out double u2, out double v2));
+            Assert.True(engine.GetPartCut(1, 0, out stock, out double w1, out double z1, out double w2, out double z2));
+            Assert.Equal(new[] { u1 + 5, v1, u2 + 5, v2 }, new[] { w1, z1, w2, z2 });
             Assert.True(engine.GetRemainingLinearPart(0, out stock, out rests[pass], out double x));
         }
-        // Through a 50 high profile the 135/45 cut runs 50: the second piece starts 50 earlier and
-        // the remainder, measured to the long point of its 135 end, gains 50 twice.
+        // Through a 50 high profile the 45 degree cut runs 50: the second piece starts 50 earlier and
+        // the remainder, measured to the long point of its angled start, gains 50 twice.
         Assert.Equal(1005, starts[0], 6);
         Assert.Equal(955, starts[1], 6);
         Assert.Equal(990, rests[0], 6);
         Assert.Equal(1090, rests[1], 6);
+    }
+
+    [Fact]
+    public void AnglesWithinADegreeShareACutUnlessExactAngle()
+    {
+        for (int pass = 0; pass < 2; pass++)
+        {
+            CutEngine engine = Engine();
+            engine.CrossSection = 50;
+            engine.LinearExactAngle = pass == 1;
+            engine.AddLinearStock(3000, 1);
+            engine.AddLinearPart(1000, 1, 45, 45);
+            engine.AddLinearPart(1000, 1, 45.5, 45.5);
+            Assert.Equal("", Run(engine));
+            double[] starts = new double[2];
+            for (int i = 0; i < 2; i++)
+                Assert.True(engine.GetResultLinearPart(i, out int stock, out double length, out starts[i]));
+            // Shared, the cut saves the shorter run: 50 / tan 45.5 = 49.13.
+            Assert.Equal(pass == 0 ? 950.87 : 1000, System.Math.Max(starts[0], starts[1]), 6);
+        }
     }
 
     [Fact]

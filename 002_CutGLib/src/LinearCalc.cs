@@ -6,8 +6,9 @@ using System.Runtime.InteropServices;
 /// The linear calculation that ExecuteLinear runs: the pieces (Items) go onto the bars (Layout)
 /// through ParallelSolver, one PathSearch job per bar length, in integers of 1/unitX. A piece takes
 /// its length plus the saw kerf; a bar offers its length less both trims plus one kerf (no cut after
-/// the last piece). Afterwards each bar's pieces are chained so that complementary angled ends
-/// (angles adding up to 180) share one cut, which shortens the material used by the run of that cut.
+/// the last piece). Afterwards each bar's pieces are chained so that neighbouring angled ends cut at
+/// the same angle share one cut, which shortens the material used by the run of that cut. An angle
+/// is that of the cut line to the bar, as ReportRow draws it: equal angles are parallel cuts.
 /// </summary>
 [ComVisible(false)]
 public sealed class LinearCalc : CalcSuccess
@@ -36,12 +37,12 @@ public sealed class LinearCalc : CalcSuccess
 
     /// <summary>
     /// Length saved when a piece starting at angle follows a cut at previous: the run of the cut
-    /// when both are angled and add up to 180 (within a degree unless ExactAngle).
+    /// when both are angled and equal (within a degree unless ExactAngle).
     /// </summary>
     private int Saving(double previous, double angle)
     {
         int run = Math.Min(Run(angle), Run(previous));
-        if (settings.ExactAngle ? !Distance.NearlyEqual(previous + angle, 180.0) : Math.Abs(previous + angle - 180.0) > 1.0)
+        if (settings.ExactAngle ? !Distance.NearlyEqual(previous, angle) : Math.Abs(previous - angle) > 1.0)
             return 0;
         return run;
     }
@@ -56,7 +57,9 @@ public sealed class LinearCalc : CalcSuccess
 
     /// <summary>
     /// The bar's pieces in cutting order: each next piece (turned and/or flipped where allowed) is
-    /// the one that saves most at the previous cut, the longest first on a tie.
+    /// the one that saves most at the previous cut, the longest first on a tie. Start and End are
+    /// the angles as cut on the bar: turning end for end swaps the ends and flipping over the bar's
+    /// axis slants them the other way, each giving 180 less the angle.
     /// </summary>
     private List<Piece> Chain(IntList rows)
     {
@@ -79,7 +82,7 @@ public sealed class LinearCalc : CalcSuccess
                         continue;
                     double start = turned ? row.EndAngle : row.StartAngle, end = turned ? row.StartAngle : row.EndAngle;
                     Piece piece = new Piece { Row = left[i], Length = Scale(row.GetLength()), Turned = turned, Flipped = flipped,
-                        Start = flipped ? Flip(start) : start, End = flipped ? Flip(end) : end };
+                        Start = turned != flipped ? Flip(start) : start, End = turned != flipped ? Flip(end) : end };
                     piece.Shared = result.Count == 0 ? 0 : Saving(previous, piece.Start);
                     if (best == null || piece.Shared > best.Shared)
                     {
@@ -299,8 +302,9 @@ public sealed class LinearCalc : CalcSuccess
                 row.SetKind(sheet);
                 row.SetX(User(position));
                 row.SetY(0.0);
-                row.StartAngle = piece.Start;
-                row.EndAngle = piece.End;
+                // A turned (Mirrored) row is drawn and labelled with 180 less its angles.
+                row.StartAngle = piece.Turned ? Flip(piece.Start) : piece.Start;
+                row.EndAngle = piece.Turned ? Flip(piece.End) : piece.End;
                 row.Mirrored = piece.Turned;
                 row.ShowSuffix = piece.Flipped;
                 segmentCount++;
@@ -309,9 +313,9 @@ public sealed class LinearCalc : CalcSuccess
                 if (piece.Shared == 0 && Run(piece.Start) != 0)
                     solver.AddPoint(sheet, User(position), piece.Start);
                 solver.AddPoint(sheet, User(end), piece.End);
-                // Each cut runs from the piece's long point inward (y = 0 side below 90 degrees, the other side past 90).
+                // Each cut runs from the piece's long point inward: its y = 0 end lies the run further along the bar.
                 double startRun = Distance.Run(piece.Start, settings.CrossSection), cutRun = Distance.Run(piece.End, settings.CrossSection);
-                result.Add(piece.Row, sheet, User(position) + Math.Max(0.0, -startRun), 0.0, User(position) + Math.Max(0.0, startRun), height);
+                result.Add(piece.Row, sheet, User(position) + Math.Max(0.0, startRun), 0.0, User(position) + Math.Max(0.0, -startRun), height);
                 result.Add(piece.Row, sheet, User(end) - Math.Max(0.0, -cutRun), 0.0, User(end) - Math.Max(0.0, cutRun), height);
                 endAngle = piece.End;
             }
