@@ -119,6 +119,8 @@ public sealed class ConstraintSolver
 					row.SetKind(other.GetKind());
 					other.SetX(temp.GetX());
 					other.SetKind(temp.GetKind());
+					// The part cuts (GetPartCut) follow the positions.
+					this.lastResult.Swap((int)row.GetId(), (int)other.GetId());
 					locked[j] = row;
 					row = other;
 					locked[k] = row;
@@ -231,8 +233,15 @@ public sealed class ConstraintSolver
 			// An empty string means success. Any other value is the error text.
 			return string.Empty;
 		}
-		// After a failure, HasItems is false, so every detail getter returns false.
+		// After a failure, HasItems is false, so every detail getter returns false, and no count
+		// keeps an earlier run's value.
 		this.Items().Clear();
+		this.SecondaryItems().Clear();
+		this.Snapshots().Clear();
+		this.CalcCache().Clear();
+		this.primaryGroups.Clear();
+		this.secondaryGroups.Clear();
+		this.segmentCount = 0;
 		return outcome.GetErrorMessage();
 	}
 	public void Reset()
@@ -436,7 +445,7 @@ public sealed class ConstraintSolver
 		startAngle = 0.0;
 		x = 0.0;
 		label = string.Empty;
-		if (!this.HasItems() || index >= this.secondaryItems.GetCount())
+		if (!this.HasItems() || index < 0 || index >= this.secondaryItems.GetCount())
 		{
 			return false;
 		}
@@ -456,7 +465,7 @@ public sealed class ConstraintSolver
 		length = 0.0;
 		width = 0.0;
 		label = string.Empty;
-		if (!this.HasItems() || index >= this.secondaryItems.GetCount())
+		if (!this.HasItems() || index < 0 || index >= this.secondaryItems.GetCount())
 		{
 			return false;
 		}
