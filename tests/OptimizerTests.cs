@@ -206,6 +206,21 @@ public class OptimizerTests
                 Assert.Equal(form.ce.LayoutCount, Field(form, "printindex"));
                 Assert.True(Pixels(page, c => c.ToArgb() == Color.LightBlue.ToArgb()) > 0);
                 Assert.True(Pixels(page, c => c.R < 60 && c.G < 60 && c.B < 60) > 100);
+                if (!bulk)
+                {
+                    // Lines of text start at the left (margin - 50): the title, then per layout its heading, the
+                    // count line, two parts a line and each offcut (or 没有废料).
+                    Func<int, bool> dark = y => Enumerable.Range(50, 8).Any(x => page.GetPixel(x, y).GetBrightness() < 0.25);
+                    int lines = 0, expected = 1, stock, count;
+                    for (int y = 3; y < page.Height; y++)
+                        if (dark(y) && !dark(y - 1) && !dark(y - 2) && !dark(y - 3)) lines++;
+                    for (int i = 0; i < form.ce.LayoutCount; i++)
+                    {
+                        form.ce.GetLayoutInfo(i, out stock, out count);
+                        expected += 2 + (form.ce.GetPartCountOnStock(stock) + 1) / 2 + Math.Max(form.ce.GetRemainingPartCountOnStock(stock), 1);
+                    }
+                    Assert.Equal(expected, lines);
+                }
                 Assert.Equal(bulk ? new[] { Alu60, Alu40 } : new string[0], printed.Distinct().ToArray());
             }
     }
