@@ -209,6 +209,20 @@ public class SheetTests
     }
 
     [Fact]
+    public void LayoutMinimizationWithTwoCutLevelsPlacesEveryPart()
+    {
+        CutEngine engine = Run(false, e =>
+        {
+            e.UseLayoutMinimization = true;
+            e.MaxCutLevel = 2;
+            e.AddStock(SheetW, SheetH, 3);
+            e.AddPart(600, 400, 6, true);
+            e.AddPart(1000, 500, 2, false);
+        });
+        Assert.Equal(8, engine.PlacedPartCount);
+    }
+
+    [Fact]
     public void PartLargerThanEverySheetFails()
     {
         CutEngine engine = Engine();

@@ -155,7 +155,8 @@ public sealed class SheetCalc : CalcSuccess
         {
             // A horizontal plan packs columns side by side: its first cuts are vertical.
             bool columns = this.cutDirection == CalcMode.Automatic ? s == 0 : this.cutDirection == CalcMode.Vertical;
-            solvers[s].Setup(kerf, this.Scale(this.minRemnant), true, true, columns, depth, count, this.maxStockUse, this.priority > 0, false,
+            // Simple mode (fewer layouts) runs only the aligned plans, which need more than two levels.
+            solvers[s].Setup(kerf, this.Scale(this.minRemnant), true, true, columns, depth, count, this.maxStockUse, this.priority > 0 && depth > 2, false,
                 (int)Math.Max(1L, this.timeLimit - this.clock.ElapsedMilliseconds), this.callback);
             try
             {
