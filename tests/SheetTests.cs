@@ -223,6 +223,26 @@ public class SheetTests
     }
 
     [Fact]
+    public void PartsMeasuredFinerThanTheSolverUnitDoNotOverlap()
+    {
+        // 600.5 × 400.25 is too large an area for hundredths, so the run counts in tenths.
+        CutEngine engine = Run(false, e =>
+        {
+            e.AddStock(SheetW, SheetH, 2);
+            e.AddPart(400.25, 600.5, 10, false);
+        });
+        List<double[]> parts = Parts(engine);
+        for (int i = 0; i < parts.Count; i++)
+        {
+            Assert.True(parts[i][1] + parts[i][3] <= SheetW && parts[i][2] + parts[i][4] <= SheetH);
+            for (int j = 0; j < i; j++)
+            {
+                Assert.False(Overlap(parts[i], parts[j]));
+            }
+        }
+    }
+
+    [Fact]
     public void PartLargerThanEverySheetFails()
     {
         CutEngine engine = Engine();

@@ -50,9 +50,13 @@ public sealed class SheetCalc : CalcSuccess
         return true;
     }
 
-    private int Scale(double value)
+    /// <summary>
+    /// Parts, kerf and remnant round up and the sheet rounds down, so a size finer than the unit
+    /// never lets parts overlap or leave the sheet.
+    /// </summary>
+    private int Scale(double value, bool up = true)
     {
-        return (int)Math.Round(value * this.unitX);
+        return (int)(up ? Math.Ceiling(value * this.unitX - 1e-6) : Math.Floor(value * this.unitX + 1e-6));
     }
 
     /// <summary>
@@ -106,8 +110,8 @@ public sealed class SheetCalc : CalcSuccess
     private int FillSheets(int firstSheet, int count)
     {
         StockSheet stock = this.layout.GetSheet(firstSheet);
-        int width = this.Scale(stock.GetWidth() - this.trimLeft - this.trimRight);
-        int height = this.Scale(stock.GetHeight() - this.settings.TrimTop - this.settings.TrimBottom);
+        int width = this.Scale(stock.GetWidth() - this.trimLeft - this.trimRight, false);
+        int height = this.Scale(stock.GetHeight() - this.settings.TrimTop - this.settings.TrimBottom, false);
         int kerf = this.Scale(this.sawKerf);
         List<int> rows = new List<int>();
         Dictionary<string, int> types = new Dictionary<string, int>();
