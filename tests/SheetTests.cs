@@ -274,6 +274,26 @@ public class SheetTests
     }
 
     [Fact]
+    public void WasteSizeMinWithOneCutDirectionStillPlacesEveryPart()
+    {
+        // Planned in more than two levels, these parts come out in a strip that leaves a leftover
+        // under the minimum.
+        CutEngine engine = Run(false, e =>
+        {
+            e.SawWidth = Saw;
+            e.WasteSizeMin = 150;
+            e.SetVerticalCutDirection();
+            e.AddStock(SheetW, SheetH, 30);
+            e.AddPart(660, 760, 9, true);
+            e.AddPart(690, 150, 5, true);
+            e.AddPart(290, 150, 9, true);
+            e.AddPart(970, 220, 2, true);
+            e.AddPart(1100, 170, 6, true);
+        });
+        Assert.Equal(31, engine.PlacedPartCount);
+    }
+
+    [Fact]
     public void CompleteModeFailsWhenTheSheetsRunOut()
     {
         CutEngine engine = Engine();

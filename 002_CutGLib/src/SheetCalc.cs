@@ -162,14 +162,24 @@ public sealed class SheetCalc : CalcSuccess
             // Simple mode (fewer layouts) runs only the aligned plans, which need more than two levels.
             solvers[s].Setup(kerf, this.Scale(this.minRemnant), true, true, columns, depth, count, this.maxStockUse, this.priority > 0 && depth > 2, false,
                 (int)Math.Max(1L, this.timeLimit - this.clock.ElapsedMilliseconds), this.callback);
+            // NestingSolver throws when a strip leaves a leftover on the sheet that IsValidGap
+            // rejects, which the plans of more than two levels can build: the direction is planned
+            // again in two levels, and places nothing if that throws too.
             try
             {
-                solvers[s].Run(width, height);
+                try
+                {
+                    solvers[s].Run(width, height);
+                }
+                catch (Exception e) when (e.GetType() == typeof(Exception) && depth > 2)
+                {
+                    solvers[s].Setup(kerf, this.Scale(this.minRemnant), true, true, columns, 2, count, this.maxStockUse, false, false,
+                        (int)Math.Max(1L, this.timeLimit - this.clock.ElapsedMilliseconds), this.callback);
+                    solvers[s].Run(width, height);
+                }
             }
             catch (Exception e) when (e.GetType() == typeof(Exception))
             {
-                // NestingSolver throws when a strip comes out larger than the sheet (a leftover
-                // that IsValidGap rejects): this direction places nothing.
                 continue;
             }
             Layout2 found = solvers[s].GetLayout();
