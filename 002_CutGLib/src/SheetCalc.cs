@@ -50,9 +50,13 @@ public sealed class SheetCalc : CalcSuccess
         return true;
     }
 
-    private int Scale(double value)
+    /// <summary>
+    /// Parts, kerf and remnant round up and the sheet rounds down, so a size finer than the unit
+    /// never lets parts overlap or leave the sheet.
+    /// </summary>
+    private int Scale(double value, bool up = true)
     {
-        return (int)Math.Round(value * this.unitX);
+        return (int)(up ? Math.Ceiling(value * this.unitX - 1e-6) : Math.Floor(value * this.unitX + 1e-6));
     }
 
     /// <summary>
@@ -106,8 +110,8 @@ public sealed class SheetCalc : CalcSuccess
     private int FillSheets(int firstSheet, int count)
     {
         StockSheet stock = this.layout.GetSheet(firstSheet);
-        int width = this.Scale(stock.GetWidth() - this.trimLeft - this.trimRight);
-        int height = this.Scale(stock.GetHeight() - this.settings.TrimTop - this.settings.TrimBottom);
+        int width = this.Scale(stock.GetWidth() - this.trimLeft - this.trimRight, false);
+        int height = this.Scale(stock.GetHeight() - this.settings.TrimTop - this.settings.TrimBottom, false);
         int kerf = this.Scale(this.sawKerf);
         List<int> rows = new List<int>();
         Dictionary<string, int> types = new Dictionary<string, int>();
@@ -155,16 +159,27 @@ public sealed class SheetCalc : CalcSuccess
         {
             // A horizontal plan packs columns side by side: its first cuts are vertical.
             bool columns = this.cutDirection == CalcMode.Automatic ? s == 0 : this.cutDirection == CalcMode.Vertical;
-            solvers[s].Setup(kerf, this.Scale(this.minRemnant), true, true, columns, depth, count, this.maxStockUse, this.priority > 0, false,
+            // Simple mode (fewer layouts) runs only the aligned plans, which need more than two levels.
+            solvers[s].Setup(kerf, this.Scale(this.minRemnant), true, true, columns, depth, count, this.maxStockUse, this.priority > 0 && depth > 2, false,
                 (int)Math.Max(1L, this.timeLimit - this.clock.ElapsedMilliseconds), this.callback);
+            // NestingSolver throws when a strip leaves a leftover on the sheet that IsValidGap
+            // rejects, which the plans of more than two levels can build: the direction is planned
+            // again in two levels, and places nothing if that throws too.
             try
             {
-                solvers[s].Run(width, height);
+                try
+                {
+                    solvers[s].Run(width, height);
+                }
+                catch (Exception e) when (e.GetType() == typeof(Exception) && depth > 2)
+                {
+                    solvers[s].Setup(kerf, this.Scale(this.minRemnant), true, true, columns, 2, count, this.maxStockUse, false, false,
+                        (int)Math.Max(1L, this.timeLimit - this.clock.ElapsedMilliseconds), this.callback);
+                    solvers[s].Run(width, height);
+                }
             }
             catch (Exception e) when (e.GetType() == typeof(Exception))
             {
-                // NestingSolver throws when a strip comes out larger than the sheet (a leftover
-                // that IsValidGap rejects): this direction places nothing.
                 continue;
             }
             Layout2 found = solvers[s].GetLayout();
