@@ -209,6 +209,40 @@ public class SheetTests
     }
 
     [Fact]
+    public void LayoutMinimizationWithTwoCutLevelsPlacesEveryPart()
+    {
+        CutEngine engine = Run(false, e =>
+        {
+            e.UseLayoutMinimization = true;
+            e.MaxCutLevel = 2;
+            e.AddStock(SheetW, SheetH, 3);
+            e.AddPart(600, 400, 6, true);
+            e.AddPart(1000, 500, 2, false);
+        });
+        Assert.Equal(8, engine.PlacedPartCount);
+    }
+
+    [Fact]
+    public void PartsMeasuredFinerThanTheSolverUnitDoNotOverlap()
+    {
+        // 600.5 × 400.25 is too large an area for hundredths, so the run counts in tenths.
+        CutEngine engine = Run(false, e =>
+        {
+            e.AddStock(SheetW, SheetH, 2);
+            e.AddPart(400.25, 600.5, 10, false);
+        });
+        List<double[]> parts = Parts(engine);
+        for (int i = 0; i < parts.Count; i++)
+        {
+            Assert.True(parts[i][1] + parts[i][3] <= SheetW && parts[i][2] + parts[i][4] <= SheetH);
+            for (int j = 0; j < i; j++)
+            {
+                Assert.False(Overlap(parts[i], parts[j]));
+            }
+        }
+    }
+
+    [Fact]
     public void PartLargerThanEverySheetFails()
     {
         CutEngine engine = Engine();
@@ -237,6 +271,26 @@ public class SheetTests
             Assert.True(engine.GetRemainingPart(i, out stock, out w, out h, out x, out y));
             Assert.True(w >= 450 && h >= 450);
         }
+    }
+
+    [Fact]
+    public void WasteSizeMinWithOneCutDirectionStillPlacesEveryPart()
+    {
+        // Planned in more than two levels, these parts come out in a strip that leaves a leftover
+        // under the minimum.
+        CutEngine engine = Run(false, e =>
+        {
+            e.SawWidth = Saw;
+            e.WasteSizeMin = 150;
+            e.SetVerticalCutDirection();
+            e.AddStock(SheetW, SheetH, 30);
+            e.AddPart(660, 760, 9, true);
+            e.AddPart(690, 150, 5, true);
+            e.AddPart(290, 150, 9, true);
+            e.AddPart(970, 220, 2, true);
+            e.AddPart(1100, 170, 6, true);
+        });
+        Assert.Equal(31, engine.PlacedPartCount);
     }
 
     [Fact]
