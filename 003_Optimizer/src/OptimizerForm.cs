@@ -672,8 +672,6 @@ namespace Optimizer
         /// <param name="e"></param>
         private void button1_Click(object sender, EventArgs e)
         {
-            // Nothing listed (as unlicensed) or chosen: nothing to print.
-            if (this.lv_item.SelectedItems.Count == 0) return;
             // Clears the click highlight so a blue panel background does not end up in the bitmaps
             // drawn onto the page.
             removeColor();
@@ -718,8 +716,6 @@ namespace Optimizer
 
         private void btn_printbulk_Click(object sender, EventArgs e)
         {
-            // Nothing listed (as unlicensed) or chosen: nothing to print.
-            if (this.lv_item.SelectedItems.Count == 0) return;
             removeColor();
             // Bulk printing changes the selection. The index is kept to reselect this item
             // afterwards.
