@@ -160,12 +160,6 @@ public class CoreTests
         engine.AddPart(400, 600, 1, false);
         Assert.Equal("-142427736", Manager(engine).RunCalculation(false));
         Assert.Equal(0, engine.PlacedPartCount);
-
-        CutEngine linear = Engine();
-        linear.TrimLeft = 10;
-        linear.AddLinearStock(6000);
-        linear.AddLinearPart(5995);
-        Assert.Equal("-142427691", Manager(linear).RunCalculation(true));
     }
 
     [Fact]

@@ -104,9 +104,10 @@ public class LinearTests
     public void PartLongerThanEveryBarFails()
     {
         CutEngine engine = Engine();
-        engine.AddLinearStock(1000, 2);
-        engine.AddLinearPart(1500, 1);
-        Assert.NotEqual("", Run(engine));
+        engine.TrimLeft = 10;
+        engine.AddLinearStock(6000, 2);
+        engine.AddLinearPart(5995, 1);
+        Assert.Equal("-142427691", Run(engine));
         Assert.Equal(0, engine.PlacedPartCount);
     }
 
