@@ -13,12 +13,9 @@ public sealed class SolveOptions
     public double TrimBottom;
     public double CrossSection;
     public double MaxSizePerStockThreshold;
-    public bool CompleteMode;
     public bool AllowFlipping;
     public bool ExactAngle;
-    public bool MinimizeSheetRotation;
     public bool UseLargeStockFirst;
-    public bool RollMode;
     /// <summary>The input lines, for CalcFactory's checks.</summary>
     public OrderList Parts, Stocks;
 }

@@ -222,10 +222,9 @@ public sealed class CutSettings : ICutTask
         return new SolveOptions
         {
             TrimTop = trimTop, TrimBottom = trimBottom, CrossSection = crossSection,
-            MaxSizePerStockThreshold = maxSizePerStockThreshold, CompleteMode = completeMode,
+            MaxSizePerStockThreshold = maxSizePerStockThreshold,
             AllowFlipping = linearAllowFlipping, ExactAngle = linearExactAngle,
-            MinimizeSheetRotation = minimizeSheetRotation, UseLargeStockFirst = useLargeStockFirst,
-            RollMode = rollMode, Parts = parts, Stocks = stocks
+            UseLargeStockFirst = useLargeStockFirst, Parts = parts, Stocks = stocks
         };
     }
 
