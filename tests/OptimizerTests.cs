@@ -6,6 +6,7 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using CutGLib;
 using Optimizer;
@@ -247,6 +248,10 @@ public class OptimizerTests
         var parts = sheet.SelectMany(lo => lo.Parts).ToList();
         Assert.Equal(6, parts.Count);
         Assert.All(parts, p => Assert.Equal(p.Wid == 400 ? "SO-101" : "SO-102", p.OrderCode));
+        // The sheet result text: each part entry holds its own x and y.
+        var text = (string)typeof(Cut).GetMethod("SerializeObject2d", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { sheet, "MDF", "18", "oak" });
+        Assert.Equal(6, Regex.Matches(text, @"\{len:\d+,wid:\d+,orderId:\d+,x:[\d.]+,y:[\d.]+\}").Count);
+        Assert.DoesNotContain("}y:", text);
     }
 
     [Fact]

@@ -231,8 +231,8 @@ namespace Optimizer
                     json = json + "len" + ":" + p.Len + ",";
                     json = json + "wid" + ":" + p.Wid + ",";
                     json = json + "orderId" + ":" + p.OrderId + ",";
-                    json = json + "x" + ":" + p.X + "}";
-                    json = json + "y" + ":" + p.Y + ",";
+                    json = json + "x" + ":" + p.X + ",";
+                    json = json + "y" + ":" + p.Y + "}";
                     if (j < lo.Parts.Count - 1)
                     {
                         json = json + ",";
