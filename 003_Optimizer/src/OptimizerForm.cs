@@ -95,6 +95,7 @@ namespace Optimizer
             if (this.lv_item.SelectedItems.Count > 0)
             {
                 setValuetopanel();
+                addTempCount();
             }
             fLayout1d.CurrentLayout = 0;
         }
@@ -154,6 +155,7 @@ namespace Optimizer
             if (this.lv_item.SelectedItems.Count > 0)
             {
                 setValuetopanel();
+                addTempCount();
             }
             fLayout1d.CurrentLayout = 0;
 
