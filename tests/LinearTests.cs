@@ -162,6 +162,20 @@ public class LinearTests
         Assert.Equal(955, starts[1], 6);
         Assert.Equal(990, rests[0], 6);
         Assert.Equal(1090, rests[1], 6);
+
+        // A square start after an angled end shares no cut and gets its own.
+        CutEngine mixed = Engine();
+        mixed.SawWidth = 4;
+        mixed.CrossSection = 40;
+        mixed.AddLinearStock(3000, 1);
+        mixed.AddLinearPart(1000, 2, 45, 45);
+        mixed.AddLinearPart(600, 1, 90, 60);
+        Assert.Equal("", Run(mixed));
+        var cuts = new List<double>();
+        for (int k = 0; mixed.GetLinearStockCut(0, k, out double location); k++)
+            cuts.Add(location);
+        Assert.Equal(new double[] { 0, 1000, 1964, 1968, 2568 }, cuts);
+        Assert.Equal(5, mixed.GetLinearCutsCount());
     }
 
     [Fact]

@@ -310,7 +310,7 @@ public sealed class LinearCalc : CalcSuccess
                 segmentCount++;
                 endRun = Run(piece.End);
                 end = position + piece.Length;
-                if (piece.Shared == 0 && Run(piece.Start) != 0)
+                if (piece.Shared == 0 && (Run(piece.Start) != 0 || i > 0 && Run(chains[b][i - 1].End) != 0))
                     solver.AddPoint(sheet, User(position), piece.Start);
                 solver.AddPoint(sheet, User(end), piece.End);
                 // Each cut runs from the piece's long point inward: its y = 0 end lies the run further along the bar.
