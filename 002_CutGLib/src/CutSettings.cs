@@ -109,7 +109,7 @@ public sealed class CalcStatistics
 /// name the calculation reads (CalcFactory.Create's arguments and SolveOptions).
 /// </summary>
 [ComVisible(false)]
-public sealed class CutSettings : ICutTask
+internal sealed class CutSettings : ICutTask
 {
     /// <summary>Search time of one run in milliseconds.</summary>
     private const int TimeLimit = 5000;

@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 /// is that of the cut line to the bar, as ReportRow draws it: equal angles are parallel cuts.
 /// </summary>
 [ComVisible(false)]
-public sealed class LinearCalc : CalcSuccess
+internal sealed class LinearCalc : CalcSuccess
 {
     private sealed class Piece
     {

@@ -10,7 +10,7 @@ using System.Runtime.InteropServices;
 /// pattern is cut guillotine fashion on its own sheet.
 /// </summary>
 [ComVisible(false)]
-public sealed class SheetCalc : CalcSuccess
+internal sealed class SheetCalc : CalcSuccess
 {
     private readonly Stopwatch clock = new Stopwatch();
     private readonly List<int> free = new List<int>();
