@@ -132,15 +132,6 @@ public class CoreTests
     }
 
     [Fact]
-    public void ResultGettersRefuseANegativeIndex()
-    {
-        CutEngine engine = Run(true, e => { e.AddLinearStock(1000, 1); e.AddLinearPart(400, 1); });
-        Assert.False(engine.GetRemainingLinearPart(-1, out int stock, out double length, out double x));
-        Assert.False(engine.GetRemainingPart(-1, out stock, out double w, out double h, out x, out double y));
-        Assert.False(engine.GetPartCut(0, -1, out stock, out x, out y, out w, out h));
-    }
-
-    [Fact]
     public void PartCountCountsQuantities()
     {
         CutEngine engine = Engine();

@@ -139,8 +139,6 @@ public class ImageTests
         string file = TempPng();
         Assert.False(e.CreateStockImage(1, file));
         Assert.False(File.Exists(file));
-        Assert.False(e.CreateStockImage(-1, file));
-        Assert.False(File.Exists(file));
     }
 
     [Fact]

@@ -445,7 +445,7 @@ public sealed class ConstraintSolver
 		startAngle = 0.0;
 		x = 0.0;
 		label = string.Empty;
-		if (!this.HasItems() || index < 0 || index >= this.secondaryItems.GetCount())
+		if (!this.HasItems() || index >= this.secondaryItems.GetCount())
 		{
 			return false;
 		}
@@ -465,7 +465,7 @@ public sealed class ConstraintSolver
 		length = 0.0;
 		width = 0.0;
 		label = string.Empty;
-		if (!this.HasItems() || index < 0 || index >= this.secondaryItems.GetCount())
+		if (!this.HasItems() || index >= this.secondaryItems.GetCount())
 		{
 			return false;
 		}

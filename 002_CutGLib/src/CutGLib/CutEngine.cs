@@ -585,7 +585,7 @@ namespace CutGLib
             aHeight = 0;
             aActive = false;
             aID = String.Empty;
-            if ((!Manager.HasItems())||(aStock < 0)||(aStock >= Manager.Layout().SheetCount()))
+            if ((!Manager.HasItems())||(aStock >= Manager.Layout().SheetCount()))
             {
                 return false;
             }
@@ -1020,7 +1020,7 @@ namespace CutGLib
             {//Invalid part index
                 return false;
             }
-            if ((aCut < 0) || (aCut >= GetPartCutsCount(aPart)))
+            if (aCut >= GetPartCutsCount(aPart))
             {//Invalid Cut for part
                 return false;
             }
