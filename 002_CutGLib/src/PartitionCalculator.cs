@@ -135,7 +135,7 @@ public sealed class PartitionCalculator : SheetSeriesBase
             ComputeAverageBound();
             return;
         }
-        // If even the part at bvt exceeds half a sheet, every part does, so each needs its own
+        // If even the part at LastItem() exceeds half a sheet, every part does, so each needs its own
         // sheet and the count alone is the bound.
         if (Sheet.bux().GetItem(Sheet.LastItem()) > Sheet.bwc() / 2)
         {

@@ -164,7 +164,7 @@ public sealed class Row
 
     /// <summary>
     /// Removes series from the end and appends new SeriesItem objects. Series below newCount keep
-    /// their items. seriesCounts is resized through ase, and totalCount is left unchanged.
+    /// their items. seriesCounts is resized through SetCount, and totalCount is left unchanged.
     /// </summary>
     public void Resize(int newCount)
     {

@@ -81,7 +81,7 @@ public abstract class SheetSeriesBase : SearchBase
 
     protected void FillVisibleIndices(IntList list)
     {
-        // Capacity follows Length() while the loop runs to Count().
+        // The reserve follows Capacity() while the loop runs to Count().
         list.Reserve(Sheet.Items().Capacity());
         list.SetCount(0);
         for (int i = 0; i < Sheet.Items().Count(); ++i)

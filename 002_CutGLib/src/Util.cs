@@ -48,8 +48,8 @@ public sealed class ObjectArray : IntCollection
     }
 
     /// <summary>
-    /// Converts the first Count() source elements, so Values must already be that long. Long values
-    /// lose precision above 2^24 when cast to float. Any other source type leaves Values unchanged.
+    /// Converts the first Count() source elements, so Values must already be that long. Any other
+    /// source type leaves Values unchanged.
     /// </summary>
     protected override void CopyFrom(IntCollection SourceStack)
     {
