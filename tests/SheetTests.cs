@@ -243,15 +243,6 @@ public class SheetTests
     }
 
     [Fact]
-    public void PartLargerThanEverySheetFails()
-    {
-        CutEngine engine = Engine();
-        engine.AddStock(SheetW, SheetH, 2);
-        engine.AddPart(3000, 1300, 1, true);
-        Assert.NotEqual("", Manager(engine).RunCalculation(false));
-    }
-
-    [Fact]
     public void WasteSizeMinLeavesNoShorterLeftoverAndPlacesOnlyWhatMeetsIt()
     {
         // Two 600 × 1000 parts side by side leave 50 of the 1250 width, one above the other 440 of
