@@ -47,7 +47,7 @@ public sealed class GridRowBuilder : ReportBase
 
     protected override void RenderSection( int layerIndex )
     {
-        IntList lrThisLayer = RowSource.GetRows(Source.GetKind());
+        IntList lrThisLayer = RowSource.GetBucket(Source.GetKind());
         Title = string.Format(StringTable.GetString(-142432893), (object)StringTable.GetString(-142432650), (object)(layerIndex + 1));
 
         // The blank entry is written before the group's rows.

@@ -60,7 +60,7 @@ public sealed class ReportWriter : ReportBase {
 	/// </summary>
 	protected override void RenderSection(int iLayer)
 	{
-		IntList iDT = RowSource.GetRows(Source.GetKind());
+		IntList iDT = RowSource.GetBucket(Source.GetKind());
 		titleText = string.Format(StringTable.Get(-142432893), StringTable.Get(-142432650), iLayer+1);
 		WriteStatistics();
 		{
