@@ -77,7 +77,10 @@ public static class Distance
         return a;
     }
 
-    public static int Between(int a, int b) { return GreatestCommonDivisor(a, b); }
+    public static int Between(int a, int b)
+    {
+        return GreatestCommonDivisor(a, b);
+    }
 
     /// <summary>
     /// Cross product of two (weight, value) pairs: positive when the first has the higher value per

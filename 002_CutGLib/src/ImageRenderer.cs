@@ -222,8 +222,19 @@ public class ShapeGroup
 }
 
 [ComVisible(false)]
-public sealed class StockGroup : ShapeGroup { public StockGroup() : base(Color.LightGray) { } }
+public sealed class StockGroup : ShapeGroup
+{
+    public StockGroup() : base(Color.LightGray) { }
+}
+
 [ComVisible(false)]
-public sealed class PartGroup : ShapeGroup { public PartGroup() : base(Color.LightBlue) { } }
+public sealed class PartGroup : ShapeGroup
+{
+    public PartGroup() : base(Color.LightBlue) { }
+}
+
 [ComVisible(false)]
-public sealed class RemainderGroup : ShapeGroup { public RemainderGroup() : base(Color.Azure) { } }
+public sealed class RemainderGroup : ShapeGroup
+{
+    public RemainderGroup() : base(Color.Azure) { }
+}

@@ -15,9 +15,13 @@ internal sealed class LinearCalc : CalcSuccess
 {
     private sealed class Piece
     {
-        public int Row, Length, Shared;
-        public double Start, End;
-        public bool Turned, Flipped;
+        public int Row;
+        public int Length;
+        public int Shared;
+        public double Start;
+        public double End;
+        public bool Turned;
+        public bool Flipped;
     }
 
     private int Scale(double value)
@@ -81,8 +85,15 @@ internal sealed class LinearCalc : CalcSuccess
                     if ((turned && !allowRotation) || (flipped && !settings.AllowFlipping))
                         continue;
                     double start = turned ? row.EndAngle : row.StartAngle, end = turned ? row.StartAngle : row.EndAngle;
-                    Piece piece = new Piece { Row = left[i], Length = Scale(row.GetLength()), Turned = turned, Flipped = flipped,
-                        Start = turned != flipped ? Flip(start) : start, End = turned != flipped ? Flip(end) : end };
+                    Piece piece = new Piece
+                    {
+                        Row = left[i],
+                        Length = Scale(row.GetLength()),
+                        Turned = turned,
+                        Flipped = flipped,
+                        Start = turned != flipped ? Flip(start) : start,
+                        End = turned != flipped ? Flip(end) : end
+                    };
                     piece.Shared = result.Count == 0 ? 0 : Saving(previous, piece.Start);
                     if (best == null || piece.Shared > best.Shared)
                     {

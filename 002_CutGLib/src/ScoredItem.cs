@@ -9,10 +9,15 @@ using System.Runtime.InteropServices;
 [ComVisible(false)]
 public class ScoredItem
 {
-    public double Width, Height;
-    private double x, y;
+    public double Width;
+    public double Height;
+    private double x;
+    private double y;
     private long id;
-    private int left, top, right, bottom;
+    private int left;
+    private int top;
+    private int right;
+    private int bottom;
 
     public ScoredItem(double x, double y, double width, double height)
     {
@@ -66,26 +71,96 @@ public class ScoredItem
         return new int[] { left, top, left, bottom, right, bottom, right, top };
     }
 
-    public long GetId() { return id; }
-    public void SetId(long v) { id = v; }
-    public virtual double GetLength() { return Height; }
-    public double GetWidth() { return Width; }
-    public double GetHeight() { return Height; }
-    public double GetX() { return x; }
-    public double GetY() { return y; }
-    public void SetX(double v) { x = v; }
-    public void SetY(double v) { y = v; }
-    public void SetStartX(double v) { SetX(v); }
-    public void SetStartY(double v) { SetY(v); }
+    public long GetId()
+    {
+        return id;
+    }
+
+    public void SetId(long v)
+    {
+        id = v;
+    }
+
+    public virtual double GetLength()
+    {
+        return Height;
+    }
+
+    public double GetWidth()
+    {
+        return Width;
+    }
+
+    public double GetHeight()
+    {
+        return Height;
+    }
+
+    public double GetX()
+    {
+        return x;
+    }
+
+    public double GetY()
+    {
+        return y;
+    }
+
+    public void SetX(double v)
+    {
+        x = v;
+    }
+
+    public void SetY(double v)
+    {
+        y = v;
+    }
+
+    public void SetStartX(double v)
+    {
+        SetX(v);
+    }
+
+    public void SetStartY(double v)
+    {
+        SetY(v);
+    }
 
     // Short names used by SortableItemList and ReportBase: extents, position, area, longer side, id.
-    public double aii() { return Width; }
-    public double aih() { return Height; }
-    public double cbg() { return x; }
-    public double cbf() { return y; }
-    public double aim() { return Width * Height; }
-    public double ain() { return System.Math.Max(Width, Height); }
-    public double cbh() { return id; }
+    public double aii()
+    {
+        return Width;
+    }
+
+    public double aih()
+    {
+        return Height;
+    }
+
+    public double cbg()
+    {
+        return x;
+    }
+
+    public double cbf()
+    {
+        return y;
+    }
+
+    public double aim()
+    {
+        return Width * Height;
+    }
+
+    public double ain()
+    {
+        return System.Math.Max(Width, Height);
+    }
+
+    public double cbh()
+    {
+        return id;
+    }
 }
 
 [ComVisible(false)]
@@ -96,6 +171,9 @@ public partial class Drawing
     /// </summary>
     public struct Extent
     {
-        public int Left, Top, Right, Bottom;
+        public int Left;
+        public int Top;
+        public int Right;
+        public int Bottom;
     }
 }

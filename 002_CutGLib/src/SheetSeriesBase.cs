@@ -3,7 +3,10 @@ using System;
 [System.Runtime.InteropServices.ComVisible(false)]
 public abstract class SheetSeriesBase : SearchBase
 {
-    protected SolutionState Sheet { get { return State; } }
+    protected SolutionState Sheet
+    {
+        get { return State; }
+    }
 
     protected abstract void Update();
 

@@ -178,7 +178,10 @@ namespace Optimizer
 
             // Disposed, not only removed: under Mono a removed panel still gets its queued paint, for a layout index
             // the next material may not have.
-            foreach (Control c in this.flowLayoutPanel1.Controls.Cast<Control>().ToList()) c.Dispose();
+            foreach (Control c in this.flowLayoutPanel1.Controls.Cast<Control>().ToList())
+            {
+                c.Dispose();
+            }
             lstResult1D.Items.Clear();
             fLayout1d.Clear();
 
