@@ -13,12 +13,23 @@ public class ExampleTests
 {
     static CutEngine Sheet()
     {
-        return Behind.Run(false, e => { e.AddStock(1000, 500, 2); e.AddPart(400, 300, 2, true, "A"); e.AddPart(300, 200, 3, true, "B"); });
+        return Behind.Run(false, e =>
+        {
+            e.AddStock(1000, 500, 2);
+            e.AddPart(400, 300, 2, true, "A");
+            e.AddPart(300, 200, 3, true, "B");
+        });
     }
 
     static CutEngine Linear()
     {
-        return Behind.Run(true, e => { e.AddLinearStock(6000, 3); e.AddLinearPart(2500, 2); e.AddLinearPart(1100, 3); e.AddLinearPart(700, 3); });
+        return Behind.Run(true, e =>
+        {
+            e.AddLinearStock(6000, 3);
+            e.AddLinearPart(2500, 2);
+            e.AddLinearPart(1100, 3);
+            e.AddLinearPart(700, 3);
+        });
     }
 
     static Bitmap Paint(MainForm form, int layout)
@@ -40,7 +51,8 @@ public class ExampleTests
             for (int j = (int)y + 2; j < (int)(y + h) - 2; j++)
             {
                 Color c = bmp.GetPixel(i, j);
-                if (c.R < 100 && c.G < 100 && c.B < 100) dark++;
+                if (c.R < 100 && c.G < 100 && c.B < 100)
+                    dark++;
             }
         Assert.True(dark > 10, "caption pixels: " + dark);
     }
@@ -51,7 +63,8 @@ public class ExampleTests
         string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ExampleTests).Assembly.Location), "../../../../001_ExampleCutGLib/bin/Release/net48/ExampleCutGLib.exe"));
         var process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
         bool exited = process.WaitForExit(4000);
-        if (!exited) process.Kill();
+        if (!exited)
+            process.Kill();
         Assert.False(exited, process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd());
 
         using (MainForm form = ExampleCutGLib.Program.CreateForm())
@@ -146,12 +159,23 @@ public class ExampleTests
         using (var form = new MainForm(sheet, "", Linear(), ""))
         {
             int paints = 0;
-            form.fCanvas.Paint += delegate { paints++; };
+            form.fCanvas.Paint += delegate
+            {
+                paints++;
+            };
             form.Show();
-            for (int i = 0; i < 50 && paints == 0; i++) { Application.DoEvents(); Thread.Sleep(20); }
+            for (int i = 0; i < 50 && paints == 0; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
             int before = paints;
             form.fList.SelectedIndex = sheet.LayoutCount;
-            for (int i = 0; i < 50 && paints == before; i++) { Application.DoEvents(); Thread.Sleep(20); }
+            for (int i = 0; i < 50 && paints == before; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
             Assert.Equal(sheet.LayoutCount, form.fLayouts.CurrentLayout);
             Assert.True(paints > before);
         }

@@ -21,15 +21,25 @@ public class ExportTests
         });
     }
 
-    static string N(double v) { return v.ToString(CultureInfo.InvariantCulture); }
-    static string K(int key) { return StringTable.bqu(key); }
+    static string N(double v)
+    {
+        return v.ToString(CultureInfo.InvariantCulture);
+    }
+
+    static string K(int key)
+    {
+        return StringTable.bqu(key);
+    }
 
     static List<int> UsedStocks(CutEngine e)
     {
         var used = new List<int>();
-        double w, h; bool active; string id;
+        double w, h;
+        bool active;
+        string id;
         for (int j = 0; j < e.StockCount; j++)
-            if (e.GetStockInfo(j, out w, out h, out active, out id) && active) used.Add(j);
+            if (e.GetStockInfo(j, out w, out h, out active, out id) && active)
+                used.Add(j);
         return used;
     }
 
@@ -37,7 +47,10 @@ public class ExportTests
     static List<Tuple<int, string, double, double, double, double, bool>> Placed(CutEngine e)
     {
         var parts = new List<Tuple<int, string, double, double, double, double, bool>>();
-        int s; double w, h, x, y; bool r; string id;
+        int s;
+        double w, h, x, y;
+        bool r;
+        string id;
         for (int p = 0; p < e.PartCount; p++)
             if (e.GetResultPart(p, out s, out w, out h, out x, out y, out r, out id))
                 parts.Add(Tuple.Create(s, id, x, y, r ? h : w, r ? w : h, r));
@@ -49,19 +62,32 @@ public class ExportTests
     {
         var recs = new List<List<string>>();
         foreach (string line in File.ReadAllLines(file))
-            if (line == K(-142433016)) recs.Add(new List<string>()); else if (recs.Count > 0) recs[recs.Count - 1].Add(line);
+            if (line == K(-142433016))
+                recs.Add(new List<string>());
+            else if (recs.Count > 0)
+                recs[recs.Count - 1].Add(line);
         return recs;
     }
 
     static string Value(List<string> rec, int tag)
     {
-        for (int i = 1; i + 1 < rec.Count; i += 2) if (rec[i] == K(tag)) return rec[i + 1];
+        for (int i = 1; i + 1 < rec.Count; i += 2)
+        {
+            if (rec[i] == K(tag))
+                return rec[i + 1];
+        }
         return null;
     }
 
-    static List<List<string>> OfType(List<List<string>> recs, int type) { return recs.Where(r => r[0] == K(type)).ToList(); }
+    static List<List<string>> OfType(List<List<string>> recs, int type)
+    {
+        return recs.Where(r => r[0] == K(type)).ToList();
+    }
 
-    static string Box(List<string> r, int x1, int y1, int x2, int y2) { return string.Join(" ", Value(r, x1), Value(r, y1), Value(r, x2), Value(r, y2)); }
+    static string Box(List<string> r, int x1, int y1, int x2, int y2)
+    {
+        return string.Join(" ", Value(r, x1), Value(r, y1), Value(r, x2), Value(r, y2));
+    }
 
     [Fact]
     public void ExportToDXFWritesALayerPerUsedStockAndEachPartAtItsCorners()
@@ -95,9 +121,17 @@ public class ExportTests
         {
             int c = 1;
             for (int s = 0; s < e.GetStockTrimCutCount(j); s++)
-                if (e.GetStockTrimCut(j, s, out x, out y, out x2, out y2)) { cuts.Add(string.Join(" ", N(x), N(y), N(x2), N(y2))); numbers.Add((c++).ToString()); }
+                if (e.GetStockTrimCut(j, s, out x, out y, out x2, out y2))
+                {
+                    cuts.Add(string.Join(" ", N(x), N(y), N(x2), N(y2)));
+                    numbers.Add((c++).ToString());
+                }
             for (int s = 0; s < e.GetStockCutCount(j); s++)
-                if (e.GetStockCut(j, s, out x, out y, out x2, out y2)) { cuts.Add(string.Join(" ", N(x), N(y), N(x2), N(y2))); numbers.Add((c++).ToString()); }
+                if (e.GetStockCut(j, s, out x, out y, out x2, out y2))
+                {
+                    cuts.Add(string.Join(" ", N(x), N(y), N(x2), N(y2)));
+                    numbers.Add((c++).ToString());
+                }
         }
         Assert.NotEmpty(cuts);
         string file = Path.GetTempFileName();

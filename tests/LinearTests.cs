@@ -227,7 +227,11 @@ public class LinearTests
         CutEngine engine = Engine();
         engine.AddLinearStock(6000, 20);
         engine.AddLinearPart(450, 100);
-        Manager(engine).CalcCallback = (ref bool stop) => { calls++; stop = true; };
+        Manager(engine).CalcCallback = (ref bool stop) =>
+        {
+            calls++;
+            stop = true;
+        };
         Assert.Equal("", Run(engine));
         Assert.Equal(1, calls);
         Assert.True(engine.PlacedPartCount < 100);

@@ -22,15 +22,19 @@ public class OptimizerTests
         { 1200, new[] { "SO-001", "W1" } }, { 800, new[] { "SO-001", "W2" } }, { 2500, new[] { "SO-002", "W3" } },
         { 1500, new[] { "SO-003", "F1" } }, { 900, new[] { "SO-003", "F2" } } };
 
-    /// <summary>The engines of a material text as Cut.cutEngine1d adds them, computed behind the check.</summary>
+    /// <summary>
+    /// The engines of a material text as Cut.cutEngine1d adds them, computed behind the check.
+    /// </summary>
     static Dictionary<string, CutEngine> Linear(string material, double blade, double remnant)
     {
         Dictionary<string, List<Material>> prod, raw;
         Cut.cutEngine1dProd(material, out prod, out raw);
         return prod.ToDictionary(kv => kv.Key, kv => Behind.Run(true, ce =>
         {
-            foreach (var info in raw[kv.Key].SelectMany(m => m.Info)) ce.AddLinearStock(info.Len, info.Count);
-            foreach (var info in kv.Value.SelectMany(m => m.Info)) ce.AddLinearPart(info.Len, info.Count);
+            foreach (var info in raw[kv.Key].SelectMany(m => m.Info))
+                ce.AddLinearStock(info.Len, info.Count);
+            foreach (var info in kv.Value.SelectMany(m => m.Info))
+                ce.AddLinearPart(info.Len, info.Count);
             ce.TrimLeft = ce.TrimRight = remnant;
             ce.SawWidth = blade;
         }));
@@ -46,7 +50,9 @@ public class OptimizerTests
         o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
     }
 
-    /// <summary>The form from the sample, shown, with the sample's engines computed behind the check and their keys listed.</summary>
+    /// <summary>
+    /// The form from the sample, shown, with the sample's engines computed behind the check and their keys listed.
+    /// </summary>
     static OptimizerForm Form()
     {
         var form = new OptimizerForm(Sample, "5", "100");
@@ -75,7 +81,8 @@ public class OptimizerTests
         int n = 0;
         for (int x = 0; x < bmp.Width; x++)
             for (int y = 0; y < bmp.Height; y++)
-                if (match(bmp.GetPixel(x, y))) n++;
+                if (match(bmp.GetPixel(x, y)))
+                    n++;
         return n;
     }
 
@@ -83,11 +90,15 @@ public class OptimizerTests
     public void FormOpensFromTheReadmeCommand()
     {
         var start = new ProcessStartInfo("mono", "Optimizer.exe ../../../../003_Optimizer/sample-material.txt 5 100")
-            { WorkingDirectory = Dir, UseShellExecute = false };
+        {
+            WorkingDirectory = Dir,
+            UseShellExecute = false
+        };
         using (var exe = Process.Start(start))
         {
             bool ended = exe.WaitForExit(4000);
-            if (!ended) exe.Kill();
+            if (!ended)
+                exe.Kill();
             Assert.False(ended);
         }
     }
@@ -182,7 +193,11 @@ public class OptimizerTests
                 var lv = (ListView)Field(form, "lv_item");
                 lv.Items[bulk ? 1 : 0].Selected = true;
                 var printed = new List<string>();
-                lv.SelectedIndexChanged += (s, a) => { if (lv.SelectedItems.Count > 0) printed.Add(lv.SelectedItems[0].Text); };
+                lv.SelectedIndexChanged += (s, a) =>
+                {
+                    if (lv.SelectedItems.Count > 0)
+                        printed.Add(lv.SelectedItems[0].Text);
+                };
                 form.GetType().GetField("IsBulk", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, bulk);
                 var page = new Bitmap(850, 1100);
                 PrintPageEventArgs e;
@@ -201,7 +216,11 @@ public class OptimizerTests
                 var errors = new List<Exception>();
                 System.Threading.ThreadExceptionEventHandler onError = (s, a) => errors.Add(a.Exception);
                 Application.ThreadException += onError;
-                for (int i = 0; i < 10; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+                for (int i = 0; i < 10; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
                 Application.ThreadException -= onError;
                 Assert.Empty(errors);
                 Assert.Equal(form.ce.LayoutCount, Field(form, "printindex"));
@@ -214,7 +233,8 @@ public class OptimizerTests
                     Func<int, bool> dark = y => Enumerable.Range(50, 8).Any(x => page.GetPixel(x, y).GetBrightness() < 0.25);
                     int lines = 0, expected = 1, stock, count;
                     for (int y = 3; y < page.Height; y++)
-                        if (dark(y) && !dark(y - 1) && !dark(y - 2) && !dark(y - 3)) lines++;
+                        if (dark(y) && !dark(y - 1) && !dark(y - 2) && !dark(y - 3))
+                            lines++;
                     for (int i = 0; i < form.ce.LayoutCount; i++)
                     {
                         form.ce.GetLayoutInfo(i, out stock, out count);
@@ -243,7 +263,8 @@ public class OptimizerTests
         var sheet = Cut.GetLolist(Behind.Run(false, ce =>
         {
             ce.AddStock(1220, 2440, 5);
-            foreach (var info in list.SelectMany(m => m.Info)) ce.AddPart(info.Wid, info.Len, info.Count, true);
+            foreach (var info in list.SelectMany(m => m.Info))
+                ce.AddPart(info.Wid, info.Len, info.Count, true);
         }), list);
         var parts = sheet.SelectMany(lo => lo.Parts).ToList();
         Assert.Equal(6, parts.Count);
