@@ -319,10 +319,10 @@ internal sealed class LinearCalc : CalcSuccess
                 row.Mirrored = piece.Turned;
                 row.ShowSuffix = piece.Flipped;
                 segmentCount++;
-                endRun = Run(piece.End);
                 end = position + piece.Length;
-                if (piece.Shared == 0 && (Run(piece.Start) != 0 || i > 0 && Run(chains[b][i - 1].End) != 0))
+                if (piece.Shared == 0 && (Run(piece.Start) != 0 || endRun != 0))
                     solver.AddPoint(sheet, User(position), piece.Start);
+                endRun = Run(piece.End);
                 solver.AddPoint(sheet, User(end), piece.End);
                 // Each cut runs from the piece's long point inward: its y = 0 end lies the run further along the bar.
                 double startRun = Distance.Run(piece.Start, settings.CrossSection), cutRun = Distance.Run(piece.End, settings.CrossSection);
