@@ -275,4 +275,18 @@ public class LinearTests
         partitioner.Compute();
         Assert.Equal(bound, partitioner.GetResult());
     }
+
+    [Fact]
+    public void BoundEstimatorCountsMediumPartsThatFindNoLargePartner()
+    {
+        SolutionState state = new SolutionState(1000);
+        foreach (int size in new[] { 600, 450, 450 })
+        {
+            state.Add(size);
+        }
+        state.BeginSearch();
+        BoundEstimator estimator = new BoundEstimator { State = state };
+        estimator.Compute();
+        Assert.Equal(2, estimator.GetBound());
+    }
 }

@@ -62,7 +62,7 @@ public sealed class BoundEstimator : SheetSeriesBase
 
         // Each medium item that fits beside a large one is paired with it and no longer counted as
         // medium.
-        while (left != -1 && right <= lastMedium)
+        while (left != -1 && right != -1 && right <= lastMedium)
         {
             if (Sheet.bux().GetItem(left) + Sheet.bux().GetItem(right) <= Sheet.bwc())
             {
