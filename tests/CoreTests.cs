@@ -80,6 +80,59 @@ public class CoreTests
     }
 
     [Fact]
+    public void IntListFindsItsLargestAndSmallestEntry()
+    {
+        IntList list = new IntList();
+        list.AddValue(3);
+        list.AddValue(9);
+        list.AddValue(1);
+        Assert.Equal(1, list.IndexOfMax());
+        Assert.Equal(2, list.IndexOfMin());
+    }
+
+    [Fact]
+    public void DescendingSearchOfAnEmptyRangeFindsNothing()
+    {
+        IntList list = new IntList();
+        Assert.Equal(-1, SheetSeriesBase.IndexBefore(0, list, 5));
+        Assert.Equal(0, SheetSeriesBase.IndexAfter(0, list, 5));
+    }
+
+    [Fact]
+    public void RowLocatesOnlyTheSeriesItKeeps()
+    {
+        Row row = new Row();
+        row.Resize(3);
+        row.SetPoint(0, 1, 2);
+        row.SetPoint(1, 3, 4);
+        row.SetPoint(2, 5, 6);
+        row.Resize(1);
+        Assert.Equal(1, row.GetTotalCount());
+        Assert.False(row.TryLocatePoint(1, out int series, out double x, out double y));
+        row.Resize(3);
+        row.SetPoint(2, 7, 8);
+        Assert.True(row.TryLocatePoint(1, out series, out x, out y));
+        Assert.Equal(2, series);
+        Assert.Equal(7, x);
+    }
+
+    [Fact]
+    public void AreaSortOrdersTheRoundedAreas()
+    {
+        SortableItemList list = new SortableItemList();
+        foreach (double height in new[] { 0.6, 0.3, 1.2, 0 })
+        {
+            list.Add(new ScoredItem(0, 0, 1, height));
+        }
+        list.Add(new ScoredItem(0, 0, 60000, 50000));
+        list.SortByRoundedValue(true);
+        for (int i = 1; i < list.GetCount(); i++)
+        {
+            Assert.True(System.Math.Round(list.GetAt(i - 1).aim()) <= System.Math.Round(list.GetAt(i).aim()));
+        }
+    }
+
+    [Fact]
     public void PartCountCountsQuantities()
     {
         CutEngine engine = Engine();

@@ -95,10 +95,9 @@ public sealed class SortableItemList
         }
         public int Compare(ScoredItem first, ScoredItem second)
         {
-            // The difference is rounded before the cast, so values closer than 0.5 compare equal
-            // and keep no fixed relative order under List.Sort, which is unstable; a difference
-            // beyond the int range does not cast to a usable result.
-            return (int) Math.Round(first.aim()-second.aim())*direction;
+            // Each value is rounded before they are compared, so values that round alike compare
+            // equal and keep no fixed relative order under List.Sort, which is unstable.
+            return Math.Sign(Math.Round(first.aim())-Math.Round(second.aim()))*direction;
         }
     }
     sealed class SignedDifferenceComparer : IComparer<ScoredItem>

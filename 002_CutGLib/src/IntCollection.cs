@@ -555,7 +555,7 @@ public abstract class IntCollection
         int Res = 0;
         for (int i = 1; i < Count(); i++)
         {
-            if (CompareAt(Res, i) > 0)
+            if (CompareAt(Res, i) < 0)
             {
                 Res = i;
             }
@@ -567,7 +567,7 @@ public abstract class IntCollection
         int Res = 0;
         for (int i = 1; i < Count(); i++)
         {
-            if (CompareAt(Res, i) < 0)
+            if (CompareAt(Res, i) > 0)
             {
                 Res = i;
             }

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Stores positions or rectangles per series, plus a flat index across all series. seriesCounts
 /// holds how many items each series received through SetBounds or SetPoint. totalCount rises with
-/// every add and is reset only by Clear.
+/// every add and falls by the items of the series that Resize removes; Clear resets it.
 /// </summary>
 [ComVisible(false)]
 public sealed class Row
@@ -164,7 +164,8 @@ public sealed class Row
 
     /// <summary>
     /// Removes series from the end and appends new SeriesItem objects. Series below newCount keep
-    /// their items. seriesCounts is resized through SetCount, and totalCount is left unchanged.
+    /// their items. seriesCounts is resized through SetCount, and totalCount loses the items of the
+    /// removed series.
     /// </summary>
     public void Resize(int newCount)
     {
@@ -172,6 +173,8 @@ public sealed class Row
         for (int i = count - 1; i >= newCount; i--)
         {
             this.series.RemoveAt(i);
+            this.totalCount -= this.seriesCounts.GetItem(i);
+            this.seriesCounts.SetItem(i, 0);
         }
         for (int j = count; j < newCount; j++)
         {

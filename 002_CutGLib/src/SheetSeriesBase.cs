@@ -22,7 +22,7 @@ public abstract class SheetSeriesBase : SearchBase
 
     public static int IndexBeforeInRange(int first, int last, IntList list, double value)
     {
-        int mid = 0;
+        int mid = first;
         int low = first;
         int high = last - 1;
         while (low <= high)
@@ -33,9 +33,9 @@ public abstract class SheetSeriesBase : SearchBase
             else
                 high = mid - 1;           
         }
-        // Uses the last mid that was probed. With an empty range, mid stays 0 and item 0 is still
+        // Uses the last mid that was probed. With an empty range, mid stays first and no item is
         // read.
-        if (list.GetItem(mid) > value)
+        if (first < last && list.GetItem(mid) > value)
             return mid;
         else
             return mid - 1;
@@ -54,7 +54,7 @@ public abstract class SheetSeriesBase : SearchBase
     /// </summary>
     public static int IndexAfterInRange(int first, int last, IntList list, double value)
     {
-        int mid = 0;
+        int mid = first;
         int low = first;
         int high = last - 1;
         while (low <= high)
@@ -66,7 +66,7 @@ public abstract class SheetSeriesBase : SearchBase
                 high = mid - 1;
             }
         
-        if (list.GetItem(mid) > value)
+        if (first < last && list.GetItem(mid) > value)
             return mid + 1;
         else
             return mid;
