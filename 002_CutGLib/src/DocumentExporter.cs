@@ -13,7 +13,8 @@ using System.Runtime.InteropServices;
  
 		_fileName = _filename;
  
-		// With no root entries nothing is written and false is returned.
+		// With no root entries, or output that LooksLikeOk rejects, nothing is written and false is
+		// returned.
 		if (GetRootAttribute().GetCount() > 0)
 		{
 			// The output is built in memory first, so the target is touched only after LooksLikeOk
@@ -36,6 +37,8 @@ using System.Runtime.InteropServices;
 						msExc.WriteTo(fsExc);
 					}
 				}
+				else
+					return false;
 			}
 			return true;
 		}
@@ -57,6 +60,8 @@ using System.Runtime.InteropServices;
 					msExc.Seek(0, SeekOrigin.Begin);
 					msExc.WriteTo(_stream);
 				}
+				else
+					return false;
 			}
 			return true; 
 		}

@@ -39,7 +39,7 @@ public sealed class IncrementalSolver : SolverBase
 	private bool BelongsToA(int index)
 	{
 		int pos = availableVertices.BinaryFindValue(index);
-		return ( (pos==-1) || (!A[pos]) || !( DistancesFromA.GetItem(index) < DistancesFromA.GetItem(pos) ) );
+		return ( (pos==-1) || (!A[index]) || !( DistancesFromA.GetItem(index) < DistancesFromA.GetItem(pos) ) );
 	}
 
 	private void ContractVertices(IntList cuttingEdge)
@@ -69,9 +69,10 @@ public sealed class IncrementalSolver : SolverBase
 		
 		contractedGraph.SetWeights(cutEdgesStart);
 		contractedGraph.SetDistances(cutEdgesEnd);
-		contractedGraph.SetVertexCount(startvertex);
+		contractedGraph.SetVertexCount(contractedVertices.GetCount());
 		contractedGraph.ContractGraph();
 		newA.SetCount(0);
+		cutWeight = 0;
 		A.SetAll(false);
 		for(int counter=0; counter<contractedGraph.GetVertexCount(); counter++) 
 		{			

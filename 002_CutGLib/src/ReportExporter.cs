@@ -7,9 +7,8 @@ public abstract partial class ReportExporter {
 
     /// <summary>
     /// Output is built in memory first, so the target file is replaced only when the generated data
-    /// passes the check; otherwise an existing file stays as it was. Returns true whenever the mesh
-    /// has facets, even if nothing was written, and false without touching the file when it has
-    /// none.
+    /// passes the check; otherwise an existing file stays as it was. Returns true when the file was
+    /// written, and false without touching the file when the mesh has no facets or the check fails.
     /// </summary>
     public bool SaveToFile(String outputFileName) {
         System.Diagnostics.Trace.Assert(GetMesh() != null, Messages.GetSystemErrorString(1160397365));
@@ -35,6 +34,8 @@ public abstract partial class ReportExporter {
                         } finally {
                             outputStream.Dispose();
                         }
+                    } else {
+                        return false;
                     }
                 } finally {
                     if (writer != null) {
@@ -50,8 +51,8 @@ public abstract partial class ReportExporter {
     }
 
     /// <summary>
-    /// Same buffering as SaveToFile: the caller's stream receives data only when the check passes,
-    /// and it is not closed here.
+    /// Same buffering and result as SaveToFile: the caller's stream receives data only when the check
+    /// passes, and it is not closed here.
     /// </summary>
     public bool WriteToStream(Stream stream) {
         System.Diagnostics.Trace.Assert(GetMesh() != null, Messages.GetSystemErrorString(1160397365));
@@ -66,6 +67,8 @@ public abstract partial class ReportExporter {
                   if (ContainsProdgeometryData(memStream)) {
                       memStream.Seek(0, SeekOrigin.Begin);
                       memStream.WriteTo(stream);
+                  } else {
+                      return false;
                   }
                 } finally {
                     if (writer != null) {
