@@ -514,10 +514,12 @@ public sealed class PathSearch : SolverBase2
         separator.Compute();
         if (separator.Failed())
         {
+            workspace.RestoreBest();
             return;
         }
         if (IsCancelled())
         {
+            workspace.RestoreBest();
             return;
         }
         lowerBound = Math.Max(lowerBound, separator.GetBound());
