@@ -102,9 +102,7 @@ public sealed  class IntList : IntCollection
 
 	protected override int CompareAt(int i1, int i2)
 	{
-		// The subtraction can overflow for values of opposite sign far apart, such as int.MaxValue
-		// minus -1.
-		return items[i1] - items[i2];
+		return items[i1].CompareTo(items[i2]);
 	}
 
 	protected override void ShiftRange(int iFrom, int iTo, int iCount)

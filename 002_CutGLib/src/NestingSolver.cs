@@ -1206,7 +1206,7 @@ public class NestingSolver : NestingBase
                 }
                 break;
             }
-            if (specs.Count == limit)
+            if (specs.Count >= limit)
             {
                 break;
             }

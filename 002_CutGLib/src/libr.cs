@@ -436,6 +436,7 @@ public sealed class IteratedLocalSearch : LocalSearchBase
             if (total > best)
             {
                 best = total;
+                bestCount = selection.Count();
                 SaveBest();
             }
             else if (total == capacity && selection.Count() < bestCount)
