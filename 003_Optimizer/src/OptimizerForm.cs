@@ -480,7 +480,8 @@ namespace Optimizer
                 }
                 int tmpcount;
                 int i;
-                lineCount = (e.MarginBounds.Height - yLocation) / font2.GetHeight(e.Graphics);
+                // Count is this layout's line count so far, so the lines that fit on this page are added to it.
+                lineCount = Count + (e.MarginBounds.Height - yLocation) / font2.GetHeight(e.Graphics);
                 // Two parts per line. Count is 1 after the heading, so line Count starts at part
                 // index (Count-1)*2. For example, Count 3 continues at index 4, the fifth part, on
                 // a new page.
