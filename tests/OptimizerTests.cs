@@ -134,6 +134,10 @@ public class OptimizerTests
                     }
                 }
             }
+            // A refresh that lists no material (unlicensed, none uses a bar) leaves no panel of the last one to click.
+            form.RefreshForm(Sample, "5", "100");
+            Assert.Empty(lv.Items);
+            Assert.Empty(flow.Controls);
         }
     }
 

@@ -89,7 +89,12 @@ namespace Optimizer
             }
             else
             {
-                // With nothing listed the form stays empty and ce keeps its previous value.
+                // With nothing listed the previous material's panels go, so none is left to click, and ce keeps
+                // its previous value.
+                foreach (Control c in this.flowLayoutPanel1.Controls.Cast<Control>().ToList())
+                {
+                    c.Dispose();
+                }
                 return;
             }
             if (this.lv_item.SelectedItems.Count > 0)
