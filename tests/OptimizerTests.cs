@@ -166,6 +166,13 @@ public class OptimizerTests
             }
             int offcuts = ce.GetRemainingPartCountOnStock(stock);
             Assert.Equal(Math.Max(offcuts, 1), lines.Count(l => l.StartsWith("废料 ") || l == "没有废料"));
+            // With the list selection cleared a click lists nothing, and bulk print and preview print nothing.
+            lv.SelectedItems.Clear();
+            Call(form, "p_Click", ((Control)Field(form, "flowLayoutPanel1")).Controls[1], EventArgs.Empty);
+            Assert.Empty(((ListBox)Field(form, "lstResult1D")).Items);
+            Call(form, "btn_printbulk_Click", form, EventArgs.Empty);
+            Call(form, "btn_preview_Click", form, EventArgs.Empty);
+            Assert.Empty(lv.SelectedItems);
         }
     }
 

@@ -230,8 +230,9 @@ namespace Optimizer
             Panel p = (Panel)sender;
             this.lstResult1D.Items.Clear();
             int index = -1;
-            // Tag holds the layout index set in setValuetopanel.
-            if (int.TryParse(p.Tag.ToString(), out index))
+            // Tag holds the layout index set in setValuetopanel. With the list selection cleared no material is
+            // named, so nothing is listed.
+            if (this.lv_item.SelectedItems.Count > 0 && int.TryParse(p.Tag.ToString(), out index))
             {
                 this.lstResult1D.Items.Add(string.Format("此为第 {0} 种方法 ", (index + 1)));
                 SetListBoxInfo(cedic[lv_item.SelectedItems[0].Text], dicProd[this.lv_item.SelectedItems[0].Text], index);
@@ -658,6 +659,11 @@ namespace Optimizer
 
         private void btn_preview_Click(object sender, EventArgs e)
         {
+            // Nothing listed or chosen: no material to preview or to reselect after it.
+            if (this.lv_item.SelectedIndices.Count == 0)
+            {
+                return;
+            }
             // Kept so the item shown before the preview can be reselected after it.
             int index = this.lv_item.SelectedIndices[0];
             this.printindex = 0;
@@ -691,7 +697,8 @@ namespace Optimizer
             yLocation = 100.0f;
             IsBulk = false;
             printDialog1.Document = this.printBulk;
-            if (printDialog1.ShowDialog() == DialogResult.OK)
+            // The page names the chosen material, so with none chosen nothing is printed.
+            if (this.lv_item.SelectedItems.Count > 0 && printDialog1.ShowDialog() == DialogResult.OK)
             {
                 printBulk.Print();
             }
@@ -728,6 +735,11 @@ namespace Optimizer
         private void btn_printbulk_Click(object sender, EventArgs e)
         {
             removeColor();
+            // Nothing listed or chosen: no material to print or to reselect after the job.
+            if (this.lv_item.SelectedIndices.Count == 0)
+            {
+                return;
+            }
             // Bulk printing changes the selection. The index is kept to reselect this item
             // afterwards.
             int index = this.lv_item.SelectedIndices[0];
