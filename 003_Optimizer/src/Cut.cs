@@ -68,9 +68,9 @@ namespace Optimizer
                         //counttmp用于记录结果中物料信息：防止有相同情况的不同物料
                         info.Counttmp = info.Count;
                         // Counttmp is reset to Count before each run because GetLolist counts it
-                        // down while matching results to orders. The last argument lets the engine
-                        // turn the part.
-                        m_cutEngine.AddPart(info.Wid, info.Len, info.Count, true);
+                        // down while matching results to orders. The last argument, the caller's
+                        // _rotate, says whether the engine may turn the part.
+                        m_cutEngine.AddPart(info.Wid, info.Len, info.Count, _rotate);
                     }
                 }
 
