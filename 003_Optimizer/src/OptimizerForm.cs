@@ -445,6 +445,7 @@ namespace Optimizer
                 ce.GetLinearStockInfo(idx, out len1, out flag);
                 Font font2 = new Font(font1.FontFamily, font1.Size - 2);
                 p = findPanelbyCurrentIndex(printindex);
+                bit.Dispose();
                 bit = new Bitmap(p.Width, p.Height);
                 p.DrawToBitmap(bit, new Rectangle(0, 0, bit.Width, bit.Height));
                 ce.GetLayoutInfo(printindex, out idx, out rescount);
@@ -458,6 +459,7 @@ namespace Optimizer
                     str = string.Format("{0}  型材共需要{1}块，共需要使用 {2} 种方法进行切割。", this.lv_item.SelectedItems[0].Text, ce.UsedLinearStockCount, ce.LayoutCount);
                     e.Graphics.DrawString(str, font3, spenbrush, leftPixle, yLocation, new StringFormat());
                     yLocation = (float)(yLocation + font3.GetHeight(e.Graphics) * 1.5);
+                    font3.Dispose();
                 }
                 if (Count == 0)
                 {
@@ -591,6 +593,7 @@ namespace Optimizer
                     yLocation += 20;
 
                 }
+                font2.Dispose();
                 // Out of room. Stop here so the next page continues this layout from Count.
                 if(Count> lineCount)
                 {
@@ -603,6 +606,9 @@ namespace Optimizer
                 #endregion
 
             }
+            bit.Dispose();
+            spenbrush.Dispose();
+            font1.Dispose();
 
 
             #endregion
