@@ -54,10 +54,11 @@ namespace Optimizer
         [DllImport("gdi32.dll", EntryPoint = "DeleteObject")]
         private static extern bool DeleteObject(System.IntPtr hObject);
 
-        protected Pen fTextPen = new Pen(Color.Black);
-        protected Pen fRectPen = new Pen(Color.Navy);
-        protected SolidBrush fTextBrush = new SolidBrush(Color.Black);
-        protected System.Drawing.Font fFont = new Font("Arial", 8);
+        // The system pens and brushes and one font serve every piece, so no piece makes drawing objects of its own.
+        protected Pen fTextPen = Pens.Black;
+        protected Pen fRectPen = Pens.Navy;
+        protected SolidBrush fTextBrush = (SolidBrush)Brushes.Black;
+        protected static System.Drawing.Font fFont = new Font("Arial", 8);
 
         /// <summary>
         /// Matches the Win32 RECT layout: four ints in Left, Top, Right, Bottom order, as DrawText
@@ -97,11 +98,11 @@ namespace Optimizer
             fIsWaste = aIsWaste;
             if (fIsWaste)
             {
-                fRectBrush = new SolidBrush(Color.Azure);
+                fRectBrush = (SolidBrush)Brushes.Azure;
             }
             else
             {
-                fRectBrush = new SolidBrush(Color.LightBlue);
+                fRectBrush = (SolidBrush)Brushes.LightBlue;
             }
         }
         /// <summary>
