@@ -44,11 +44,12 @@ namespace ExampleCutGLib {
         private const Int32 DT_EXTERNALLEADING = 0x00000200;
         private const Int32 DT_CALCRECT = 0x00000400;
 
-        protected Pen fTextPen = new Pen(Color.Black);
-        protected Pen fRectPen = new Pen(Color.Navy);
-        protected SolidBrush fTextBrush = new SolidBrush(Color.Black);
+        // The system pens and brushes and one font serve every piece, so no piece makes drawing objects of its own.
+        protected Pen fTextPen = Pens.Black;
+        protected Pen fRectPen = Pens.Navy;
+        protected SolidBrush fTextBrush = (SolidBrush)Brushes.Black;
         protected SolidBrush fRectBrush;
-        protected Font fFont = new Font("Arial", 8);
+        protected static Font fFont = new Font("Arial", 8);
 
         protected bool fIsWaste;
         protected double fX;
@@ -60,9 +61,9 @@ namespace ExampleCutGLib {
             // Waste is filled a lighter color than cut pieces; PaintText also uses this brush
             // color as the text background.
             if (fIsWaste) {
-                fRectBrush = new SolidBrush(Color.Azure);
+                fRectBrush = (SolidBrush)Brushes.Azure;
             } else {
-                fRectBrush = new SolidBrush(Color.LightBlue);
+                fRectBrush = (SolidBrush)Brushes.LightBlue;
             }
         }
 
