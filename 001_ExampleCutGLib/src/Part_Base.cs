@@ -44,7 +44,8 @@ namespace ExampleCutGLib {
         private const Int32 DT_EXTERNALLEADING = 0x00000200;
         private const Int32 DT_CALCRECT = 0x00000400;
 
-        // The system pens and brushes and one font serve every piece, so no piece makes drawing objects of its own.
+        // The system pens and brushes and one font serve every piece, so no piece makes drawing
+        // objects of its own.
         protected Pen fTextPen = Pens.Black;
         protected Pen fRectPen = Pens.Navy;
         protected SolidBrush fTextBrush = (SolidBrush)Brushes.Black;

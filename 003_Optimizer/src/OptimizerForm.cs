@@ -89,8 +89,8 @@ namespace Optimizer
             }
             else
             {
-                // With nothing listed the previous material's panels go, so none is left to click, and ce keeps
-                // its previous value.
+                // With nothing listed the previous material's panels go, so none is left to click,
+                // and ce keeps its previous value.
                 foreach (Control c in this.flowLayoutPanel1.Controls.Cast<Control>().ToList())
                 {
                     c.Dispose();
@@ -230,8 +230,8 @@ namespace Optimizer
             Panel p = (Panel)sender;
             this.lstResult1D.Items.Clear();
             int index = -1;
-            // Tag holds the layout index set in setValuetopanel. With the list selection cleared no material is
-            // named, so nothing is listed.
+            // Tag holds the layout index set in setValuetopanel. With the list selection cleared
+            // no material is named, so nothing is listed.
             if (this.lv_item.SelectedItems.Count > 0 && int.TryParse(p.Tag.ToString(), out index))
             {
                 this.lstResult1D.Items.Add(string.Format("此为第 {0} 种方法 ", (index + 1)));
@@ -488,7 +488,8 @@ namespace Optimizer
                 }
                 int tmpcount;
                 int i;
-                // Count is this layout's line count so far, so the lines that fit on this page are added to it.
+                // Count is this layout's line count so far, so the lines that fit on this page are
+                // added to it.
                 lineCount = Count + (e.MarginBounds.Height - yLocation) / font2.GetHeight(e.Graphics);
                 // Two parts per line. Count is 1 after the heading, so line Count starts at part
                 // index (Count-1)*2. For example, Count 3 continues at index 4, the fifth part, on

@@ -54,7 +54,8 @@ namespace Optimizer
         [DllImport("gdi32.dll", EntryPoint = "DeleteObject")]
         private static extern bool DeleteObject(System.IntPtr hObject);
 
-        // The system pens and brushes and one font serve every piece, so no piece makes drawing objects of its own.
+        // The system pens and brushes and one font serve every piece, so no piece makes drawing
+        // objects of its own.
         protected Pen fTextPen = Pens.Black;
         protected Pen fRectPen = Pens.Navy;
         protected SolidBrush fTextBrush = (SolidBrush)Brushes.Black;
