@@ -5,6 +5,7 @@ using static Behind;
 /// <summary>
 /// Issue 3: input, licence, hardware code and Clear through CutEngine. Runs
 /// behind the licence check reach the engine's own ConstraintSolver (private field Manager).
+/// Issue 18: Fraction, FeetInchesFraction and ImperialFormatter, called directly.
 /// </summary>
 public class CoreTests
 {
@@ -152,5 +153,21 @@ public class CoreTests
         engine.AddPart(400, 600, 1, false);
         Assert.Equal("-142427736", Manager(engine).RunCalculation(false));
         Assert.Equal(0, engine.PlacedPartCount);
+    }
+
+    [Fact]
+    public void FeetAndInchesReadAndWriteEveryPart()
+    {
+        Assert.Equal(63.5, new FeetInchesFraction(5, 3, 1, 2).ToDouble());
+        Assert.Equal(-63.5, new FeetInchesFraction(-5, -3, 1, 2).ToDouble());
+        FeetInchesFraction parsed = new FeetInchesFraction();
+        parsed.SetFromText("5'3 1/2\"");
+        Assert.Equal(63.5, parsed.ToDouble());
+        int feet;
+        int inches;
+        int numerator;
+        int denominator;
+        Assert.True(ImperialFormatter.TryParseFeetInches("5'3\"", out feet, out inches, out numerator, out denominator));
+        Assert.Equal(3, inches);
     }
 }

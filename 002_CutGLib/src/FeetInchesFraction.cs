@@ -32,8 +32,9 @@ public sealed class FeetInchesFraction : System.IComparable
 
     public FeetInchesFraction(int feet, int inches, int numerator, int denominator)
     {
-        // Feet are multiplied by 12 but not by the denominator, unlike inches.
-        this.numerator = (numerator + inches * denominator + feet * 12);
+        // Feet and inches are whole inches over the denominator; negative whole inches take the
+        // fraction with their sign, as GetFeet, GetInches and GetRemainder give it back.
+        this.numerator = ((inches + feet * 12 < 0 ? -numerator : numerator) + (inches + feet * 12) * denominator);
         this.denominator = denominator;
     }
 
@@ -74,14 +75,14 @@ public sealed class FeetInchesFraction : System.IComparable
         if (index != -1)
         {
             feetInches = ParseInches(text, 0, index + 1);
-            // Skips the quote and the one separator character after it: for "5' 3 1/2\"" the rest
-            // is "3 1/2\"".
-            index += 2;
+            // Skips the quote and the spaces after it: "5' 3 1/2\"" and "5'3 1/2\"" both leave
+            // "3 1/2\"".
+            index++;
             int restLength = text.Length - index;
 
             if (restLength > 0)
             {
-                text = text.Substring(index, restLength);
+                text = text.Substring(index, restLength).TrimStart();
             }
             else
             {

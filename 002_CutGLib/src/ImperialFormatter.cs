@@ -86,8 +86,9 @@ public sealed class ImperialFormatter
 		char feetMark = singleQuote == -1 ? '\'' : text[singleQuote];
 		char inchMark = doubleQuote == -1 ? '"' : text[doubleQuote];
 		// Parts are taken in the order feet, inches, fraction. A missing part is skipped, and the
-		// parse stops early with true when the parts run out.
-		string[] parts = text.Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries);
+		// parse stops early with true when the parts run out. A space is put after the feet mark,
+		// so "5'3\"" splits as "5' 3\"".
+		string[] parts = text.Replace(feetMark.ToString(), feetMark + " ").Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries);
 		if (parts.Length == 0)
 			return false;
 		#endregion
