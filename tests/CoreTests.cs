@@ -156,6 +156,18 @@ public class CoreTests
     }
 
     [Fact]
+    public void FractionsKeepTheSignTheOrderAndZero()
+    {
+        Fraction parsed = new Fraction();
+        parsed.SetFromText("-2 1/4");
+        Assert.Equal(-2.25, parsed.ToDouble());
+        Assert.Equal(-2.25, new Fraction(-2, 1, 4).ToDouble());
+        parsed.SetFromDecimal(-0.25);
+        Assert.Equal(-0.25, parsed.ToDouble());
+        Assert.Equal(-1, (new Fraction(1, 2) / new Fraction(-1, 1)).GetRemainder());
+    }
+
+    [Fact]
     public void FeetAndInchesReadAndWriteEveryPart()
     {
         Assert.Equal(63.5, new FeetInchesFraction(5, 3, 1, 2).ToDouble());
@@ -163,6 +175,9 @@ public class CoreTests
         FeetInchesFraction parsed = new FeetInchesFraction();
         parsed.SetFromText("5'3 1/2\"");
         Assert.Equal(63.5, parsed.ToDouble());
+        parsed.SetFromText("-3 1/2\"");
+        Assert.Equal(-3.5, parsed.ToDouble());
+        Assert.Equal(-1, (new FeetInchesFraction(1, 2) / new FeetInchesFraction(-1, 1)).GetRemainder());
         int feet;
         int inches;
         int numerator;

@@ -159,8 +159,8 @@ public sealed class FeetInchesFraction : System.IComparable
         }
 
         // Feet-in-inches and inches are folded into one improper fraction of inches: 5' 3 1/2"
-        // gives (60+3)*2+1 = 127 over 2.
-        numerator = ((feetInches + inches) * partDenominator + partNumerator);
+        // gives (60+3)*2+1 = 127 over 2. Negative whole inches take the fraction with their sign.
+        numerator = ((feetInches + inches) * partDenominator + (feetInches + inches < 0 ? -partNumerator : partNumerator));
         denominator = partDenominator;
     }
 
@@ -476,7 +476,7 @@ public sealed class FeetInchesFraction : System.IComparable
         {
             if ((int)((int)(numerator / denominator)) == 0)
             {
-                return numerator % denominator;
+                return numerator % denominator * System.Math.Sign(denominator);
             }
 
             return (int)System.Math.Abs(numerator) % denominator;

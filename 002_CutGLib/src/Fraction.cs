@@ -28,7 +28,7 @@ public sealed class Fraction : System.IComparable
 
     public Fraction(int whole, int numerator, int denominator)
     {
-        this.numerator = (numerator + whole * denominator);
+        this.numerator = ((whole < 0 ? -numerator : numerator) + whole * denominator);
         this.denominator = denominator;
     }
 
@@ -113,8 +113,9 @@ public sealed class Fraction : System.IComparable
             }
         }
 
-        // The whole part is folded into one improper fraction: "2 3/4" gives 2*4+3 = 11 over 4.
-        numerator = (whole * partDenominator + partNumerator);
+        // The whole part is folded into one improper fraction: "2 3/4" gives 2*4+3 = 11 over 4. A
+        // negative whole takes the fraction with its sign: "-2 1/4" gives -2*4-1 = -9 over 4.
+        numerator = (whole * partDenominator + (whole < 0 ? -partNumerator : partNumerator));
         denominator = partDenominator;
     }
 
@@ -201,6 +202,7 @@ public sealed class Fraction : System.IComparable
         }
 
         int whole;
+        bool negative = value < 0;
 
         if (value >= 0)
         {
@@ -218,14 +220,14 @@ public sealed class Fraction : System.IComparable
             ApproximateFraction(value, maxDenominator, ref numerator, ref denominator);
         }
 
-        if (whole >= 0)
+        if (!negative)
         {
             numerator = (int)(numerator + whole * denominator);
             return;
         }
 
-        // For a negative whole the fraction is subtracted: -2.25 with 1/4 gives -2*4-1 = -9 over
-        // 4.
+        // For a negative value the fraction is subtracted: -2.25 with 1/4 gives -2*4-1 = -9 over
+        // 4, and -0.25 gives -1 over 4.
         numerator = (int)(whole * denominator - numerator);
     }
 
@@ -444,8 +446,8 @@ public sealed class Fraction : System.IComparable
     }
 
     /// <summary>
-    /// Returns the fractional numerator. The sign is kept only when the whole part is 0, so the
-    /// sign shows once: -7/4 gives whole -1 and remainder 3.
+    /// Returns the fractional numerator. The value's sign is kept only when the whole part is 0, so
+    /// the sign shows once: -7/4 gives whole -1 and remainder 3, and 1/-2 gives remainder -1.
     /// </summary>
     public int GetRemainder()
     {
@@ -453,7 +455,7 @@ public sealed class Fraction : System.IComparable
         {
             if ((int)((int)(numerator / denominator)) == 0)
             {
-                return numerator % denominator;
+                return numerator % denominator * System.Math.Sign(denominator);
             }
 
             return System.Math.Abs(numerator) % denominator;
