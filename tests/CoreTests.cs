@@ -164,6 +164,9 @@ public class CoreTests
         Assert.Equal(-2.25, new Fraction(-2, 1, 4).ToDouble());
         parsed.SetFromDecimal(-0.25);
         Assert.Equal(-0.25, parsed.ToDouble());
+        Assert.Equal(0, new Fraction(1, 2).CompareTo(new Fraction(2, 4)));
+        Assert.False(new Fraction(1, 2) == null);
+        Assert.True(new Fraction(1, 2) != null);
         Assert.Equal(-1, (new Fraction(1, 2) / new Fraction(-1, 1)).GetRemainder());
     }
 
@@ -177,6 +180,9 @@ public class CoreTests
         Assert.Equal(63.5, parsed.ToDouble());
         parsed.SetFromText("-3 1/2\"");
         Assert.Equal(-3.5, parsed.ToDouble());
+        Assert.Equal(0, new FeetInchesFraction(1, 2).CompareTo(new FeetInchesFraction(2, 4)));
+        Assert.False(new FeetInchesFraction(1, 2) == null);
+        Assert.True(new FeetInchesFraction(1, 2) != null);
         Assert.Equal(-1, (new FeetInchesFraction(1, 2) / new FeetInchesFraction(-1, 1)).GetRemainder());
         int feet;
         int inches;

@@ -181,12 +181,17 @@ public sealed class FeetInchesFraction : System.IComparable
 
     public static bool operator ==(FeetInchesFraction left, FeetInchesFraction right)
     {
+        if ((object)left == null || (object)right == null)
+        {
+            return ((object)left == (object)right);
+        }
+
         return (left.numerator == right.numerator && left.denominator == right.denominator);
     }
 
     public static bool operator !=(FeetInchesFraction left, FeetInchesFraction right)
     {
-        return (left.numerator != right.numerator || !(left.denominator == right.denominator));
+        return !(left == right);
     }
 
     public static FeetInchesFraction operator +(FeetInchesFraction left, FeetInchesFraction right)
@@ -384,7 +389,7 @@ public sealed class FeetInchesFraction : System.IComparable
 
         FeetInchesFraction fraction = (FeetInchesFraction)other;
 
-        if (this == fraction)
+        if (!(this > fraction) && !(this < fraction))
         {
             return 0;
         }

@@ -254,12 +254,17 @@ public sealed class Fraction : System.IComparable
     /// </summary>
     public static bool operator ==(Fraction left, Fraction right)
     {
+        if ((object)left == null || (object)right == null)
+        {
+            return ((object)left == (object)right);
+        }
+
         return (left.numerator == right.numerator && left.denominator == right.denominator);
     }
 
     public static bool operator !=(Fraction left, Fraction right)
     {
-        return (left.numerator != right.numerator || !(left.denominator == right.denominator));
+        return !(left == right);
     }
 
     public static Fraction operator +(Fraction left, Fraction right)
@@ -372,7 +377,7 @@ public sealed class Fraction : System.IComparable
 
         Fraction fraction = (Fraction)other;
 
-        if (this == fraction)
+        if (!(this > fraction) && !(this < fraction))
         {
             return 0;
         }
