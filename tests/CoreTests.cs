@@ -168,6 +168,10 @@ public class CoreTests
         Assert.False(new Fraction(1, 2) == null);
         Assert.True(new Fraction(1, 2) != null);
         Assert.Equal(-1, (new Fraction(1, 2) / new Fraction(-1, 1)).GetRemainder());
+        Assert.Equal(0.5, (new Fraction() + new Fraction(1, 2)).ToDouble());
+        Fraction zero = new Fraction(0, 0);
+        zero.Reduce();
+        Assert.Equal(0, zero.GetNumerator());
     }
 
     [Fact]
@@ -184,6 +188,10 @@ public class CoreTests
         Assert.False(new FeetInchesFraction(1, 2) == null);
         Assert.True(new FeetInchesFraction(1, 2) != null);
         Assert.Equal(-1, (new FeetInchesFraction(1, 2) / new FeetInchesFraction(-1, 1)).GetRemainder());
+        Assert.Equal(0.5, (new FeetInchesFraction() + new FeetInchesFraction(1, 2)).ToDouble());
+        FeetInchesFraction zero = new FeetInchesFraction(0, 0);
+        zero.Reduce();
+        Assert.Equal(0, zero.GetNumerator());
         int feet;
         int inches;
         int numerator;

@@ -21,7 +21,7 @@ public sealed class FeetInchesFraction : System.IComparable
     public FeetInchesFraction()
     {
         numerator = 0;
-        denominator = 0;
+        denominator = 1;
     }
 
     public FeetInchesFraction(int numerator, int denominator)
@@ -410,7 +410,7 @@ public sealed class FeetInchesFraction : System.IComparable
             denominator /= divisor;
             numerator /= divisor;
         }
-        else
+        else if (numerator != 0)
         {
             denominator = 1;
             numerator = 1;
@@ -425,7 +425,7 @@ public sealed class FeetInchesFraction : System.IComparable
     public void SetZero()
     {
         numerator = 0;
-        denominator = 0;
+        denominator = 1;
     }
 
     public string ToSlashString()

@@ -17,7 +17,7 @@ public sealed class Fraction : System.IComparable
     public Fraction()
     {
         numerator = 0;
-        denominator = 0;
+        denominator = 1;
     }
 
     public Fraction(int numerator, int denominator)
@@ -392,15 +392,15 @@ public sealed class Fraction : System.IComparable
 
     public void Reduce()
     {
-        // When numerator equals denominator the value is set straight to 1/1, which also covers
-        // 0/0.
+        // When numerator equals denominator the value is set straight to 1/1; 0/0 (zero) is left
+        // as it is.
         if (denominator != numerator)
         {
             int divisor = Distance.GreatestCommonDivisor(denominator, numerator);
             denominator /= divisor;
             numerator /= divisor;
         }
-        else
+        else if (numerator != 0)
         {
             denominator = 1;
             numerator = 1;
@@ -415,7 +415,7 @@ public sealed class Fraction : System.IComparable
     public void SetZero()
     {
         numerator = 0;
-        denominator = 0;
+        denominator = 1;
     }
 
     public string ToSlashString()
