@@ -192,6 +192,7 @@ public class CoreTests
         FeetInchesFraction zero = new FeetInchesFraction(0, 0);
         zero.Reduce();
         Assert.Equal(0, zero.GetNumerator());
+        Assert.Equal("10 1/2", ImperialFormatter.Format(10.5));
         int feet;
         int inches;
         int numerator;

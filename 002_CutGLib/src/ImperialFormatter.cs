@@ -142,6 +142,8 @@ public sealed class ImperialFormatter
 		}
 		if (numerator > 0 && denominator > 0)
 		{
+			if (inches > 0)
+				builder.Append(' ');
 			builder.Append(numerator);
 			builder.Append('/');
 			builder.Append(denominator);
