@@ -275,4 +275,21 @@ public class LinearTests
         partitioner.Compute();
         Assert.Equal(bound, partitioner.GetResult());
     }
+
+    [Theory]
+    [InlineData(4, new[] { 350, 328, 324, 304, 283, 256, 201, 194, 183, 151, 151 })]
+    public void WordWrapperPacksEveryPieceInTheFewestBars(int bars, int[] sizes)
+    {
+        // The search, limited to 10 backtracks, reaches 4 bars of 715 through the greedy passes that finish a
+        // nested reduction over the pieces it leaves free.
+        SolutionState state = new SolutionState(715);
+        foreach (int size in sizes)
+            state.Add(size);
+        state.BeginSearch();
+        new WordWrapper { workspace = state }.Run();
+        Assert.Equal(bars, state.BinCount());
+        Assert.Equal(0, state.Unassigned());
+        for (int bar = 0; bar < bars; bar++)
+            Assert.True(state.BinLoads().GetItem(bar) <= 715);
+    }
 }

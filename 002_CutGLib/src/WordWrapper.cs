@@ -1786,7 +1786,7 @@ public sealed partial class WordWrapper : SolverBase2
 						}
 						// Items fixed by the nested reduction are written into assignment and
 						// chained from chainHeads[item], so undoing item also undoes them.
-						this.BuildSubproblem(weights, residuals, subCount, subWeights, subItems, ref binsUsed, assignment, subBins, subMap, item, chainHeads, fixedLinks);
+						this.BuildSubproblem(weights, residuals, ref subCount, subWeights, subItems, ref binsUsed, assignment, subBins, subMap, item, chainHeads, fixedLinks);
 						smallest = subWeights.afi(subCount);
 					}
 					else
@@ -1910,7 +1910,7 @@ public sealed partial class WordWrapper : SolverBase2
 	/// nothing was fixed, the method returns after compacting, with no chain and binsUsed
 	/// unchanged.
 	/// </summary>
-	private void BuildSubproblem(LengthTable weights, LengthTable residuals, int subCount, LengthTable subWeights, LengthTable subItems, ref int binsUsed, LengthTable assignment, int subBins, LengthTable subMap, int item, LengthTable chainHeads, LengthTable fixedLinks)
+	private void BuildSubproblem(LengthTable weights, LengthTable residuals, ref int subCount, LengthTable subWeights, LengthTable subItems, ref int binsUsed, LengthTable assignment, int subBins, LengthTable subMap, int item, LengthTable chainHeads, LengthTable fixedLinks)
 	{
 		int start = binsUsed + 1;
 		int count = 0;
