@@ -1753,6 +1753,7 @@ public sealed partial class WordWrapper : SolverBase2
 						}
 						if (subTotal < bestCount)
 						{
+							bestCount = subTotal;
 							i = 1;
 							for (; i <= itemCount; i++)
 							{
