@@ -1687,7 +1687,7 @@ public sealed partial class WordWrapper : SolverBase2
 								skipBin = true;
 								break;
 							}
-							if (fixedLinks.afi(prior) <= 0 && weights.afi(prior) > weights.afi(other))
+							if (fixedLinks.afi(prior) == 0 && weights.afi(prior) > weights.afi(other))
 							{
 								break;
 							}
