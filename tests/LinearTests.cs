@@ -278,10 +278,11 @@ public class LinearTests
 
     [Theory]
     [InlineData(4, new[] { 350, 328, 324, 304, 283, 256, 201, 194, 183, 151, 151 })]
+    [InlineData(1, new[] { 350 })]
     public void WordWrapperPacksEveryPieceInTheFewestBars(int bars, int[] sizes)
     {
-        // The search, limited to 10 backtracks, reaches 4 bars of 715 through the greedy passes that finish a
-        // nested reduction over the pieces it leaves free.
+        // The search, limited to 10 backtracks, reaches 4 bars of 715 for the eleven pieces through the greedy
+        // passes that finish a nested reduction over the pieces it leaves free; a single piece takes one bar.
         SolutionState state = new SolutionState(715);
         foreach (int size in sizes)
             state.Add(size);

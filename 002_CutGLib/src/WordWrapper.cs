@@ -2020,8 +2020,8 @@ public sealed partial class WordWrapper : SolverBase2
 	/// <summary>
 	/// When the largest item and the item at 90% of the order together stay under capacity, first
 	/// fit and the three bounds are tried first. The reduction and search run only if first fit
-	/// does not meet the bound. Example: 20 items put the probe at item 18. Otherwise only the
-	/// total weight is summed, and the reduction runs at once.
+	/// does not meet the bound. Example: 20 items put the probe at item 18, and a single item at
+	/// item 1. Otherwise only the total weight is summed, and the reduction runs at once.
 	/// </summary>
 	private void Solve(int itemCount, LengthTable weights, ref int binCount, LengthTable itemBins, int backtrackLimit, ref int lowerBound, LengthTable reducedWeights, LengthTable reducedBins, LengthTable subWork, LengthTable subResiduals, LengthTable subForced, LengthTable assignment, LengthTable residuals, LengthTable subWeights, LengthTable subItems, LengthTable chainHeads, LengthTable fixedLinks, LengthTable subMap, LengthTable lastItems, LengthTable closers, LengthTable subStages)
 	{
@@ -2029,7 +2029,7 @@ public sealed partial class WordWrapper : SolverBase2
 		int i;
 		int totalWeight;
 		int lower = 0;
-		int probeIndex = 9 * itemCount / 10;
+		int probeIndex = System.Math.Max(1, 9 * itemCount / 10);
 		bool search = true;
 		if (weights.afi(1) + weights.afi(probeIndex) < this.capacity)
 		{
