@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Reflection;
 using CutGLib;
 using Xunit;
@@ -287,7 +288,12 @@ public class LinearTests
         foreach (int size in sizes)
             state.Add(size);
         state.BeginSearch();
-        new WordWrapper { workspace = state }.Run();
+        WordWrapper wrapper = new WordWrapper { workspace = state };
+        wrapper.SetTimeLimit(5000);
+        Stopwatch watch = Stopwatch.StartNew();
+        wrapper.Run();
+        // One pass solves it, so Run ends long before the time limit.
+        Assert.True(watch.ElapsedMilliseconds < 2500);
         Assert.Equal(bars, state.BinCount());
         Assert.Equal(0, state.Unassigned());
         for (int bar = 0; bar < bars; bar++)

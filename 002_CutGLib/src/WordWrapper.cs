@@ -2176,6 +2176,8 @@ public sealed partial class WordWrapper : SolverBase2
 
 	protected override void Step()
 	{
+		// Solve runs to the end, so one Step is the whole run.
+		isRunning = false;
 		this.capacity = workspace.bwc();
 		this.lowerBound = 0;
 		// The tables must exist before LoadLengths writes into lengths.
