@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Reflection;
 using CutGLib;
 using Xunit;
@@ -288,5 +289,28 @@ public class LinearTests
         BoundEstimator estimator = new BoundEstimator { State = state };
         estimator.Compute();
         Assert.Equal(2, estimator.GetBound());
+    }
+
+    [Theory]
+    [InlineData(4, new[] { 350, 328, 324, 304, 283, 256, 201, 194, 183, 151, 151 })]
+    [InlineData(1, new[] { 350 })]
+    public void WordWrapperPacksEveryPieceInTheFewestBars(int bars, int[] sizes)
+    {
+        // The search, limited to 10 backtracks, reaches 4 bars of 715 for the eleven pieces through the greedy
+        // passes that finish a nested reduction over the pieces it leaves free; a single piece takes one bar.
+        SolutionState state = new SolutionState(715);
+        foreach (int size in sizes)
+            state.Add(size);
+        state.BeginSearch();
+        WordWrapper wrapper = new WordWrapper { workspace = state };
+        wrapper.SetTimeLimit(5000);
+        Stopwatch watch = Stopwatch.StartNew();
+        wrapper.Run();
+        // One pass solves it, so Run ends long before the time limit.
+        Assert.True(watch.ElapsedMilliseconds < 2500);
+        Assert.Equal(bars, state.BinCount());
+        Assert.Equal(0, state.Unassigned());
+        for (int bar = 0; bar < bars; bar++)
+            Assert.True(state.BinLoads().GetItem(bar) <= 715);
     }
 }

@@ -1687,7 +1687,7 @@ public sealed partial class WordWrapper : SolverBase2
 								skipBin = true;
 								break;
 							}
-							if (fixedLinks.afi(prior) <= 0 && weights.afi(prior) > weights.afi(other))
+							if (fixedLinks.afi(prior) == 0 && weights.afi(prior) > weights.afi(other))
 							{
 								break;
 							}
@@ -1753,6 +1753,7 @@ public sealed partial class WordWrapper : SolverBase2
 						}
 						if (subTotal < bestCount)
 						{
+							bestCount = subTotal;
 							i = 1;
 							for (; i <= itemCount; i++)
 							{
@@ -1786,7 +1787,7 @@ public sealed partial class WordWrapper : SolverBase2
 						}
 						// Items fixed by the nested reduction are written into assignment and
 						// chained from chainHeads[item], so undoing item also undoes them.
-						this.BuildSubproblem(weights, residuals, subCount, subWeights, subItems, ref binsUsed, assignment, subBins, subMap, item, chainHeads, fixedLinks);
+						this.BuildSubproblem(weights, residuals, ref subCount, subWeights, subItems, ref binsUsed, assignment, subBins, subMap, item, chainHeads, fixedLinks);
 						smallest = subWeights.afi(subCount);
 					}
 					else
@@ -1910,7 +1911,7 @@ public sealed partial class WordWrapper : SolverBase2
 	/// nothing was fixed, the method returns after compacting, with no chain and binsUsed
 	/// unchanged.
 	/// </summary>
-	private void BuildSubproblem(LengthTable weights, LengthTable residuals, int subCount, LengthTable subWeights, LengthTable subItems, ref int binsUsed, LengthTable assignment, int subBins, LengthTable subMap, int item, LengthTable chainHeads, LengthTable fixedLinks)
+	private void BuildSubproblem(LengthTable weights, LengthTable residuals, ref int subCount, LengthTable subWeights, LengthTable subItems, ref int binsUsed, LengthTable assignment, int subBins, LengthTable subMap, int item, LengthTable chainHeads, LengthTable fixedLinks)
 	{
 		int start = binsUsed + 1;
 		int count = 0;
@@ -2019,8 +2020,8 @@ public sealed partial class WordWrapper : SolverBase2
 	/// <summary>
 	/// When the largest item and the item at 90% of the order together stay under capacity, first
 	/// fit and the three bounds are tried first. The reduction and search run only if first fit
-	/// does not meet the bound. Example: 20 items put the probe at item 18. Otherwise only the
-	/// total weight is summed, and the reduction runs at once.
+	/// does not meet the bound. Example: 20 items put the probe at item 18, and a single item at
+	/// item 1. Otherwise only the total weight is summed, and the reduction runs at once.
 	/// </summary>
 	private void Solve(int itemCount, LengthTable weights, ref int binCount, LengthTable itemBins, int backtrackLimit, ref int lowerBound, LengthTable reducedWeights, LengthTable reducedBins, LengthTable subWork, LengthTable subResiduals, LengthTable subForced, LengthTable assignment, LengthTable residuals, LengthTable subWeights, LengthTable subItems, LengthTable chainHeads, LengthTable fixedLinks, LengthTable subMap, LengthTable lastItems, LengthTable closers, LengthTable subStages)
 	{
@@ -2028,7 +2029,7 @@ public sealed partial class WordWrapper : SolverBase2
 		int i;
 		int totalWeight;
 		int lower = 0;
-		int probeIndex = 9 * itemCount / 10;
+		int probeIndex = System.Math.Max(1, 9 * itemCount / 10);
 		bool search = true;
 		if (weights.afi(1) + weights.afi(probeIndex) < this.capacity)
 		{
@@ -2175,6 +2176,8 @@ public sealed partial class WordWrapper : SolverBase2
 
 	protected override void Step()
 	{
+		// Solve runs to the end, so one Step is the whole run.
+		isRunning = false;
 		this.capacity = workspace.bwc();
 		this.lowerBound = 0;
 		// The tables must exist before LoadLengths writes into lengths.
