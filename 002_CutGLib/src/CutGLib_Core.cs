@@ -183,7 +183,7 @@ public sealed class SortableItemList
     }
 }
 [ComVisibleAttribute(false)]
-public sealed class ScanProcessor : SolverBase2
+public sealed class ScanProcessor : WorkspaceSearch
 {
     public ScanProcessor()
     {

@@ -14,7 +14,7 @@ public class NestingSolver : NestingBase
     /// <summary>
     /// Shared by FindPacking and CollectStrips, and its workspace is replaced on each run.
     /// </summary>
-    private SolverBase2 search = new PathSearch();
+    private WorkspaceSearch search = new PathSearch();
     private TreeWalker walker = new TreeWalker();
     private IntList groupFirstItem = new IntList();
     protected BucketMap graph = new BucketMap();

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// lowerBound.
 /// </summary>
 [System.Runtime.InteropServices.ComVisible(false)]
-public sealed class PathSearch : SolverBase2
+public sealed class PathSearch : WorkspaceSearch
 {
     private WeightComparer comparer;
     private int lowerBound;

@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 
 [ComVisibleAttribute(false)]
-public sealed class Rescanner : SolverBase2 
+public sealed class Rescanner : WorkspaceSearch 
 {
   public Rescanner()
   {

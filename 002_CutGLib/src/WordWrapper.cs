@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 
 [ComVisible(false)]
-public sealed partial class WordWrapper : SolverBase2
+public sealed partial class WordWrapper : WorkspaceSearch
 {
 	private sealed partial class LengthTable
 	{

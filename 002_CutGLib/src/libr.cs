@@ -41,7 +41,7 @@ public sealed class ProfileFour : PresetBase
 
 [DefaultMember("Item")]
 [ComVisible(false)]
-public abstract class SolverBase2 : SearchBase
+public abstract class WorkspaceSearch : SearchBase
 {
     private int elapsedMs;
     private long startTicks;
@@ -50,7 +50,7 @@ public abstract class SolverBase2 : SearchBase
     private int timeLimit = 2000;
     protected bool isRunning = true;
 
-    protected SolverBase2()
+    protected WorkspaceSearch()
     {
     }
 
@@ -148,7 +148,7 @@ public sealed class PairDistanceSearch
 }
 
 [ComVisible(false)]
-public sealed class PathAugmenter : SolverBase2
+public sealed class PathAugmenter : WorkspaceSearch
 {
     public PathAugmenter()
     {
