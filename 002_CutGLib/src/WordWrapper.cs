@@ -87,7 +87,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		i = 0;
 		while (i < workspace.bux().Count())
 		{
-			lengths.afi(i + 1, workspace.bux().GetItem(order.GetItem(i)));
+			lengths.SetItem(i + 1, workspace.bux().GetItem(order.GetItem(i)));
 			i++;
 		}
 	}
@@ -132,7 +132,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		while (low <= high)
 		{
 			middle = low + high >> 1;
-			if (weights.afi(middle) > limit)
+			if (weights.GetItem(middle) > limit)
 			{
 				low = middle + 1;
 			}
@@ -142,7 +142,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			}
 		}
 		int result;
-		if (weights.afi(middle) > limit)
+		if (weights.GetItem(middle) > limit)
 		{
 			result = middle;
 		}
@@ -165,14 +165,14 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		int bound = 0;
 		int start = 2;
 		int perBin = 0;
-		int previousPerBin = this.capacity / weights.afi(1);
+		int previousPerBin = this.capacity / weights.GetItem(1);
 		int index = start;
 		while (index <= count)
 		{
 			index = start;
 			while (index <= count)
 			{
-				perBin = this.capacity / weights.afi(index);
+				perBin = this.capacity / weights.GetItem(index);
 				if (perBin > previousPerBin)
 				{
 					index = -index;
@@ -228,22 +228,22 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		{
 			int firstSmall = large + 1;
 			int smallCount = count - large;
-			int room = this.capacity - weights.afi(large);
+			int room = this.capacity - weights.GetItem(large);
 			int index = large;
 			int position = firstSmall;
 			int matched = 0;
 			while (position <= count)
 			{
-				int weight = weights.afi(position);
+				int weight = weights.GetItem(position);
 				while (position <= count)
 				{
-					if (weights.afi(position) < weight)
+					if (weights.GetItem(position) < weight)
 					{
 						break;
 					}
 					position++;
 				}
-				int current = weights.afi(position - 1);
+				int current = weights.GetItem(position - 1);
 				int limit = this.capacity - current;
 				int groupSize = position - firstSmall;
 				while (index >= 1)
@@ -253,7 +253,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 						matched = large;
 						break;
 					}
-					if (weights.afi(index) > limit)
+					if (weights.GetItem(index) > limit)
 					{
 						matched = large - index;
 						break;
@@ -289,7 +289,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 	private int LowerBound(int count, LengthTable weights)
 	{
 		int result;
-		if (weights.afi(1) <= workspace.bwc() / 2)
+		if (weights.GetItem(1) <= workspace.bwc() / 2)
 		{
 			result = this.LowerBoundSmall(count, weights);
 		}
@@ -309,29 +309,29 @@ public sealed partial class WordWrapper : WorkspaceSearch
 	private void FirstFitDecreasing(int itemCount, LengthTable weights, ref int binCount, LengthTable residuals, LengthTable itemBins, LengthTable lastItems, LengthTable closers)
 	{
 		binCount = 1;
-		residuals.afi(1, this.capacity - weights.afi(1));
-		itemBins.afi(1, 1);
-		lastItems.afi(1, 1);
-		closers.afi(1, itemCount + 1);
+		residuals.SetItem(1, this.capacity - weights.GetItem(1));
+		itemBins.SetItem(1, 1);
+		lastItems.SetItem(1, 1);
+		closers.SetItem(1, itemCount + 1);
 		int item = 2;
 		while (item <= itemCount)
 		{
-			int weight = weights.afi(item);
+			int weight = weights.GetItem(item);
 			int bin = 1;
 			while (bin <= binCount)
 			{
-				if (weight <= residuals.afi(bin))
+				if (weight <= residuals.GetItem(bin))
 				{
-					residuals.afi(bin, residuals.afi(bin) - weight);
-					itemBins.afi(item, bin);
-					if (residuals.afi(bin) < weights.afi(itemCount))
+					residuals.SetItem(bin, residuals.GetItem(bin) - weight);
+					itemBins.SetItem(item, bin);
+					if (residuals.GetItem(bin) < weights.GetItem(itemCount))
 					{
-						closers.afi(bin, lastItems.afi(bin));
-						lastItems.afi(bin, item);
+						closers.SetItem(bin, lastItems.GetItem(bin));
+						lastItems.SetItem(bin, item);
 					}
 					else
 					{
-						lastItems.afi(bin, item);
+						lastItems.SetItem(bin, item);
 					}
 					bin = -bin;
 					break;
@@ -341,10 +341,10 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			if (bin > 0)
 			{
 				binCount++;
-				residuals.afi(binCount, this.capacity - weight);
-				itemBins.afi(item, binCount);
-				lastItems.afi(binCount, item);
-				closers.afi(binCount, itemCount + 1);
+				residuals.SetItem(binCount, this.capacity - weight);
+				itemBins.SetItem(item, binCount);
+				lastItems.SetItem(binCount, item);
+				closers.SetItem(binCount, itemCount + 1);
 			}
 			item++;
 		}
@@ -360,17 +360,17 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		int bin = 1;
 		while (bin <= binCount)
 		{
-			residuals.afi(bin, initialResiduals.afi(bin));
+			residuals.SetItem(bin, initialResiduals.GetItem(bin));
 			bin++;
 		}
 		for (int item = 1; item <= itemCount; item++)
 		{
-			int weight = weights.afi(item);
+			int weight = weights.GetItem(item);
 			int bestRoom = this.capacity;
 			bin = 1;
 			while (bin <= binCount)
 			{
-				int room = residuals.afi(bin) - weight;
+				int room = residuals.GetItem(bin) - weight;
 				if (room >= 0 && room < bestRoom)
 				{
 					bestRoom = room;
@@ -381,13 +381,13 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			if (bestRoom >= this.capacity)
 			{
 				binCount++;
-				residuals.afi(binCount, this.capacity - weight);
-				itemBins.afi(item, binCount);
+				residuals.SetItem(binCount, this.capacity - weight);
+				itemBins.SetItem(item, binCount);
 			}
 			else
 			{
-				residuals.afi(bestBin, residuals.afi(bestBin) - weight);
-				itemBins.afi(item, bestBin);
+				residuals.SetItem(bestBin, residuals.GetItem(bestBin) - weight);
+				itemBins.SetItem(item, bestBin);
 			}
 		}
 	}
@@ -403,7 +403,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		int item = 1;
 		while (item <= binCount)
 		{
-			residuals.afi(item, initialResiduals.afi(item));
+			residuals.SetItem(item, initialResiduals.GetItem(item));
 			item++;
 		}
 		int start = 1;
@@ -415,8 +415,8 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			while (bin <= minimumBins)
 			{
 				item++;
-				residuals.afi(bin, this.capacity - weights.afi(item));
-				itemBins.afi(item, bin);
+				residuals.SetItem(bin, this.capacity - weights.GetItem(item));
+				itemBins.SetItem(item, bin);
 				bin++;
 			}
 			binCount = minimumBins;
@@ -429,11 +429,11 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		item = start;
 		while (item <= itemCount)
 		{
-			int weight = weights.afi(item);
+			int weight = weights.GetItem(item);
 			int largestRoom = -1;
 			for (int bin = 1; bin <= binCount; bin++)
 			{
-				int room = residuals.afi(bin) - weight;
+				int room = residuals.GetItem(bin) - weight;
 				if (room >= 0 && room > largestRoom)
 				{
 					largestRoom = room;
@@ -443,13 +443,13 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			if (largestRoom < 0)
 			{
 				binCount++;
-				residuals.afi(binCount, this.capacity - weight);
-				itemBins.afi(item, binCount);
+				residuals.SetItem(binCount, this.capacity - weight);
+				itemBins.SetItem(item, binCount);
 			}
 			else
 			{
-				residuals.afi(bestBin, residuals.afi(bestBin) - weight);
-				itemBins.afi(item, bestBin);
+				residuals.SetItem(bestBin, residuals.GetItem(bestBin) - weight);
+				itemBins.SetItem(item, bestBin);
 			}
 			item++;
 		}
@@ -469,20 +469,20 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		int index = itemCount;
 		// Scans from the end because the table is non-increasing, so the last free item is the
 		// smallest one.
-		while (fixedLinks.afi(index) != 0)
+		while (fixedLinks.GetItem(index) != 0)
 		{
 			index--;
 		}
-		int smallest = weights.afi(index);
+		int smallest = weights.GetItem(index);
 		int freeWeight = totalWeight;
 		int closed = 0;
 		int bin = 1;
 		while (bin <= binsUsed)
 		{
-			subItems.afi(bin, bin);
-			if (residuals.afi(bin) < smallest)
+			subItems.SetItem(bin, bin);
+			if (residuals.GetItem(bin) < smallest)
 			{
-				freeWeight -= this.capacity - residuals.afi(bin);
+				freeWeight -= this.capacity - residuals.GetItem(bin);
 				closed++;
 			}
 			bin++;
@@ -494,8 +494,8 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			index = 1;
 			while (index <= binsUsed)
 			{
-				int sortedBin = subItems.afi(index);
-				subWeights.afi(index, this.capacity - residuals.afi(sortedBin));
+				int sortedBin = subItems.GetItem(index);
+				subWeights.SetItem(index, this.capacity - residuals.GetItem(sortedBin));
 				index++;
 			}
 			int start = item + 1;
@@ -503,11 +503,11 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			index = start;
 			while (index <= itemCount)
 			{
-				if (fixedLinks.afi(index) == 0)
+				if (fixedLinks.GetItem(index) == 0)
 				{
 					subCount++;
-					subWeights.afi(subCount, weights.afi(index));
-					subItems.afi(subCount, index);
+					subWeights.SetItem(subCount, weights.GetItem(index));
+					subItems.SetItem(subCount, index);
 				}
 				index++;
 			}
@@ -525,25 +525,25 @@ public sealed partial class WordWrapper : WorkspaceSearch
 	/// </summary>
 	private void SortBins(int count, LengthTable residuals, LengthTable binOrder)
 	{
-		this.sortKeys.SetCount(residuals.afi());
+		this.sortKeys.SetCount(residuals.Count());
 		int index = 1;
-		while (index <= residuals.afi())
+		while (index <= residuals.Count())
 		{
-			this.sortKeys.SetItem(index - 1, residuals.afi(index));
+			this.sortKeys.SetItem(index - 1, residuals.GetItem(index));
 			index++;
 		}
 		this.sortIndices.SetCount(count);
 		index = 1;
 		while (index <= count)
 		{
-			this.sortIndices.SetItem(index - 1, binOrder.afi(index) - 1);
+			this.sortIndices.SetItem(index - 1, binOrder.GetItem(index) - 1);
 			index++;
 		}
 		this.sortKeys.SortByIndexOrder(this.sortIndices, true);
 		index = 1;
 		while (index <= count)
 		{
-			binOrder.afi(index, this.sortIndices.GetItem(index - 1) + 1);
+			binOrder.SetItem(index, this.sortIndices.GetItem(index - 1) + 1);
 			index++;
 		}
 	}
@@ -557,13 +557,13 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		int index = 1;
 		while (index <= itemCount)
 		{
-			bestAssignment.afi(index, assignment.afi(index));
+			bestAssignment.SetItem(index, assignment.GetItem(index));
 			index++;
 		}
 		index = 1;
 		while (index <= subCount)
 		{
-			bestAssignment.afi(subMap.afi(index), subAssignment.afi(index));
+			bestAssignment.SetItem(subMap.GetItem(index), subAssignment.GetItem(index));
 			index++;
 		}
 		bestCount = count;
@@ -575,11 +575,11 @@ public sealed partial class WordWrapper : WorkspaceSearch
 	/// </summary>
 	private void Unlink(int item, int bin, ref int first, LengthTable next, ref int last, LengthTable previous)
 	{
-		int after = next.afi(item);
-		int before = previous.afi(item);
+		int after = next.GetItem(item);
+		int before = previous.GetItem(item);
 		if (after > 0)
 		{
-			previous.afi(after, before);
+			previous.SetItem(after, before);
 		}
 		else
 		{
@@ -587,13 +587,13 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		}
 		if (before > 0)
 		{
-			next.afi(before, after);
+			next.SetItem(before, after);
 		}
 		else
 		{
 			first = after;
 		}
-		next.afi(item, bin);
+		next.SetItem(item, bin);
 	}
 
 	/// <summary>
@@ -657,14 +657,14 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		current = 1;
 		for (; current <= baseBins; current++)
 		{
-			residuals.afi(current, 0);
+			residuals.SetItem(current, 0);
 		}
 		current = 1;
 		for (; current <= itemCount; current++)
 		{
-			next.afi(current, current + 1);
-			previous.afi(current, current - 1);
-			stages.afi(current, 0);
+			next.SetItem(current, current + 1);
+			previous.SetItem(current, current - 1);
+			stages.SetItem(current, 0);
 		}
 		int stage = 0;
 		int completedStage = -1;
@@ -674,7 +674,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		int last = itemCount;
 		binCount = baseBins;
 		remainingCount = itemCount;
-		next.afi(itemCount, 0);
+		next.SetItem(itemCount, 0);
 		int lastBin = baseBins;
 		// With two or fewer items the rules are skipped and the pack-rest step places them
 		// directly.
@@ -690,12 +690,12 @@ public sealed partial class WordWrapper : WorkspaceSearch
 				partner = last;
 				while (true)
 				{
-					space = this.capacity - weights.afi(current);
-					following = next.afi(current);
+					space = this.capacity - weights.GetItem(current);
+					following = next.GetItem(current);
 					int action = SkipItem;
 					// Not even the smallest remaining item fits beside current, so current gets a
 					// bin of its own.
-					if (weights.afi(last) > space)
+					if (weights.GetItem(last) > space)
 					{
 						action = PackSingle;
 					}
@@ -712,49 +712,49 @@ public sealed partial class WordWrapper : WorkspaceSearch
 							{
 								break;
 							}
-							if (weights.afi(probe) > space)
+							if (weights.GetItem(probe) > space)
 							{
 								blocked = true;
 								break;
 							}
-							probe = previous.afi(probe);
+							probe = previous.GetItem(probe);
 						}
 						bool dominated = false;
 						if (!blocked && current != first)
 						{
-							previousItem = previous.afi(current);
-							if (weights.afi(previousItem) <= space)
+							previousItem = previous.GetItem(current);
+							if (weights.GetItem(previousItem) <= space)
 							{
-								partner = next.afi(probe);
+								partner = next.GetItem(probe);
 								dominated = true;
 							}
 						}
 						if (!dominated)
 						{
-							partner = next.afi(probe);
+							partner = next.GetItem(probe);
 							action = PackPair;
 							// When the partner fills the bin exactly, the pair is packed and
 							// larger groups are not tried.
-							if (weights.afi(partner) != space)
+							if (weights.GetItem(partner) != space)
 							{
-								secondLast = previous.afi(last);
-								if (weights.afi(last) + weights.afi(secondLast) <= space && current != secondLast)
+								secondLast = previous.GetItem(last);
+								if (weights.GetItem(last) + weights.GetItem(secondLast) <= space && current != secondLast)
 								{
 									third = last;
-									thirdLast = previous.afi(secondLast);
+									thirdLast = previous.GetItem(secondLast);
 									action = PackTriple;
 									bool tryLarger = false;
 									if (thirdLast != current)
 									{
-										if (weights.afi(last) + weights.afi(thirdLast) <= space)
+										if (weights.GetItem(last) + weights.GetItem(thirdLast) <= space)
 										{
 											tryLarger = true;
 										}
-										else if (weights.afi(partner) >= weights.afi(last) + weights.afi(secondLast))
+										else if (weights.GetItem(partner) >= weights.GetItem(last) + weights.GetItem(secondLast))
 										{
 											action = PackPair;
 										}
-										else if (weights.afi(partner) != weights.afi(secondLast))
+										else if (weights.GetItem(partner) != weights.GetItem(secondLast))
 										{
 											action = SkipItem;
 										}
@@ -763,97 +763,97 @@ public sealed partial class WordWrapper : WorkspaceSearch
 									{
 										quadSum = 0;
 										bool searchPairs = true;
-										if (weights.afi(last) + weights.afi(secondLast) + weights.afi(thirdLast) <= space)
+										if (weights.GetItem(last) + weights.GetItem(secondLast) + weights.GetItem(thirdLast) <= space)
 										{
 											searchPairs = false;
 											action = PackQuad;
-											fourth = previous.afi(thirdLast);
+											fourth = previous.GetItem(thirdLast);
 											// If a larger fourth item still fits with the two
 											// smallest, the main rules stop and only the
 											// exact-pair pass below runs.
 											if (fourth != current)
 											{
-												if (weights.afi(last) + weights.afi(secondLast) + weights.afi(fourth) <= space)
+												if (weights.GetItem(last) + weights.GetItem(secondLast) + weights.GetItem(fourth) <= space)
 												{
 													action = PairPhase;
 												}
-												else if (weights.afi(partner) != weights.afi(thirdLast))
+												else if (weights.GetItem(partner) != weights.GetItem(thirdLast))
 												{
-													quadSum = weights.afi(last) + weights.afi(secondLast) + weights.afi(thirdLast);
+													quadSum = weights.GetItem(last) + weights.GetItem(secondLast) + weights.GetItem(thirdLast);
 													searchPairs = true;
 												}
 											}
 										}
 										if (searchPairs)
 										{
-											low = previous.afi(partner);
+											low = previous.GetItem(partner);
 											high = last;
 											bestPair = 0;
 											bool skipped = false;
 											while (true)
 											{
-												limit = previous.afi(high);
+												limit = previous.GetItem(high);
 												if (low >= limit)
 												{
 													break;
 												}
 												probe = low;
-												highRoom = space - weights.afi(high);
+												highRoom = space - weights.GetItem(high);
 												bool exhausted = false;
 												do
 												{
-													probe = next.afi(probe);
+													probe = next.GetItem(probe);
 													if (probe >= high)
 													{
 														exhausted = true;
 														break;
 													}
 												}
-												while (weights.afi(probe) > highRoom);
+												while (weights.GetItem(probe) > highRoom);
 												if (exhausted)
 												{
 													break;
 												}
 												low = probe;
 												probe = high;
-												lowRoom = space - weights.afi(low);
+												lowRoom = space - weights.GetItem(low);
 												do
 												{
-													probe = previous.afi(probe);
+													probe = previous.GetItem(probe);
 												}
-												while (probe > low && weights.afi(probe) <= lowRoom);
-												high = next.afi(probe);
-												if (weights.afi(low) + weights.afi(high) > bestPair)
+												while (probe > low && weights.GetItem(probe) <= lowRoom);
+												high = next.GetItem(probe);
+												if (weights.GetItem(low) + weights.GetItem(high) > bestPair)
 												{
-													bestPair = weights.afi(low) + weights.afi(high);
+													bestPair = weights.GetItem(low) + weights.GetItem(high);
 													pairFirst = low;
 													third = high;
-													if (weights.afi(partner) < bestPair && weights.afi(partner) != weights.afi(pairFirst))
+													if (weights.GetItem(partner) < bestPair && weights.GetItem(partner) != weights.GetItem(pairFirst))
 													{
 														skipped = true;
 														break;
 													}
 												}
-												high = previous.afi(high);
+												high = previous.GetItem(high);
 											}
 											if (skipped)
 											{
 												action = SkipItem;
 											}
-											else if (weights.afi(partner) < bestPair || weights.afi(partner) < quadSum)
+											else if (weights.GetItem(partner) < bestPair || weights.GetItem(partner) < quadSum)
 											{
-												if (weights.afi(partner) != weights.afi(pairFirst))
+												if (weights.GetItem(partner) != weights.GetItem(pairFirst))
 												{
 													action = SkipItem;
 												}
 												else
 												{
-													inner = previous.afi(third);
-													innerPrevious = previous.afi(inner);
+													inner = previous.GetItem(third);
+													innerPrevious = previous.GetItem(inner);
 													bool compare = true;
 													if (innerPrevious > partner)
 													{
-														if (weights.afi(inner) + weights.afi(innerPrevious) <= space)
+														if (weights.GetItem(inner) + weights.GetItem(innerPrevious) <= space)
 														{
 															compare = false;
 															action = SkipItem;
@@ -866,7 +866,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 													}
 													if (compare)
 													{
-														if (weights.afi(third) < weights.afi(secondLast) || weights.afi(pairFirst) + weights.afi(third) < quadSum)
+														if (weights.GetItem(third) < weights.GetItem(secondLast) || weights.GetItem(pairFirst) + weights.GetItem(third) < quadSum)
 														{
 															action = SkipItem;
 														}
@@ -895,22 +895,22 @@ public sealed partial class WordWrapper : WorkspaceSearch
 							lastBin++;
 							bin = lastBin;
 						}
-						after = next.afi(current);
-						before = previous.afi(current);
-						previous.afi(after, before);
+						after = next.GetItem(current);
+						before = previous.GetItem(current);
+						previous.SetItem(after, before);
 						if (before > 0)
 						{
-							next.afi(before, after);
+							next.SetItem(before, after);
 						}
 						else
 						{
 							first = after;
 						}
-						next.afi(current, bin);
-						stages.afi(current, stage);
+						next.SetItem(current, bin);
+						stages.SetItem(current, stage);
 						closedBins++;
-						residuals.afi(bin, this.capacity - weights.afi(current));
-						remainingWeight -= weights.afi(current);
+						residuals.SetItem(bin, this.capacity - weights.GetItem(current));
+						remainingWeight -= weights.GetItem(current);
 						remaining--;
 					}
 					else if (action == PackTriple)
@@ -925,58 +925,58 @@ public sealed partial class WordWrapper : WorkspaceSearch
 							lastBin++;
 							bin = lastBin;
 						}
-						after = next.afi(current);
-						before = previous.afi(current);
-						previous.afi(after, before);
+						after = next.GetItem(current);
+						before = previous.GetItem(current);
+						previous.SetItem(after, before);
 						if (before > 0)
 						{
-							next.afi(before, after);
+							next.SetItem(before, after);
 						}
 						else
 						{
 							first = after;
 						}
-						next.afi(current, bin);
-						stages.afi(current, stage);
+						next.SetItem(current, bin);
+						stages.SetItem(current, stage);
 						closedBins++;
-						sum = weights.afi(current) + weights.afi(partner) + weights.afi(third);
-						residuals.afi(bin, this.capacity - sum);
+						sum = weights.GetItem(current) + weights.GetItem(partner) + weights.GetItem(third);
+						residuals.SetItem(bin, this.capacity - sum);
 						remainingWeight -= sum;
 						if (partner == following)
 						{
-							following = next.afi(following);
+							following = next.GetItem(following);
 						}
 						if (following == 0)
 						{
 							following = last;
 						}
-						successor = next.afi(partner);
-						predecessor = previous.afi(partner);
+						successor = next.GetItem(partner);
+						predecessor = previous.GetItem(partner);
 						if (predecessor > 0)
 						{
-							next.afi(predecessor, successor);
+							next.SetItem(predecessor, successor);
 						}
 						else
 						{
 							first = successor;
 						}
-						previous.afi(successor, predecessor);
-						next.afi(partner, bin);
-						stages.afi(partner, stage);
+						previous.SetItem(successor, predecessor);
+						next.SetItem(partner, bin);
+						stages.SetItem(partner, stage);
 						partner = successor;
 						if (third == following)
 						{
-							following = next.afi(following);
+							following = next.GetItem(following);
 						}
 						if (following == 0)
 						{
 							following = last;
 						}
-						thirdSuccessor = next.afi(third);
-						thirdPredecessor = previous.afi(third);
+						thirdSuccessor = next.GetItem(third);
+						thirdPredecessor = previous.GetItem(third);
 						if (thirdPredecessor > 0)
 						{
-							next.afi(thirdPredecessor, thirdSuccessor);
+							next.SetItem(thirdPredecessor, thirdSuccessor);
 						}
 						else
 						{
@@ -984,14 +984,14 @@ public sealed partial class WordWrapper : WorkspaceSearch
 						}
 						if (thirdSuccessor > 0)
 						{
-							previous.afi(thirdSuccessor, thirdPredecessor);
+							previous.SetItem(thirdSuccessor, thirdPredecessor);
 						}
 						else
 						{
 							last = thirdPredecessor;
 						}
-						next.afi(third, bin);
-						stages.afi(third, stage);
+						next.SetItem(third, bin);
+						stages.SetItem(third, stage);
 						if (partner == third)
 						{
 							partner = thirdSuccessor;
@@ -1019,13 +1019,13 @@ public sealed partial class WordWrapper : WorkspaceSearch
 						this.Unlink(secondLast, bin, ref first, next, ref last, previous);
 						lastItem = last;
 						this.Unlink(lastItem, bin, ref first, next, ref last, previous);
-						stages.afi(current, stage);
-						stages.afi(thirdLast, stage);
-						stages.afi(secondLast, stage);
-						stages.afi(lastItem, stage);
+						stages.SetItem(current, stage);
+						stages.SetItem(thirdLast, stage);
+						stages.SetItem(secondLast, stage);
+						stages.SetItem(lastItem, stage);
 						closedBins++;
-						sum = weights.afi(current) + weights.afi(thirdLast) + weights.afi(secondLast) + weights.afi(lastItem);
-						residuals.afi(bin, this.capacity - sum);
+						sum = weights.GetItem(current) + weights.GetItem(thirdLast) + weights.GetItem(secondLast) + weights.GetItem(lastItem);
+						residuals.SetItem(bin, this.capacity - sum);
 						remainingWeight -= sum;
 						if (partner == following)
 						{
@@ -1046,36 +1046,36 @@ public sealed partial class WordWrapper : WorkspaceSearch
 							lastBin++;
 							bin = lastBin;
 						}
-						after = next.afi(current);
-						before = previous.afi(current);
-						previous.afi(after, before);
+						after = next.GetItem(current);
+						before = previous.GetItem(current);
+						previous.SetItem(after, before);
 						if (before > 0)
 						{
-							next.afi(before, after);
+							next.SetItem(before, after);
 						}
 						else
 						{
 							first = after;
 						}
-						next.afi(current, bin);
-						stages.afi(current, stage);
+						next.SetItem(current, bin);
+						stages.SetItem(current, stage);
 						closedBins++;
-						sum = weights.afi(current) + weights.afi(partner);
-						residuals.afi(bin, this.capacity - sum);
+						sum = weights.GetItem(current) + weights.GetItem(partner);
+						residuals.SetItem(bin, this.capacity - sum);
 						remainingWeight -= sum;
 						if (partner == following)
 						{
-							following = next.afi(following);
+							following = next.GetItem(following);
 						}
 						if (following == 0)
 						{
 							following = last;
 						}
-						successor = next.afi(partner);
-						predecessor = previous.afi(partner);
+						successor = next.GetItem(partner);
+						predecessor = previous.GetItem(partner);
 						if (predecessor > 0)
 						{
-							next.afi(predecessor, successor);
+							next.SetItem(predecessor, successor);
 						}
 						else
 						{
@@ -1083,14 +1083,14 @@ public sealed partial class WordWrapper : WorkspaceSearch
 						}
 						if (successor > 0)
 						{
-							previous.afi(successor, predecessor);
+							previous.SetItem(successor, predecessor);
 						}
 						else
 						{
 							last = predecessor;
 						}
-						next.afi(partner, bin);
-						stages.afi(partner, stage);
+						next.SetItem(partner, bin);
+						stages.SetItem(partner, stage);
 						partner = successor;
 						if (successor == 0)
 						{
@@ -1119,17 +1119,17 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			// at stage 0. Example: capacity 11 gives halfCapacity 6.
 			if (pairPhase && stage <= 0)
 			{
-				probe = previous.afi(last);
+				probe = previous.GetItem(last);
 				halfCapacity = (this.capacity + 1) / 2;
 				while (true)
 				{
 					current = following;
-					if (current == last || weights.afi(current) < halfCapacity)
+					if (current == last || weights.GetItem(current) < halfCapacity)
 					{
 						break;
 					}
-					following = next.afi(current);
-					space = this.capacity - weights.afi(current);
+					following = next.GetItem(current);
+					space = this.capacity - weights.GetItem(current);
 					bool stop = false;
 					bool tooLarge = false;
 					while (true)
@@ -1139,16 +1139,16 @@ public sealed partial class WordWrapper : WorkspaceSearch
 							stop = true;
 							break;
 						}
-						if (weights.afi(probe) > space)
+						if (weights.GetItem(probe) > space)
 						{
 							tooLarge = true;
 							break;
 						}
-						if (weights.afi(probe) == space)
+						if (weights.GetItem(probe) == space)
 						{
 							break;
 						}
-						probe = previous.afi(probe);
+						probe = previous.GetItem(probe);
 					}
 					if (stop)
 					{
@@ -1168,36 +1168,36 @@ public sealed partial class WordWrapper : WorkspaceSearch
 						lastBin++;
 						bin = lastBin;
 					}
-					after = next.afi(current);
-					before = previous.afi(current);
-					previous.afi(after, before);
+					after = next.GetItem(current);
+					before = previous.GetItem(current);
+					previous.SetItem(after, before);
 					if (before > 0)
 					{
-						next.afi(before, after);
+						next.SetItem(before, after);
 					}
 					else
 					{
 						first = after;
 					}
-					next.afi(current, bin);
-					stages.afi(current, stage);
+					next.SetItem(current, bin);
+					stages.SetItem(current, stage);
 					closedBins++;
-					sum = weights.afi(current) + weights.afi(probe);
-					residuals.afi(bin, this.capacity - sum);
+					sum = weights.GetItem(current) + weights.GetItem(probe);
+					residuals.SetItem(bin, this.capacity - sum);
 					remainingWeight -= sum;
 					if (probe == following)
 					{
-						following = next.afi(following);
+						following = next.GetItem(following);
 					}
 					if (following == 0)
 					{
 						following = last;
 					}
-					successor = next.afi(probe);
-					predecessor = previous.afi(probe);
+					successor = next.GetItem(probe);
+					predecessor = previous.GetItem(probe);
 					if (predecessor > 0)
 					{
-						next.afi(predecessor, successor);
+						next.SetItem(predecessor, successor);
 					}
 					else
 					{
@@ -1205,14 +1205,14 @@ public sealed partial class WordWrapper : WorkspaceSearch
 					}
 					if (successor > 0)
 					{
-						previous.afi(successor, predecessor);
+						previous.SetItem(successor, predecessor);
 					}
 					else
 					{
 						last = predecessor;
 					}
-					next.afi(probe, bin);
-					stages.afi(probe, stage);
+					next.SetItem(probe, bin);
+					stages.SetItem(probe, stage);
 					probe = predecessor;
 					remaining -= 2;
 					if (remaining <= 2)
@@ -1228,17 +1228,17 @@ public sealed partial class WordWrapper : WorkspaceSearch
 				current = first;
 				while (true)
 				{
-					following = next.afi(current);
+					following = next.GetItem(current);
 					if (opener > 0)
 					{
 						// The second item joins the opener's bin only if it fits and is not an
 						// existing-bin entry, so an existing bin is never put inside another.
-						if (weights.afi(current) <= this.capacity - weights.afi(opener) && current > baseBins)
+						if (weights.GetItem(current) <= this.capacity - weights.GetItem(opener) && current > baseBins)
 						{
-							next.afi(current, bin);
-							stages.afi(current, stage);
-							residuals.afi(bin, residuals.afi(bin) - weights.afi(current));
-							remainingWeight -= weights.afi(current);
+							next.SetItem(current, bin);
+							stages.SetItem(current, stage);
+							residuals.SetItem(bin, residuals.GetItem(bin) - weights.GetItem(current));
+							remainingWeight -= weights.GetItem(current);
 							break;
 						}
 						bin = current;
@@ -1247,11 +1247,11 @@ public sealed partial class WordWrapper : WorkspaceSearch
 							lastBin++;
 							bin = lastBin;
 						}
-						next.afi(current, bin);
-						stages.afi(current, stage);
+						next.SetItem(current, bin);
+						stages.SetItem(current, stage);
 						closedBins++;
-						residuals.afi(bin, this.capacity - weights.afi(current));
-						remainingWeight -= weights.afi(current);
+						residuals.SetItem(bin, this.capacity - weights.GetItem(current));
+						remainingWeight -= weights.GetItem(current);
 						break;
 					}
 					opener = current;
@@ -1261,11 +1261,11 @@ public sealed partial class WordWrapper : WorkspaceSearch
 						lastBin++;
 						bin = lastBin;
 					}
-					next.afi(opener, bin);
-					stages.afi(current, stage);
+					next.SetItem(opener, bin);
+					stages.SetItem(current, stage);
 					closedBins++;
-					residuals.afi(bin, this.capacity - weights.afi(opener));
-					remainingWeight -= weights.afi(opener);
+					residuals.SetItem(bin, this.capacity - weights.GetItem(opener));
+					remainingWeight -= weights.GetItem(opener);
 					if (remaining == 1)
 					{
 						break;
@@ -1277,7 +1277,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			}
 			// The largest remaining item can no longer share a bin even with the smallest one, so
 			// the rules run again at the same stage.
-			if (remaining != 0 && weights.afi(first) + weights.afi(last) > this.capacity)
+			if (remaining != 0 && weights.GetItem(first) + weights.GetItem(last) > this.capacity)
 			{
 				runMain = true;
 				continue;
@@ -1297,14 +1297,14 @@ public sealed partial class WordWrapper : WorkspaceSearch
 				{
 					break;
 				}
-				forcedItem = forced.afi(forcedCount);
-				sum = weights.afi(forcedItem);
+				forcedItem = forced.GetItem(forcedCount);
+				sum = weights.GetItem(forcedItem);
 				bestRoom = this.capacity + 1;
 				for (binIndex = 1; binIndex <= lastBin; binIndex++)
 				{
-					if (sum <= residuals.afi(binIndex) && residuals.afi(binIndex) < bestRoom)
+					if (sum <= residuals.GetItem(binIndex) && residuals.GetItem(binIndex) < bestRoom)
 					{
-						bestRoom = residuals.afi(binIndex);
+						bestRoom = residuals.GetItem(binIndex);
 						bestBin = binIndex;
 					}
 				}
@@ -1313,9 +1313,9 @@ public sealed partial class WordWrapper : WorkspaceSearch
 					completed = false;
 					break;
 				}
-				next.afi(forcedItem, bestBin);
-				stages.afi(forcedItem, stage);
-				residuals.afi(bestBin, residuals.afi(bestBin) - sum);
+				next.SetItem(forcedItem, bestBin);
+				stages.SetItem(forcedItem, stage);
+				residuals.SetItem(bestBin, residuals.GetItem(bestBin) - sum);
 				forcedCount--;
 			}
 			if (completed)
@@ -1347,12 +1347,12 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			if (remaining != 0)
 			{
 				stage++;
-				stages.afi(last, itemCount + 1);
-				remainingWeight -= weights.afi(last);
+				stages.SetItem(last, itemCount + 1);
+				remainingWeight -= weights.GetItem(last);
 				forcedCount++;
-				forced.afi(forcedCount, last);
-				last = previous.afi(last);
-				next.afi(last, 0);
+				forced.SetItem(forcedCount, last);
+				last = previous.GetItem(last);
+				next.SetItem(last, 0);
 				remaining--;
 				runMain = true;
 				continue;
@@ -1379,43 +1379,43 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		binCount = usedBins;
 		for (int item = 1; item <= itemCount; item++)
 		{
-			if (stages.afi(item) > lastStage)
+			if (stages.GetItem(item) > lastStage)
 			{
-				if (stages.afi(item) > itemCount)
+				if (stages.GetItem(item) > itemCount)
 				{
-					int weight = weights.afi(item);
+					int weight = weights.GetItem(item);
 					int bestRoom = this.capacity + 1;
 					for (int bin = 1; bin <= binCount; bin++)
 					{
-						if (weight <= residuals.afi(bin) && bestRoom > residuals.afi(bin))
+						if (weight <= residuals.GetItem(bin) && bestRoom > residuals.GetItem(bin))
 						{
-							bestRoom = residuals.afi(bin);
+							bestRoom = residuals.GetItem(bin);
 							bestBin = bin;
 						}
 					}
 					if (bestRoom <= this.capacity)
 					{
-						stages.afi(item, bestBin);
-						assignment.afi(item, 0);
-						residuals.afi(bestBin, residuals.afi(bestBin) - weights.afi(item));
+						stages.SetItem(item, bestBin);
+						assignment.SetItem(item, 0);
+						residuals.SetItem(bestBin, residuals.GetItem(bestBin) - weights.GetItem(item));
 					}
 					else
 					{
 						binCount++;
-						stages.afi(item, binCount);
-						assignment.afi(item, 0);
-						residuals.afi(binCount, this.capacity - weights.afi(item));
+						stages.SetItem(item, binCount);
+						assignment.SetItem(item, 0);
+						residuals.SetItem(binCount, this.capacity - weights.GetItem(item));
 					}
 				}
 				else
 				{
-					stages.afi(item, assignment.afi(item));
-					assignment.afi(item, 0);
+					stages.SetItem(item, assignment.GetItem(item));
+					assignment.SetItem(item, 0);
 				}
 			}
 			else
 			{
-				stages.afi(item, assignment.afi(item));
+				stages.SetItem(item, assignment.GetItem(item));
 			}
 		}
 	}
@@ -1452,21 +1452,21 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			i = 1;
 			for (; i <= itemCount; i++)
 			{
-				bestAssignment.afi(i, assignment.afi(i));
+				bestAssignment.SetItem(i, assignment.GetItem(i));
 			}
 			bestCount = binsUsed;
 		}
 		i = 1;
 		for (; i <= itemCount; i++)
 		{
-			fixedLinks.afi(i, 0);
-			chainHeads.afi(i, 0);
+			fixedLinks.SetItem(i, 0);
+			chainHeads.SetItem(i, 0);
 		}
-		int smallest = weights.afi(itemCount);
+		int smallest = weights.GetItem(itemCount);
 		int freeSpace = 0;
 		for (bin = 1; bin <= binsUsed; bin++)
 		{
-			freeSpace += residuals.afi(bin);
+			freeSpace += residuals.GetItem(bin);
 		}
 		int totalWeight = binsUsed * this.capacity - freeSpace;
 		// Ceiling of total/capacity. C# division truncates toward zero, so a total of 0 still
@@ -1487,11 +1487,11 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		i = 1;
 		for (; i <= itemCount; i++)
 		{
-			if (weights.afi(i) + weights.afi(itemCount) <= this.capacity)
+			if (weights.GetItem(i) + weights.GetItem(itemCount) <= this.capacity)
 			{
 				break;
 			}
-			largeWeight += weights.afi(i);
+			largeWeight += weights.GetItem(i);
 		}
 		largeWeight = totalWeight - largeWeight;
 		int secondBound = i - 1 + (largeWeight - 1) / this.capacity + 1;
@@ -1516,14 +1516,14 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		int worstFitBins = 1;
 		int bestFitBins = 1;
 		// A single empty bin is the start for both greedy passes.
-		subWeights.afi(1, this.capacity);
+		subWeights.SetItem(1, this.capacity);
 		this.BestFitDecreasing(itemCount, weights, ref bestFitBins, subWeights, subWork, subItems);
 		if (bestFitBins < bestCount)
 		{
 			i = 1;
 			for (; i <= itemCount; i++)
 			{
-				bestAssignment.afi(i, subItems.afi(i));
+				bestAssignment.SetItem(i, subItems.GetItem(i));
 			}
 			bestCount = bestFitBins;
 			if (bestCount == lowerBound)
@@ -1537,7 +1537,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			i = 1;
 			for (; i <= itemCount; i++)
 			{
-				bestAssignment.afi(i, subItems.afi(i));
+				bestAssignment.SetItem(i, subItems.GetItem(i));
 			}
 			bestCount = worstFitBins;
 			if (bestCount == lowerBound)
@@ -1553,15 +1553,15 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			binsUsed = lastBin - 1;
 			while (true)
 			{
-				if (fixedLinks.afi(item) == 0)
+				if (fixedLinks.GetItem(item) == 0)
 				{
-					bin = assignment.afi(item);
-					residuals.afi(bin, residuals.afi(bin) + weights.afi(item));
-					if (chainHeads.afi(item) != 0)
+					bin = assignment.GetItem(item);
+					residuals.SetItem(bin, residuals.GetItem(bin) + weights.GetItem(item));
+					if (chainHeads.GetItem(item) != 0)
 					{
 						this.Backtrack(item, ref binsUsed, itemCount, chainHeads, fixedLinks, weights, assignment, residuals, ref smallest);
 					}
-					if (residuals.afi(lastBin) == this.capacity)
+					if (residuals.GetItem(lastBin) == this.capacity)
 					{
 						break;
 					}
@@ -1575,21 +1575,21 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			{
 				item--;
 				direction = -1;
-				if (fixedLinks.afi(item) == 0)
+				if (fixedLinks.GetItem(item) == 0)
 				{
-					bin = assignment.afi(item);
+					bin = assignment.GetItem(item);
 					if (bin < binsUsed)
 					{
 						break;
 					}
-					residuals.afi(bin, residuals.afi(bin) + weights.afi(item));
-					if (chainHeads.afi(item) != 0)
+					residuals.SetItem(bin, residuals.GetItem(bin) + weights.GetItem(item));
+					if (chainHeads.GetItem(item) != 0)
 					{
 						this.Backtrack(item, ref binsUsed, itemCount, chainHeads, fixedLinks, weights, assignment, residuals, ref smallest);
 					}
 				}
 			}
-			if (residuals.afi(binsUsed) == this.capacity)
+			if (residuals.GetItem(binsUsed) == this.capacity)
 			{
 				binsUsed--;
 			}
@@ -1600,7 +1600,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 					return;
 				}
 				bool forward = false;
-				if (fixedLinks.afi(item) == 0)
+				if (fixedLinks.GetItem(item) == 0)
 				{
 					// Each move of a free item counts toward the limit. Reaching the limit ends
 					// the search with the best answer so far.
@@ -1609,24 +1609,24 @@ public sealed partial class WordWrapper : WorkspaceSearch
 						return;
 					}
 					backtracks++;
-					bin = assignment.afi(item);
-					residuals.afi(bin, residuals.afi(bin) + weights.afi(item));
-					if (chainHeads.afi(item) == 0)
+					bin = assignment.GetItem(item);
+					residuals.SetItem(bin, residuals.GetItem(bin) + weights.GetItem(item));
+					if (chainHeads.GetItem(item) == 0)
 					{
-						if (residuals.afi(binsUsed) < this.capacity)
+						if (residuals.GetItem(binsUsed) < this.capacity)
 						{
 							forward = true;
 						}
 						else
 						{
-							closers.afi(binsUsed, itemCount + 1);
+							closers.SetItem(binsUsed, itemCount + 1);
 							binsUsed--;
 						}
 					}
 					else
 					{
 						this.Backtrack(item, ref binsUsed, itemCount, chainHeads, fixedLinks, weights, assignment, residuals, ref smallest);
-						if (residuals.afi(bin) < this.capacity)
+						if (residuals.GetItem(bin) < this.capacity)
 						{
 							forward = true;
 						}
@@ -1655,31 +1655,31 @@ public sealed partial class WordWrapper : WorkspaceSearch
 							break;
 						}
 						bin++;
-						if (residuals.afi(bin) < weights.afi(item))
+						if (residuals.GetItem(bin) < weights.GetItem(item))
 						{
 							skipBin = true;
 							break;
 						}
-						if (closers.afi(bin) > itemCount || bin > binsUsed)
+						if (closers.GetItem(bin) > itemCount || bin > binsUsed)
 						{
 							break;
 						}
-						other = lastItems.afi(bin);
-						if (weights.afi(item) <= weights.afi(other))
+						other = lastItems.GetItem(bin);
+						if (weights.GetItem(item) <= weights.GetItem(other))
 						{
-							if (weights.afi(item) + smallest > residuals.afi(bin))
+							if (weights.GetItem(item) + smallest > residuals.GetItem(bin))
 							{
 								skipBin = true;
 							}
 							break;
 						}
-						other = closers.afi(bin);
-						if (weights.afi(item) > weights.afi(other))
+						other = closers.GetItem(bin);
+						if (weights.GetItem(item) > weights.GetItem(other))
 						{
 							break;
 						}
-						prior = lastItems.afi(bin) - 1;
-						other = lastItems.afi(bin);
+						prior = lastItems.GetItem(bin) - 1;
+						other = lastItems.GetItem(bin);
 						while (true)
 						{
 							if (prior <= item)
@@ -1687,7 +1687,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 								skipBin = true;
 								break;
 							}
-							if (fixedLinks.afi(prior) == 0 && weights.afi(prior) > weights.afi(other))
+							if (fixedLinks.GetItem(prior) == 0 && weights.GetItem(prior) > weights.GetItem(other))
 							{
 								break;
 							}
@@ -1698,7 +1698,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 							break;
 						}
 					}
-					while (weights.afi(item) + weights.afi(prior) > residuals.afi(bin));
+					while (weights.GetItem(item) + weights.GetItem(prior) > residuals.GetItem(bin));
 					if (restart)
 					{
 						break;
@@ -1707,18 +1707,18 @@ public sealed partial class WordWrapper : WorkspaceSearch
 					{
 						continue;
 					}
-					assignment.afi(item, bin);
-					residuals.afi(bin, residuals.afi(bin) - weights.afi(item));
+					assignment.SetItem(item, bin);
+					residuals.SetItem(bin, residuals.GetItem(bin) - weights.GetItem(item));
 					// Updates the bin's closing record the same way FirstFitDecreasing does.
-					if (residuals.afi(bin) < smallest)
+					if (residuals.GetItem(bin) < smallest)
 					{
-						closers.afi(bin, lastItems.afi(bin));
-						lastItems.afi(bin, item);
+						closers.SetItem(bin, lastItems.GetItem(bin));
+						lastItems.SetItem(bin, item);
 					}
 					else
 					{
-						lastItems.afi(bin, item);
-						closers.afi(bin, itemCount + 1);
+						lastItems.SetItem(bin, item);
+						closers.SetItem(bin, itemCount + 1);
 					}
 					if (bin > binsUsed)
 					{
@@ -1757,22 +1757,22 @@ public sealed partial class WordWrapper : WorkspaceSearch
 							i = 1;
 							for (; i <= itemCount; i++)
 							{
-								bestAssignment.afi(i, assignment.afi(i));
+								bestAssignment.SetItem(i, assignment.GetItem(i));
 							}
 							index = binsUsed + 1;
 							for (; index <= subCount; index++)
 							{
-								i = subItems.afi(index);
-								bin = subStages.afi(index);
+								i = subItems.GetItem(index);
+								bin = subStages.GetItem(index);
 								// Subproblem bins up to binsUsed stand for existing bins, so the
 								// real bin number is read through subItems.
 								if (bin <= binsUsed)
 								{
-									bestAssignment.afi(i, subItems.afi(bin));
+									bestAssignment.SetItem(i, subItems.GetItem(bin));
 								}
 								else
 								{
-									bestAssignment.afi(i, bin);
+									bestAssignment.SetItem(i, bin);
 								}
 							}
 							if (bestCount == lowerBound)
@@ -1788,7 +1788,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 						// Items fixed by the nested reduction are written into assignment and
 						// chained from chainHeads[item], so undoing item also undoes them.
 						this.BuildSubproblem(weights, residuals, ref subCount, subWeights, subItems, ref binsUsed, assignment, subBins, subMap, item, chainHeads, fixedLinks);
-						smallest = subWeights.afi(subCount);
+						smallest = subWeights.GetItem(subCount);
 					}
 					else
 					{
@@ -1801,20 +1801,20 @@ public sealed partial class WordWrapper : WorkspaceSearch
 						i = 1;
 						for (; i <= itemCount; i++)
 						{
-							bestAssignment.afi(i, assignment.afi(i));
+							bestAssignment.SetItem(i, assignment.GetItem(i));
 						}
 						index = binsUsed + 1;
 						for (; index <= subCount; index++)
 						{
-							i = subItems.afi(index);
-							bin = subMap.afi(index);
+							i = subItems.GetItem(index);
+							bin = subMap.GetItem(index);
 							if (bin <= binsUsed)
 							{
-								bestAssignment.afi(i, subItems.afi(bin));
+								bestAssignment.SetItem(i, subItems.GetItem(bin));
 							}
 							else
 							{
-								bestAssignment.afi(i, bin);
+								bestAssignment.SetItem(i, bin);
 							}
 						}
 						if (bestCount != lowerBound)
@@ -1868,15 +1868,15 @@ public sealed partial class WordWrapper : WorkspaceSearch
 							index = 1;
 							for (; index <= binsUsed; index++)
 							{
-								if (lastItems.afi(index) >= item)
+								if (lastItems.GetItem(index) >= item)
 								{
-									lastItems.afi(index, closers.afi(index));
-									closers.afi(index, itemCount + 1);
+									lastItems.SetItem(index, closers.GetItem(index));
+									closers.SetItem(index, itemCount + 1);
 								}
 							}
 						}
 					}
-					while (fixedLinks.afi(item) != 0);
+					while (fixedLinks.GetItem(item) != 0);
 					if (leave)
 					{
 						restart = true;
@@ -1896,7 +1896,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			i = 1;
 			for (; i <= itemCount; i++)
 			{
-				bestAssignment.afi(i, assignment.afi(i));
+				bestAssignment.SetItem(i, assignment.GetItem(i));
 			}
 			lastBin = bestCount;
 		}
@@ -1919,37 +1919,37 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		bool found = false;
 		for (; index <= subCount; index++)
 		{
-			if (subMap.afi(index) > 0)
+			if (subMap.GetItem(index) > 0)
 			{
 				found = true;
 				break;
 			}
 			count++;
-			subWeights.afi(count, subWeights.afi(index));
-			subMap.afi(count, subItems.afi(index));
+			subWeights.SetItem(count, subWeights.GetItem(index));
+			subMap.SetItem(count, subItems.GetItem(index));
 		}
 		if (!found)
 		{
 			subCount = count;
 			return;
 		}
-		int current = subItems.afi(index);
-		chainHeads.afi(item, current);
+		int current = subItems.GetItem(index);
+		chainHeads.SetItem(item, current);
 		int previousItem;
 		while (true)
 		{
 			previousItem = current;
-			int bin = subMap.afi(index);
+			int bin = subMap.GetItem(index);
 			if (bin <= binsUsed)
 			{
-				assignment.afi(current, subItems.afi(bin));
-				int target = subItems.afi(bin);
-				residuals.afi(target, residuals.afi(target) - weights.afi(current));
+				assignment.SetItem(current, subItems.GetItem(bin));
+				int target = subItems.GetItem(bin);
+				residuals.SetItem(target, residuals.GetItem(target) - weights.GetItem(current));
 			}
 			else
 			{
-				assignment.afi(current, bin);
-				residuals.afi(bin, residuals.afi(bin) - weights.afi(current));
+				assignment.SetItem(current, bin);
+				residuals.SetItem(bin, residuals.GetItem(bin) - weights.GetItem(current));
 			}
 			bool done = false;
 			while (true)
@@ -1960,22 +1960,22 @@ public sealed partial class WordWrapper : WorkspaceSearch
 					break;
 				}
 				index++;
-				if (subMap.afi(index) > 0)
+				if (subMap.GetItem(index) > 0)
 				{
 					break;
 				}
 				count++;
-				subWeights.afi(count, subWeights.afi(index));
-				subMap.afi(count, subItems.afi(index));
+				subWeights.SetItem(count, subWeights.GetItem(index));
+				subMap.SetItem(count, subItems.GetItem(index));
 			}
 			if (done)
 			{
 				break;
 			}
-			current = subItems.afi(index);
-			fixedLinks.afi(previousItem, current);
+			current = subItems.GetItem(index);
+			fixedLinks.SetItem(previousItem, current);
 		}
-		fixedLinks.afi(previousItem, -1);
+		fixedLinks.SetItem(previousItem, -1);
 		binsUsed = subBins;
 		subCount = count;
 	}
@@ -1988,33 +1988,33 @@ public sealed partial class WordWrapper : WorkspaceSearch
 	/// </summary>
 	private void Backtrack(int item, ref int binsUsed, int itemCount, LengthTable chainHeads, LengthTable fixedLinks, LengthTable weights, LengthTable assignment, LengthTable residuals, ref int smallest)
 	{
-		int current = chainHeads.afi(item);
-		chainHeads.afi(item, 0);
+		int current = chainHeads.GetItem(item);
+		chainHeads.SetItem(item, 0);
 		while (true)
 		{
-			int following = fixedLinks.afi(current);
-			fixedLinks.afi(current, 0);
-			int bin = assignment.afi(current);
-			residuals.afi(bin, residuals.afi(bin) + weights.afi(current));
+			int following = fixedLinks.GetItem(current);
+			fixedLinks.SetItem(current, 0);
+			int bin = assignment.GetItem(current);
+			residuals.SetItem(bin, residuals.GetItem(bin) + weights.GetItem(current));
 			if (following == -1)
 			{
 				break;
 			}
 			current = following;
 		}
-		while (residuals.afi(binsUsed) >= this.capacity)
+		while (residuals.GetItem(binsUsed) >= this.capacity)
 		{
 			binsUsed--;
 		}
 		for (int index = 1; index <= itemCount; index++)
 		{
 			current = itemCount - index + 1;
-			if (fixedLinks.afi(current) == 0)
+			if (fixedLinks.GetItem(current) == 0)
 			{
 				break;
 			}
 		}
-		smallest = weights.afi(current);
+		smallest = weights.GetItem(current);
 	}
 
 	/// <summary>
@@ -2031,13 +2031,13 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		int lower = 0;
 		int probeIndex = System.Math.Max(1, 9 * itemCount / 10);
 		bool search = true;
-		if (weights.afi(1) + weights.afi(probeIndex) < this.capacity)
+		if (weights.GetItem(1) + weights.GetItem(probeIndex) < this.capacity)
 		{
 			this.FirstFitDecreasing(itemCount, weights, ref binCount, residuals, itemBins, lastItems, closers);
 			int freeSpace = 0;
 			for (int bin = 1; bin <= binCount; bin++)
 			{
-				freeSpace += residuals.afi(bin);
+				freeSpace += residuals.GetItem(bin);
 			}
 			totalWeight = binCount * this.capacity - freeSpace;
 			lower = (totalWeight - 1) / this.capacity + 1;
@@ -2049,12 +2049,12 @@ public sealed partial class WordWrapper : WorkspaceSearch
 				i = 1;
 				for (; i <= itemCount; i++)
 				{
-					if (weights.afi(i) + weights.afi(itemCount) <= this.capacity)
+					if (weights.GetItem(i) + weights.GetItem(itemCount) <= this.capacity)
 					{
 						search = true;
 						break;
 					}
-					largeWeight += weights.afi(i);
+					largeWeight += weights.GetItem(i);
 				}
 				if (search)
 				{
@@ -2085,7 +2085,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 			i = 1;
 			for (; i <= itemCount; i++)
 			{
-				totalWeight += weights.afi(i);
+				totalWeight += weights.GetItem(i);
 			}
 		}
 		if (search)
@@ -2113,11 +2113,11 @@ public sealed partial class WordWrapper : WorkspaceSearch
 					i = 1;
 					for (; i <= itemCount; i++)
 					{
-						if (itemBins.afi(i) <= 0)
+						if (itemBins.GetItem(i) <= 0)
 						{
 							index++;
-							reducedWeights.afi(index, weights.afi(i));
-							reducedBins.afi(index, reducedBins.afi(i) - reducedCount);
+							reducedWeights.SetItem(index, weights.GetItem(i));
+							reducedBins.SetItem(index, reducedBins.GetItem(i) - reducedCount);
 						}
 					}
 				}
@@ -2126,7 +2126,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 					i = 1;
 					for (; i <= itemCount; i++)
 					{
-						reducedWeights.afi(i, weights.afi(i));
+						reducedWeights.SetItem(i, weights.GetItem(i));
 					}
 				}
 				// The search sees only the free items, so bin counts and the lower bound drop by
@@ -2142,10 +2142,10 @@ public sealed partial class WordWrapper : WorkspaceSearch
 				// keep the bin the reduction wrote.
 				for (; i <= itemCount; i++)
 				{
-					if (itemBins.afi(i) <= 0)
+					if (itemBins.GetItem(i) <= 0)
 					{
 						index++;
-						itemBins.afi(i, reducedBins.afi(index) + reducedCount);
+						itemBins.SetItem(i, reducedBins.GetItem(index) + reducedCount);
 					}
 				}
 				return;
@@ -2169,7 +2169,7 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		for (int index = 0; index < this.order.Count(); index++)
 		{
 			int item = this.order.GetItem(index);
-			bin = this.itemBins.afi(index + 1) - 1;
+			bin = this.itemBins.GetItem(index + 1) - 1;
 			workspace.Assign(item, bin);
 		}
 	}
