@@ -8,11 +8,11 @@ public sealed partial class WordWrapper : WorkspaceSearch
 		/// <summary>
 		/// The solver reads and writes these tables from index 1 upward.
 		/// </summary>
-		private int[] afh;
+		private int[] entries;
 
 		public LengthTable(int size)
 		{
-			afh = new int[size];
+			entries = new int[size];
 		}
 	}
 
