@@ -95,7 +95,7 @@ public sealed partial class ParallelSolver : TimedSearch
             i_Missing = input.Demand().GetItem(i_Index) - input.Supplied().GetItem(i_Index);
             if (i_Missing > 0)
             {
-                j_Job = new Job(input.CreateSubproblem(i_Key, (IntList) null), i_Missing);
+                j_Job = new Job(input.CreateSubproblem(i_Key, null), i_Missing);
                 j_Job.Attach(GetMonitor());
                 if (j_Job.Problem.Unassigned() > 0)
                 {

@@ -146,7 +146,7 @@ public sealed class PathSearch : WorkspaceSearch
     /// </summary>
     private List<IntList> SelectCandidates(List<IntList> Sets)
     {
-        Sets.Sort((IComparer<IntList>) comparer);
+        Sets.Sort(comparer);
         int i_MaxSets = 5;
         if (Sets.Count > i_MaxSets)
         {
@@ -493,7 +493,7 @@ public sealed class PathSearch : WorkspaceSearch
             return;
         }
         // For example, load 470 with capacity 100 gives 5.
-        lowerBound = (int) Math.Ceiling((double) totalLoad / (double) workspace.Capacity());
+        lowerBound = (int) Math.Ceiling((double) totalLoad / workspace.Capacity());
         partitioner.Compute();
         lowerBound = Math.Max(lowerBound, partitioner.GetResult());
         if (IsCancelled())

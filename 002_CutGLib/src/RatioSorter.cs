@@ -25,9 +25,9 @@ public sealed class RatioSorter
       // Ranks items by the sign of Distance.sp on their weight and value pairs; equal ratios fall
       // back to the value difference, so ties are ordered by value alone.
       long cross = Distance.sp(weights.GetItem(firstIndex), values.GetItem(firstIndex), weights.GetItem(secondIndex), values.GetItem(secondIndex));
-      if (cross < (long)0)
+      if (cross < 0)
         return -1;
-      if (cross > (long)0)
+      if (cross > 0)
         return 1;
       return values.GetItem(firstIndex) - values.GetItem(secondIndex);
     }
@@ -38,10 +38,10 @@ public sealed class RatioSorter
     private int Compare(int position, int weight, int value)
     {
       int index = order.GetItem(position);
-      long cross = Distance.sp(weights.GetItem(index), values.GetItem(index), (long)weight, (long)value);
-      if (cross < (long) 0)
+      long cross = Distance.sp(weights.GetItem(index), values.GetItem(index), weight, value);
+      if (cross < 0)
         return -1;
-      if (cross > (long) 0)
+      if (cross > 0)
         return 1;
       return values.GetItem(index) - value;
     }
