@@ -46,8 +46,6 @@ public sealed class PathSearch : WorkspaceSearch
         costModel.Attach(GetMonitor());
         partitioner.Attach(GetMonitor());
         separator.Attach(GetMonitor());
-        separator.Attach(GetMonitor());
-        separator.Attach(GetMonitor());
         pathSearch.Attach(GetMonitor());
         chainSearch.Attach(GetMonitor());
     }
