@@ -217,7 +217,7 @@ public abstract class TimedSearch : SearchBase
         // DateTime ticks are 100 ns, so 10000 ticks make one millisecond; for example 25,000,000
         // ticks give 2500 ms. The wall clock is used, so a clock change during the run skews the
         // result.
-        elapsedMs = (int)(elapsedTicks / 10000);
+        elapsedMs = (int)(elapsedTicks / TimeSpan.TicksPerMillisecond);
     }
 
     public int GetElapsedMs()
