@@ -248,7 +248,7 @@ public class OptimizerTests
                 }
                 Application.ThreadException -= onError;
                 Assert.Empty(errors);
-                Assert.Equal(form.ce.LayoutCount, Field(form, "printindex"));
+                Assert.Equal(form.engine.LayoutCount, Field(form, "printindex"));
                 Assert.True(Pixels(pages[0], c => c.ToArgb() == Color.LightBlue.ToArgb()) > 0);
                 Assert.True(Pixels(pages[0], c => c.R < 60 && c.G < 60 && c.B < 60) > 100);
                 if (!bulk)
@@ -263,10 +263,10 @@ public class OptimizerTests
                             if (dark(y) && !dark(y - 1) && !dark(y - 2) && !dark(y - 3))
                                 lines++;
                     }
-                    for (int i = 0; i < form.ce.LayoutCount; i++)
+                    for (int i = 0; i < form.engine.LayoutCount; i++)
                     {
-                        form.ce.GetLayoutInfo(i, out stock, out count);
-                        expected += 2 + (form.ce.GetPartCountOnStock(stock) + 1) / 2 + Math.Max(form.ce.GetRemainingPartCountOnStock(stock), 1);
+                        form.engine.GetLayoutInfo(i, out stock, out count);
+                        expected += 2 + (form.engine.GetPartCountOnStock(stock) + 1) / 2 + Math.Max(form.engine.GetRemainingPartCountOnStock(stock), 1);
                     }
                     Assert.Equal(expected, lines);
                     Assert.Equal(job.Item1 == over ? 2 : 1, pages.Count);
