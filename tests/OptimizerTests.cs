@@ -57,10 +57,10 @@ public class OptimizerTests
     {
         var form = new OptimizerForm(material, "5", "100");
         form.Show();
-        form.cedic = Linear(material, 5, 100);
+        form.engines = Linear(material, 5, 100);
         var lv = (ListView)Field(form, "lv_item");
         Assert.Empty(lv.Items); // unlicensed, every ExecuteLinear is refused
-        foreach (string key in form.cedic.Keys)
+        foreach (string key in form.engines.Keys)
             lv.Items.Add(key);
         return form;
     }
@@ -113,7 +113,7 @@ public class OptimizerTests
             foreach (ListViewItem item in lv.Items)
             {
                 item.Selected = true;
-                var ce = form.cedic[item.Text];
+                var ce = form.engines[item.Text];
                 Assert.True(ce.LayoutCount > 0);
                 Assert.Equal(string.Format("共 {0} 种不同的切割方法，共需要 {1} 块型材。", ce.LayoutCount, ce.UsedLinearStockCount),
                     ((Label)Field(form, "label1")).Text);
@@ -148,7 +148,7 @@ public class OptimizerTests
         {
             var lv = (ListView)Field(form, "lv_item");
             lv.Items[0].Selected = true;
-            var ce = form.cedic[Alu60];
+            var ce = form.engines[Alu60];
             int last = ce.LayoutCount - 1, stock, count, bar;
             Call(form, "p_Click", ((Control)Field(form, "flowLayoutPanel1")).Controls[2 * last + 1], EventArgs.Empty);
             var lines = ((ListBox)Field(form, "lstResult1D")).Items.Cast<string>().ToList();
@@ -182,7 +182,7 @@ public class OptimizerTests
         using (var form = Form(Sample))
         {
             ((ListView)Field(form, "lv_item")).Items[0].Selected = true;
-            var ce = form.cedic[Alu60];
+            var ce = form.engines[Alu60];
             int last = ce.LayoutCount - 1, stock, count, bar;
             double length, len, pos;
             bool waste;
