@@ -590,10 +590,8 @@ namespace Optimizer
         //JSON 序列化方法 
         private static string SerializeObject1d(List<Optimizer.LayOut> lolist)
         {
-            string json = "";
             // Uses LayOut's property names as JSON keys.
-            json = Newtonsoft.Json.JsonConvert.SerializeObject(lolist);
-            return json;
+            return Newtonsoft.Json.JsonConvert.SerializeObject(lolist);
         }
 
         /// <summary>

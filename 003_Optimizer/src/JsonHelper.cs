@@ -14,8 +14,7 @@ namespace Optimizer
         /// </summary> 
         public static string SerializeObject(Object o)
         {
-            string json = JsonConvert.SerializeObject(o);
-            return json;
+            return JsonConvert.SerializeObject(o);
         }
         /// <summary> 
         /// 反序列化JSON到给定的对象 
@@ -25,8 +24,7 @@ namespace Optimizer
             JsonSerializer serializer = new JsonSerializer();
             StringReader sr = new StringReader(json);
             object o = serializer.Deserialize(new JsonTextReader(sr), typeof(T));
-            T t = o as T;
-            return t;
+            return o as T;
         }
         /// <summary> 
         /// 反序列化JSON到给定的JSONList对象集合 
@@ -37,16 +35,14 @@ namespace Optimizer
             JsonSerializer serializer = new JsonSerializer();
             StringReader sr = new StringReader(json);
             object o = serializer.Deserialize(new JsonTextReader(sr), typeof(List<T>));
-            List<T> list = o as List<T>;
-            return list;
+            return o as List<T>;
         }
         /// <summary> 
         /// 反序列化JSON到动态匿名类型 
         /// </summary> 
         public static T DeserializeAnonymousType<T>(string json, T anonymousTypeObject)
         {
-            T t = JsonConvert.DeserializeAnonymousType(json, anonymousTypeObject);
-            return t;
+            return JsonConvert.DeserializeAnonymousType(json, anonymousTypeObject);
         }
     }
 }

@@ -80,7 +80,7 @@ namespace Optimizer
             if (this.lv_item.Items.Count > 0)
             {
                 // engine must point at the first item before setValuetopanel runs.
-                this.engine = engines[this.lv_item.Items[0].Text.ToString()];
+                this.engine = engines[this.lv_item.Items[0].Text];
             }
             if (this.lv_item.Items.Count > 0)
             {
@@ -145,7 +145,7 @@ namespace Optimizer
             }
             if (this.lv_item.Items.Count > 0)
             {
-                this.engine = engines[this.lv_item.Items[0].Text.ToString()];
+                this.engine = engines[this.lv_item.Items[0].Text];
             }
             if (this.lv_item.Items.Count > 0)
             {
@@ -276,8 +276,7 @@ namespace Optimizer
                 // Only drawing panels carry a Tag, so heading panels are never returned.
                 if (c is Panel && c.Tag != null && c.Tag.ToString().Equals(currentIndex.ToString()))
                 {
-                    Panel p = c as Panel;
-                    return p;
+                    return c as Panel;
                 }
             }
             return null;
@@ -288,20 +287,19 @@ namespace Optimizer
         /// </summary>
         private void removeCount(CutEngine engine, List<Material> listMaterial, int CurrentIndex)
         {
-            CutEngine cetmp = engine;
             int idx, num1, partindex, partindex2;
             double len1, len2, partlen;
             double angle = 0;
             for (int j = 0; j < CurrentIndex; j++)
             {
                 bool flag;
-                cetmp.GetLayoutInfo(j, out idx, out num1);
-                cetmp.GetLinearStockInfo(idx, out len1, out flag);
-                len2 = cetmp.GetPartCountOnStock(idx);
+                engine.GetLayoutInfo(j, out idx, out num1);
+                engine.GetLinearStockInfo(idx, out len1, out flag);
+                len2 = engine.GetPartCountOnStock(idx);
                 for (int k = 0; k < len2; k++)
                 {
-                    partindex = cetmp.GetPartIndexOnStock(idx, k);
-                    cetmp.GetResultLinearPart(partindex, out partindex2, out partlen, out angle);
+                    partindex = engine.GetPartIndexOnStock(idx, k);
+                    engine.GetResultLinearPart(partindex, out partindex2, out partlen, out angle);
                     bool isbreak = false;
                     foreach (Material m in listMaterial)
                     {
@@ -431,7 +429,6 @@ namespace Optimizer
 
             string str;
             SolidBrush spenbrush = new SolidBrush(Color.Black);
-            CutEngine cetmp = engine;
 
 
             int idx,rescount, partindex, partindex2;
@@ -497,7 +494,7 @@ namespace Optimizer
                 for (i = (Count - 1) * 2; i < partcount && Count < lineCount; i += 2)
                 {
                     yLocation = yLocation + font2.GetHeight(e.Graphics);
-                    partindex = cetmp.GetPartIndexOnStock(idx, i);
+                    partindex = engine.GetPartIndexOnStock(idx, i);
                     engine.GetResultLinearPart(partindex, out partindex2, out len2, out pos);
                     string Order = "";
                     string w_id = "";
@@ -527,7 +524,7 @@ namespace Optimizer
                     e.Graphics.DrawString(str, font2, spenbrush, leftPixle, yLocation, new StringFormat());
                     // The right column shows the next part. A negative index is taken to mean
                     // there is no further part on this line.
-                    tmpcount = cetmp.GetPartIndexOnStock(idx, i + 1);
+                    tmpcount = engine.GetPartIndexOnStock(idx, i + 1);
                     if (tmpcount >= 0)
                     {
                         engine.GetResultLinearPart(tmpcount, out partindex2, out len2, out pos);
