@@ -15,7 +15,7 @@ namespace Optimizer
         /// <summary>
         /// 45 matches Part_Line.LINE_Length, so a bar layout scales to one bar row's height.
         /// </summary>
-        public double fLength = 45;
+        public double fLength = Part_Line.LINE_Length;
         private List<Part_Base> fParts = new List<Part_Base>();
         public string fCaption = "";
 
@@ -34,7 +34,7 @@ namespace Optimizer
             // The bar length goes into fWidth so horizontal scaling uses it; fLength is fixed at
             // 45.
             fWidth = aLength;
-            fLength = 45;
+            fLength = Part_Line.LINE_Length;
             fCaption = string.Format("当前方法需板材总数={0}; 长={1}", fStockCount.ToString(),
                 this.fWidth.ToString());
         }

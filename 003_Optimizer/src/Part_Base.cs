@@ -125,16 +125,16 @@ namespace Optimizer
                     // Inset of 3 px from the left and 2 px from the top.
                     aX += 3; aY += 2;
                     Part_Base.Rect aRect = new Part_Base.Rect(0, 0, 0, 0);
-                    // 1024 is DT_CALCRECT: it only measures into aRect, starting from 0,0.
-                    DrawText(hdc, aText, aText.Length, ref aRect, 1024);
+                    // DT_CALCRECT only measures into aRect, starting from 0,0.
+                    DrawText(hdc, aText, aText.Length, ref aRect, DT_CALCRECT);
                     if ((aRect.Bottom <= aLength) && (aRect.Right <= aWidth))
                     {
                         SetTextColor(hdc, ColorTranslator.ToWin32(fTextPen.Color));
                         SetBkColor(hdc, ColorTranslator.ToWin32(fRectBrush.Color));
                         aRect = new Part_Base.Rect(aX, aY, aWidth, aLength);
-                        // Format 0 is top-left. Line breaks in the caption start new lines because
+                        // DT_TOP is top-left. Line breaks in the caption start new lines because
                         // DT_SINGLELINE is not set.
-                        DrawText(hdc, aText, aText.Length, ref aRect, 0);
+                        DrawText(hdc, aText, aText.Length, ref aRect, DT_TOP);
                     }
                 }
                 finally
