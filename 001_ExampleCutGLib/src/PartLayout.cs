@@ -15,7 +15,7 @@ namespace ExampleCutGLib {
         /// Default height of a linear plan, so scaling on length uses the same height as Part_Line
         /// strips.
         /// </summary>
-        public double fLength = 50;
+        public double fLength = Part_Line.LINE_Length;
         public string fCaption = "";
         private int fStockCount;
 
@@ -33,7 +33,7 @@ namespace ExampleCutGLib {
         public PartLayout(int aStockCount, double aLength) {
             fStockCount = aStockCount;
             fWidth = aLength;
-            fLength = 50;
+            fLength = Part_Line.LINE_Length;
             fCaption = string.Format("Stock Count={0}; Length={1}", fStockCount, fWidth);
         }
 
