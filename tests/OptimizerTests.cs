@@ -187,7 +187,7 @@ public class OptimizerTests
             double length, len, pos;
             bool waste;
             var panel = ((Control)Field(form, "flowLayoutPanel1")).Controls[2 * last + 1];
-            var bmp = Paint(panel, (s, e) => Call(form, "p2_Paint", s, e));
+            var bmp = Paint(panel, (s, e) => Call(form, "p_Paint", s, e));
             ce.GetLayoutInfo(last, out stock, out count);
             ce.GetLinearStockInfo(stock, out length, out waste);
             double scale = (panel.Width - 1) / length;

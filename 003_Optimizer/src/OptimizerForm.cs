@@ -220,7 +220,7 @@ namespace Optimizer
                 p.Name = i.ToString();
                
                 p.Click += new EventHandler(p_Click);
-                p.Paint += new PaintEventHandler(p2_Paint);
+                p.Paint += new PaintEventHandler(p_Paint);
                 this.flowLayoutPanel1.Controls.Add(panel1);
                 this.flowLayoutPanel1.Controls.Add(p);
             }
@@ -261,7 +261,7 @@ namespace Optimizer
                 c.BackColor = Control.DefaultBackColor;
             }
         }
-        private void p2_Paint(object sender, PaintEventArgs e)
+        private void p_Paint(object sender, PaintEventArgs e)
         {
             Panel p = (Panel)sender;
             // fLayout1d is shared by all panels, so each paint first points it at this panel's own
