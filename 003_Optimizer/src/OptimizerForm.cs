@@ -287,13 +287,13 @@ namespace Optimizer
         /// </summary>
         private void removeCount(CutEngine engine, List<Material> listMaterial, int CurrentIndex)
         {
-            int idx, num1, partindex, partindex2;
+            int idx, stockCount, partindex, partindex2;
             double len1, len2, partlen;
             double angle = 0;
             for (int j = 0; j < CurrentIndex; j++)
             {
                 bool flag;
-                engine.GetLayoutInfo(j, out idx, out num1);
+                engine.GetLayoutInfo(j, out idx, out stockCount);
                 engine.GetLinearStockInfo(idx, out len1, out flag);
                 len2 = engine.GetPartCountOnStock(idx);
                 for (int k = 0; k < len2; k++)
@@ -307,7 +307,7 @@ namespace Optimizer
                         {
                             if (Math.Abs(inf.Len - partlen) < 0.00001 && inf.Counttmp > 0)
                             {
-                                inf.Counttmp -= num1;
+                                inf.Counttmp -= stockCount;
                                 isbreak = true;
                                 break;
                             }
@@ -330,17 +330,17 @@ namespace Optimizer
             // continue from where those left off.
             addTempCount();
             removeCount(engine, listMaterial, CurrentIndex);
-            int idx, num1, partindex, partindex2;
+            int idx, stockCount, partindex, partindex2;
             double len1, len2, partlen, pos;
             lstResult1D.Items.Add(string.Format("共需要 {0} 块型材", engine.UsedLinearStockCount));
             lstResult1D.Items.Add(string.Format("共 {0} 种不同的切割方法", engine.LayoutCount));
             lstResult1D.Items.Add("");
-            engine.GetLayoutInfo(CurrentIndex, out idx, out num1);
+            engine.GetLayoutInfo(CurrentIndex, out idx, out stockCount);
             bool flag;
             engine.GetLinearStockInfo(idx, out len1, out flag);
-            PartLayout p = fLayout1d.AddLinearLayout(num1, len1);
+            PartLayout p = fLayout1d.AddLinearLayout(stockCount, len1);
             
-            lstResult1D.Items.Add(string.Format("需要 {0} 块长度为 {1} 的型材",num1, len1));
+            lstResult1D.Items.Add(string.Format("需要 {0} 块长度为 {1} 的型材",stockCount, len1));
             len2 = engine.GetPartCountOnStock(idx);
             lstResult1D.Items.Add(string.Format("型材被切割数: {0}",len2));
             double len3 = 0;
@@ -374,7 +374,7 @@ namespace Optimizer
                         {
                             Order = m.Order_Code;
                             w_id = inf.Name;
-                            inf.Counttmp -= num1;
+                            inf.Counttmp -= stockCount;
                             isbreak = true;
                             break;
                         }
@@ -431,13 +431,13 @@ namespace Optimizer
             SolidBrush spenbrush = new SolidBrush(Color.Black);
 
 
-            int idx,rescount, partindex, partindex2;
+            int idx,stockCount, partindex, partindex2;
             double len1 = 0, len2, pos;
             double totallen = 0;
             float lineCount = 0.0f;
             while (printindex < engine.LayoutCount && e.MarginBounds.Height - yLocation > linePerPageheight)
             {
-                engine.GetLayoutInfo(printindex, out idx, out rescount);
+                engine.GetLayoutInfo(printindex, out idx, out stockCount);
                 bool flag;
                 engine.GetLinearStockInfo(idx, out len1, out flag);
                 Font font2 = new Font(font1.FontFamily, font1.Size - 2);
@@ -445,7 +445,7 @@ namespace Optimizer
                 bit.Dispose();
                 bit = new Bitmap(p.Width, p.Height);
                 p.DrawToBitmap(bit, new Rectangle(0, 0, bit.Width, bit.Height));
-                engine.GetLayoutInfo(printindex, out idx, out rescount);
+                engine.GetLayoutInfo(printindex, out idx, out stockCount);
                 engine.GetLinearStockInfo(idx, out len1, out flag);
                 int partcount = engine.GetPartCountOnStock(idx);
                 if (printindex == 0)
@@ -460,7 +460,7 @@ namespace Optimizer
                 }
                 if (Count == 0)
                 {
-                    str = string.Format("第{0}种方法，共需要{1}块。", printindex + 1, rescount);
+                    str = string.Format("第{0}种方法，共需要{1}块。", printindex + 1, stockCount);
                     
                     e.Graphics.DrawString(str, font1, spenbrush, leftPixle, yLocation, new StringFormat());
                     yLocation = (float)(yLocation + font1.GetHeight(e.Graphics) * 1.5);
@@ -509,7 +509,7 @@ namespace Optimizer
                                 w_id = inf.Name;
                                 // Same matching as on screen. Counttmp is restored by addTempCount
                                 // after the job.
-                                inf.Counttmp -= rescount;
+                                inf.Counttmp -= stockCount;
                                 isbreak = true;
                                 break;
                             }
@@ -536,7 +536,7 @@ namespace Optimizer
                                 {
                                     Order = m.Order_Code;
                                     w_id = inf.Name;
-                                    inf.Counttmp -= rescount;
+                                    inf.Counttmp -= stockCount;
                                     isbreak = true;
                                     break;
                                 }
