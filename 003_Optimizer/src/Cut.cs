@@ -259,27 +259,26 @@ namespace Optimizer
         public static List<Optimizer.LayOut> GetLolist(CutGLib.CutEngine m_cutEngine, List<Material> listProc)
         {
             List<Optimizer.LayOut> lolist = new List<Optimizer.LayOut>();
-            int layidx, stkidx, idx, na, nr;
+            int stockIndex, stockCount, idx, na, nr;
             double len, wid, a;
             double x = 0, y = 0, ox = 0, oy = 0;
             for (int i = 0; i < m_cutEngine.LayoutCount; i++)
             {
                 Optimizer.LayOut lo = new Optimizer.LayOut();
-                m_cutEngine.GetLayoutInfo(i, out layidx, out stkidx);
+                m_cutEngine.GetLayoutInfo(i, out stockIndex, out stockCount);
                 bool b;
-                // layidx indexes the stock used by layout i; stkidx is kept as the layout's
-                // StockCount.
-                m_cutEngine.GetStockInfo(layidx, out wid, out len, out b);
-                a = m_cutEngine.GetPartCountOnStock(layidx);
+                // Layout i is cut from stock stockIndex, repeated on stockCount stock pieces.
+                m_cutEngine.GetStockInfo(stockIndex, out wid, out len, out b);
+                a = m_cutEngine.GetPartCountOnStock(stockIndex);
                 lo.Layout = i;
-                lo.StockCount = stkidx;
+                lo.StockCount = stockCount;
                 lo.Len = len;
                 lo.Wid = wid;
                 lo.PartsCount = a;
                 for (int j = 0; j < a; j++)
                 {
                     Optimizer.Part p = new Optimizer.Part();
-                    idx = m_cutEngine.GetPartIndexOnStock(layidx, j);
+                    idx = m_cutEngine.GetPartIndexOnStock(stockIndex, j);
                     m_cutEngine.GetResultPart(idx, out na, out x, out y, out ox, out oy, out b);
                     // x and y are the part's size and ox, oy its position. Len takes y and Wid
                     // takes x, the same order as AddPart(Wid, Len).
@@ -312,11 +311,11 @@ namespace Optimizer
                     lo.Parts.Add(p);
 
                 }
-                a = m_cutEngine.GetRemainingPartCountOnStock(layidx);
+                a = m_cutEngine.GetRemainingPartCountOnStock(stockIndex);
                 for (int j = 0; j < a; j++)
                 {
                     Optimizer.Waste w = new Optimizer.Waste();
-                    idx = m_cutEngine.GetRemainingPartIndexOnStock(layidx, j);
+                    idx = m_cutEngine.GetRemainingPartIndexOnStock(stockIndex, j);
                     m_cutEngine.GetRemainingPart(idx, out na, out x, out y, out ox, out oy);
                     // Offcuts take x as Len and y as Wid, the reverse of parts.
                     w.Len = x;
@@ -506,23 +505,23 @@ namespace Optimizer
         public static List<Optimizer.LayOut> GetLinearLolist(CutGLib.CutEngine m_cutEngine, List<Material> listProc)
         {
             // Turns bar results into LayOut objects. A part goes to the first Info with length
-            // equal within 1e-5 and Counttmp above 0. That Counttmp drops by stkidx, since the
+            // equal within 1e-5 and Counttmp above 0. That Counttmp drops by stockCount, since the
             // layout repeats on that many bars. Example: a layout cut from 3 bars that holds one
             // 600 part lowers the matching Counttmp by 3.
             List<Optimizer.LayOut> lolist = new List<Optimizer.LayOut>();
-            int layidx, stkidx, idx, na, nr;
+            int stockIndex, stockCount, idx, na, nr;
             double len, a;
             double x = 0;
             for (int i = 0; i < m_cutEngine.LayoutCount; i++)
             {
                 Optimizer.LayOut lo = new Optimizer.LayOut();
-                m_cutEngine.GetLayoutInfo(i, out layidx, out stkidx);
+                m_cutEngine.GetLayoutInfo(i, out stockIndex, out stockCount);
                 bool b;
-                m_cutEngine.GetLinearStockInfo(layidx, out len, out b);
-                a = m_cutEngine.GetPartCountOnStock(layidx);
+                m_cutEngine.GetLinearStockInfo(stockIndex, out len, out b);
+                a = m_cutEngine.GetPartCountOnStock(stockIndex);
                 lo.PartsCount = a;
                 lo.Len = len;
-                lo.StockCount = stkidx;
+                lo.StockCount = stockCount;
                 lo.Layout = i;
                 // listProc is never empty, because each dictProd list is created holding one
                 // entry.
@@ -532,7 +531,7 @@ namespace Optimizer
                 for (int j = 0; j < a; j++)
                 {
                     Optimizer.Part p = new Optimizer.Part();
-                    idx = m_cutEngine.GetPartIndexOnStock(layidx, j);
+                    idx = m_cutEngine.GetPartIndexOnStock(stockIndex, j);
                     m_cutEngine.GetResultLinearPart(idx, out na, out len, out x);
                     // len is reused here for the part, after lo.Len has already taken the bar
                     // length.
@@ -548,7 +547,7 @@ namespace Optimizer
                                 {
                                     p.OrderId = c.OrderId;
                                     p.OrderCode = c.Order_Code;
-                                    d.Counttmp -= stkidx;
+                                    d.Counttmp -= stockCount;
                                     flag = true;
                                     break;
                                 }
@@ -563,10 +562,10 @@ namespace Optimizer
                     }
 
                 }
-                a = m_cutEngine.GetRemainingPartCountOnStock(layidx);
+                a = m_cutEngine.GetRemainingPartCountOnStock(stockIndex);
                 for (int j = 0; j < a; j++)
                 {
-                    idx = m_cutEngine.GetRemainingPartIndexOnStock(layidx, j);
+                    idx = m_cutEngine.GetRemainingPartIndexOnStock(stockIndex, j);
                     m_cutEngine.GetRemainingLinearPart(idx, out na, out len, out x);
                     Optimizer.Waste w = new Optimizer.Waste();
                     w.Len = len;
