@@ -470,8 +470,8 @@ namespace Optimizer
                     yLocation = yLocation + (int)(bit.Height * 0.75);
                     e.Graphics.DrawString(string.Format("型材被切割数: {0}", partcount), font2, spenbrush, leftPixle, yLocation, new StringFormat());
                     totallen = 0;
-                    int rescount2 = engine.GetRemainingPartCountOnStock(idx);
-                    for (int j = 0; j < rescount2; j++)
+                    int rescount = engine.GetRemainingPartCountOnStock(idx);
+                    for (int j = 0; j < rescount; j++)
                     {
                         partindex = engine.GetRemainingPartIndexOnStock(idx, j);
                         engine.GetRemainingLinearPart(partindex, out partindex2, out len2, out pos);
