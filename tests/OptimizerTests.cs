@@ -57,10 +57,10 @@ public class OptimizerTests
     {
         var form = new OptimizerForm(material, "5", "100");
         form.Show();
-        form.cedic = Linear(material, 5, 100);
+        form.engines = Linear(material, 5, 100);
         var lv = (ListView)Field(form, "lv_item");
         Assert.Empty(lv.Items); // unlicensed, every ExecuteLinear is refused
-        foreach (string key in form.cedic.Keys)
+        foreach (string key in form.engines.Keys)
             lv.Items.Add(key);
         return form;
     }
@@ -113,7 +113,7 @@ public class OptimizerTests
             foreach (ListViewItem item in lv.Items)
             {
                 item.Selected = true;
-                var ce = form.cedic[item.Text];
+                var ce = form.engines[item.Text];
                 Assert.True(ce.LayoutCount > 0);
                 Assert.Equal(string.Format("共 {0} 种不同的切割方法，共需要 {1} 块型材。", ce.LayoutCount, ce.UsedLinearStockCount),
                     ((Label)Field(form, "label1")).Text);
@@ -148,7 +148,7 @@ public class OptimizerTests
         {
             var lv = (ListView)Field(form, "lv_item");
             lv.Items[0].Selected = true;
-            var ce = form.cedic[Alu60];
+            var ce = form.engines[Alu60];
             int last = ce.LayoutCount - 1, stock, count, bar;
             Call(form, "p_Click", ((Control)Field(form, "flowLayoutPanel1")).Controls[2 * last + 1], EventArgs.Empty);
             var lines = ((ListBox)Field(form, "lstResult1D")).Items.Cast<string>().ToList();
@@ -182,12 +182,12 @@ public class OptimizerTests
         using (var form = Form(Sample))
         {
             ((ListView)Field(form, "lv_item")).Items[0].Selected = true;
-            var ce = form.cedic[Alu60];
+            var ce = form.engines[Alu60];
             int last = ce.LayoutCount - 1, stock, count, bar;
             double length, len, pos;
             bool waste;
             var panel = ((Control)Field(form, "flowLayoutPanel1")).Controls[2 * last + 1];
-            var bmp = Paint(panel, (s, e) => Call(form, "p2_Paint", s, e));
+            var bmp = Paint(panel, (s, e) => Call(form, "p_Paint", s, e));
             ce.GetLayoutInfo(last, out stock, out count);
             ce.GetLinearStockInfo(stock, out length, out waste);
             double scale = (panel.Width - 1) / length;
@@ -248,7 +248,7 @@ public class OptimizerTests
                 }
                 Application.ThreadException -= onError;
                 Assert.Empty(errors);
-                Assert.Equal(form.ce.LayoutCount, Field(form, "printindex"));
+                Assert.Equal(form.engine.LayoutCount, Field(form, "printindex"));
                 Assert.True(Pixels(pages[0], c => c.ToArgb() == Color.LightBlue.ToArgb()) > 0);
                 Assert.True(Pixels(pages[0], c => c.R < 60 && c.G < 60 && c.B < 60) > 100);
                 if (!bulk)
@@ -263,10 +263,10 @@ public class OptimizerTests
                             if (dark(y) && !dark(y - 1) && !dark(y - 2) && !dark(y - 3))
                                 lines++;
                     }
-                    for (int i = 0; i < form.ce.LayoutCount; i++)
+                    for (int i = 0; i < form.engine.LayoutCount; i++)
                     {
-                        form.ce.GetLayoutInfo(i, out stock, out count);
-                        expected += 2 + (form.ce.GetPartCountOnStock(stock) + 1) / 2 + Math.Max(form.ce.GetRemainingPartCountOnStock(stock), 1);
+                        form.engine.GetLayoutInfo(i, out stock, out count);
+                        expected += 2 + (form.engine.GetPartCountOnStock(stock) + 1) / 2 + Math.Max(form.engine.GetRemainingPartCountOnStock(stock), 1);
                     }
                     Assert.Equal(expected, lines);
                     Assert.Equal(job.Item1 == over ? 2 : 1, pages.Count);
