@@ -44,8 +44,8 @@ public sealed class TreeLayout
 
     /// <summary>
     /// singleBranch only affects the node it is passed for. Recursive calls pass false, so only the
-    /// root can drop its bmj() child. bme decides which of yg and yh receives bmk() and which
-    /// receives bmj().
+    /// root can drop its bmj() child. bme decides which of BelowChild and RightChild receives bmk() and
+    /// which receives bmj().
     /// </summary>
     private LayoutNode BuildNode(LayoutSpec spec, LayoutNode parent, bool singleBranch)
     {
@@ -57,22 +57,22 @@ public sealed class TreeLayout
         // returns.
         this.ScanGroups(spec.bmf);
         LayoutNode node = new LayoutNode(spec, parent);
-        node.yb = this.Measure(spec, true);
-        node.yc = this.Measure(spec, false);
+        node.Height = this.Measure(spec, true);
+        node.Width = this.Measure(spec, false);
         if (spec.bme)
         {
-            node.yh = this.BuildNode(spec.bmk(), node, false);
+            node.RightChild = this.BuildNode(spec.bmk(), node, false);
             if (!singleBranch)
             {
-                node.yg = this.BuildNode(spec.bmj(), node, false);
+                node.BelowChild = this.BuildNode(spec.bmj(), node, false);
             }
         }
         else
         {
-            node.yg = this.BuildNode(spec.bmk(), node, false);
+            node.BelowChild = this.BuildNode(spec.bmk(), node, false);
             if (!singleBranch)
             {
-                node.yh = this.BuildNode(spec.bmj(), node, false);
+                node.RightChild = this.BuildNode(spec.bmj(), node, false);
             }
         }
         return node;
@@ -80,8 +80,8 @@ public sealed class TreeLayout
 
     /// <summary>
     /// A -1 in bmg or bmh means no fixed position, so the value passed in is used. The root starts
-    /// at (0, 0). A yh child starts at ys() and yd of its parent, and a yg child starts at ye and
-    /// bwz().
+    /// at (0, 0). A RightChild starts at Right() and Y of its parent, and a BelowChild starts at X
+    /// and Bottom().
     /// </summary>
     private void AssignPositions(LayoutNode node, int defaultX, int defaultY)
     {
@@ -89,26 +89,26 @@ public sealed class TreeLayout
         {
             return;
         }
-        node.ye = ((node.yi.bmg != -1) ? node.yi.bmg : defaultX);
-        node.yd = ((node.yi.bmh != -1) ? node.yi.bmh : defaultY);
-        if (node.yg != null && node.yh != null)
+        node.X = ((node.Spec.bmg != -1) ? node.Spec.bmg : defaultX);
+        node.Y = ((node.Spec.bmh != -1) ? node.Spec.bmh : defaultY);
+        if (node.BelowChild != null && node.RightChild != null)
         {
             // The visiting order only changes when both children exist and bme is set. The else
             // branch uses the same order as the non-bme case.
-            if (node.yi.bme)
+            if (node.Spec.bme)
             {
-                this.AssignPositions(node.yh, node.ys(), node.yd);
-                this.AssignPositions(node.yg, node.ye, node.bwz());
+                this.AssignPositions(node.RightChild, node.Right(), node.Y);
+                this.AssignPositions(node.BelowChild, node.X, node.Bottom());
                 return;
             }
-            this.AssignPositions(node.yg, node.ye, node.bwz());
-            this.AssignPositions(node.yh, node.ys(), node.yd);
+            this.AssignPositions(node.BelowChild, node.X, node.Bottom());
+            this.AssignPositions(node.RightChild, node.Right(), node.Y);
             return;
         }
         else
         {
-            this.AssignPositions(node.yg, node.ye, node.bwz());
-            this.AssignPositions(node.yh, node.ys(), node.yd);
+            this.AssignPositions(node.BelowChild, node.X, node.Bottom());
+            this.AssignPositions(node.RightChild, node.Right(), node.Y);
         }
     }
 
@@ -161,8 +161,8 @@ public sealed class TreeLayout
     }
 
     /// <summary>
-    /// Returns after the first move, so the next pass reads positions that already include it. A yh
-    /// child only shifts in the second argument of bxh and any other child only in the first. Each
+    /// Returns after the first move, so the next pass reads positions that already include it. A
+    /// RightChild only shifts in the second argument of Move and any other child only in the first. Each
     /// shift must still meet the limit rule.
     /// </summary>
     private bool CompactStep(LayoutNode node)
@@ -171,55 +171,55 @@ public sealed class TreeLayout
         {
             return false;
         }
-        if (node.yf != null)
+        if (node.Parent != null)
         {
             int shiftFirst = 0;
             int shiftSecond = 0;
-            if (node.yf.yh == node)
+            if (node.Parent.RightChild == node)
             {
-                shiftSecond = node.yf.yq(node.yr() - node.yd) - node.ye;
-                if (shiftSecond > 0 && this.FitsSecondLimit(node.yt() + shiftSecond))
+                shiftSecond = node.Parent.RightStart(node.LowestEdge() - node.Y) - node.X;
+                if (shiftSecond > 0 && this.FitsSecondLimit(node.SubtreeRight() + shiftSecond))
                 {
-                    node.bxh(0, shiftSecond);
+                    node.Move(0, shiftSecond);
                     return true;
                 }
             }
             else
             {
-                shiftFirst = node.yf.yp(node.yu() - node.ye) - node.yd;
-                if (shiftFirst > 0 && node.yv(this.firstLimit, shiftFirst) && this.FitsFirstLimit(node.yq() + shiftFirst))
+                shiftFirst = node.Parent.BelowStart(node.RightmostEdge() - node.X) - node.Y;
+                if (shiftFirst > 0 && node.CanShift(this.firstLimit, shiftFirst) && this.FitsFirstLimit(node.SubtreeBottom() + shiftFirst))
                 {
-                    node.bxh(shiftFirst, 0);
+                    node.Move(shiftFirst, 0);
                     return true;
                 }
             }
         }
-        // The yh subtree is only tried when nothing in the yg subtree moved.
-        return this.CompactStep(node.yg) || this.CompactStep(node.yh);
+        // The RightChild subtree is only tried when nothing in the BelowChild subtree moved.
+        return this.CompactStep(node.BelowChild) || this.CompactStep(node.RightChild);
     }
 
     /// <summary>
-    /// On failure the out position is -1, but the result comes from the yp() fallback. So this can
+    /// On failure the out position is -1, but the result comes from the Root() fallback. So this can
     /// return true with position -1.
     /// </summary>
     private bool TryFitFirst(LayoutNode node, int extent, out int position)
     {
-        if (node.yf.yp(node.ye, extent, this.minRemainder, this.firstLimit, out position))
+        if (node.Parent.FindVerticalRoom(node.X, extent, this.minRemainder, this.firstLimit, out position))
         {
             return true;
         }
         position = -1;
-        return node.yp().yp(this.minRemainder, node.ye, node.bwz());
+        return node.Root().HasVerticalRoom(this.minRemainder, node.X, node.Bottom());
     }
 
     private bool TryFitSecond(LayoutNode node, int extent, out int position)
     {
-        if (node.yf.yq(node.yd, extent, this.minRemainder, this.secondLimit, out position))
+        if (node.Parent.FindHorizontalRoom(node.Y, extent, this.minRemainder, this.secondLimit, out position))
         {
             return true;
         }
         position = -1;
-        return node.yp().yq(this.minRemainder, node.yd, node.ys());
+        return node.Root().HasHorizontalRoom(this.minRemainder, node.Y, node.Right());
     }
 
     private void Expand(LayoutNode node)
@@ -228,7 +228,7 @@ public sealed class TreeLayout
         {
             return;
         }
-        if (node.yf != null)
+        if (node.Parent != null)
         {
             // Adds minRemainder - 1 to the requested extent, so minRemainder 10 adds 9. The margin
             // is 0 when minRemainder is not positive, and it is dropped below when the parent's
@@ -236,112 +236,112 @@ public sealed class TreeLayout
             int margin = (this.minRemainder > 0) ? (this.minRemainder - 1) : 0;
             LayoutNode moved;
             bool changed;
-            if (node.yf.yh == node)
+            if (node.Parent.RightChild == node)
             {
-                int firstExtent = node.yq() - node.yd;
-                if (node.yf.yb == firstExtent)
+                int firstExtent = node.SubtreeBottom() - node.Y;
+                if (node.Parent.Height == firstExtent)
                 {
                     margin = 0;
                 }
                 int firstPosition;
                 if (this.TryFitFirst(node, firstExtent + margin, out firstPosition))
                 {
-                    changed = node.yf.ys(node, this.secondLimit, firstPosition, this.minRemainder);
-                    if (node.yf.yp(this.minRemainder, this.firstLimit, out moved))
+                    changed = node.Parent.GrowVertically(node, this.secondLimit, firstPosition, this.minRemainder);
+                    if (node.Parent.FindNodeToMoveDown(this.minRemainder, this.firstLimit, out moved))
                     {
-                        moved.bxh(moved.yf.bwz() - moved.yd, 0);
+                        moved.Move(moved.Parent.Bottom() - moved.Y, 0);
                         changed = true;
                     }
                     if (changed)
                     {
-                        // A change can open space elsewhere, so compaction runs again from yp() of
+                        // A change can open space elsewhere, so compaction runs again from Root() of
                         // this node.
-                        this.Compact(node.yp());
+                        this.Compact(node.Root());
                     }
                 }
             }
             else
             {
-                int secondExtent = node.yt() - node.ye;
-                if (node.yf.yc == secondExtent)
+                int secondExtent = node.SubtreeRight() - node.X;
+                if (node.Parent.Width == secondExtent)
                 {
                     margin = 0;
                 }
                 int secondPosition;
                 if (this.TryFitSecond(node, secondExtent + margin, out secondPosition))
                 {
-                    changed = node.yf.yq(node, this.firstLimit, secondPosition, this.minRemainder);
-                    if (node.yf.yq(this.minRemainder, this.secondLimit, out moved))
+                    changed = node.Parent.GrowHorizontally(node, this.firstLimit, secondPosition, this.minRemainder);
+                    if (node.Parent.FindNodeToMoveRight(this.minRemainder, this.secondLimit, out moved))
                     {
-                        moved.bxh(0, moved.yf.ys() - moved.ye);
+                        moved.Move(0, moved.Parent.Right() - moved.X);
                         changed = true;
                     }
                     if (changed)
                     {
-                        this.Compact(node.yp());
+                        this.Compact(node.Root());
                     }
                 }
             }
         }
-        // bme decides whether the yg or the yh subtree is expanded first.
-        if (node.yi.bme)
+        // bme decides whether the BelowChild or the RightChild subtree is expanded first.
+        if (node.Spec.bme)
         {
-            this.Expand(node.yg);
-            this.Expand(node.yh);
+            this.Expand(node.BelowChild);
+            this.Expand(node.RightChild);
             return;
         }
-        this.Expand(node.yh);
-        this.Expand(node.yg);
+        this.Expand(node.RightChild);
+        this.Expand(node.BelowChild);
     }
 
     private void CollectLeftMax(LayoutNode node, ref int max)
     {
-        if (max < node.bwz())
+        if (max < node.Bottom())
         {
-            max = node.bwz();
+            max = node.Bottom();
         }
-        if (node.yg != null)
+        if (node.BelowChild != null)
         {
-            this.CollectLeftMax(node.yg, ref max);
+            this.CollectLeftMax(node.BelowChild, ref max);
         }
-        if (node.yh != null)
+        if (node.RightChild != null)
         {
-            this.CollectLeftMax(node.yh, ref max);
+            this.CollectLeftMax(node.RightChild, ref max);
         }
     }
 
     private void CollectRightMax(LayoutNode node, ref int max)
     {
-        if (max < node.ys())
+        if (max < node.Right())
         {
-            max = node.ys();
+            max = node.Right();
         }
-        if (node.yg != null)
+        if (node.BelowChild != null)
         {
-            this.CollectRightMax(node.yg, ref max);
+            this.CollectRightMax(node.BelowChild, ref max);
         }
-        if (node.yh != null)
+        if (node.RightChild != null)
         {
-            this.CollectRightMax(node.yh, ref max);
+            this.CollectRightMax(node.RightChild, ref max);
         }
     }
 
     /// <summary>
-    /// node must not be null. max starts at 0, so bwz() values below 0 never raise it.
-    /// AssignPositions gives yg children bwz() as their yd, so bwz() and yd share an axis.
+    /// node must not be null. max starts at 0, so Bottom() values below 0 never raise it.
+    /// AssignPositions gives BelowChild children Bottom() as their Y, so Bottom() and Y share an axis.
     /// </summary>
     public int GetLeftExtent(LayoutNode node)
     {
         int max = 0;
         this.CollectLeftMax(node, ref max);
-        return max - node.yd;
+        return max - node.Y;
     }
 
     public int GetRightExtent(LayoutNode node)
     {
         int max = 0;
         this.CollectRightMax(node, ref max);
-        return max - node.ye;
+        return max - node.X;
     }
 
     public LayoutNode Layout(LayoutSpec spec, bool singleBranch, int firstLimit, int secondLimit, int minRemainder)
@@ -366,17 +366,17 @@ public sealed class TreeLayout
     }
 
     /// <summary>
-    /// Folds a run of yh descendants into node. Each one must have no yg child, the same yb as
-    /// node, and must not be a bme spec with a bmk() child. node.yh is relinked past every folded
+    /// Folds a run of RightChild descendants into node. Each one must have no BelowChild, the same
+    /// Height as node, and must not be a bme spec with a bmk() child. node.RightChild is relinked past every folded
     /// node, and their groups are chained with bgl(). Returns true if at least one node was folded.
     /// </summary>
     private bool MergeSecondChain(LayoutNode node)
     {
-        if (node.yh == null)
+        if (node.RightChild == null)
         {
             return false;
         }
-        LayoutSpec spec = node.yi;
+        LayoutSpec spec = node.Spec;
         if (spec.bme)
         {
             if (spec.bmf.cif() != null)
@@ -395,14 +395,14 @@ public sealed class TreeLayout
         }
         bool merged = false;
         NodeGroup group = spec.bmf.bgp();
-        current = current.yh;
-        while (current != null && current.yg == null)
+        current = current.RightChild;
+        while (current != null && current.BelowChild == null)
         {
-            if (current.yb != node.yb)
+            if (current.Height != node.Height)
             {
                 break;
             }
-            LayoutSpec childSpec = current.yi;
+            LayoutSpec childSpec = current.Spec;
             if (childSpec.bme && childSpec.bmk() != null)
             {
                 break;
@@ -414,23 +414,23 @@ public sealed class TreeLayout
             }
             group.bgl(childSpec.bmf);
             group = childSpec.bmf.bgp();
-            current = current.yh;
-            node.yh = current;
+            current = current.RightChild;
+            node.RightChild = current;
             merged = true;
         }
         return merged;
     }
 
     /// <summary>
-    /// Mirror of MergeSecondChain along yg. It compares yc, and the bme tests are reversed.
+    /// Mirror of MergeSecondChain along BelowChild. It compares Width, and the bme tests are reversed.
     /// </summary>
     private bool MergeFirstChain(LayoutNode node)
     {
-        if (node.yg == null)
+        if (node.BelowChild == null)
         {
             return false;
         }
-        LayoutSpec spec = node.yi;
+        LayoutSpec spec = node.Spec;
         if (spec.bme)
         {
             if (spec.bmf.bgm() != null)
@@ -449,14 +449,14 @@ public sealed class TreeLayout
         }
         bool merged = false;
         NodeGroup group = spec.bmf.bgp();
-        current = current.yg;
-        while (current != null && current.yh == null)
+        current = current.BelowChild;
+        while (current != null && current.RightChild == null)
         {
-            if (current.yc != node.yc)
+            if (current.Width != node.Width)
             {
                 break;
             }
-            LayoutSpec childSpec = current.yi;
+            LayoutSpec childSpec = current.Spec;
             if (!childSpec.bme && childSpec.bmk() != null)
             {
                 break;
@@ -468,8 +468,8 @@ public sealed class TreeLayout
             }
             group.bgl(childSpec.bmf);
             group = childSpec.bmf.bgp();
-            current = current.yg;
-            node.yg = current;
+            current = current.BelowChild;
+            node.BelowChild = current;
             merged = true;
         }
         return merged;
@@ -487,8 +487,8 @@ public sealed class TreeLayout
             {
                 this.MergeFirstChain(node);
             }
-            this.MergeAll(node.yh);
-            this.MergeAll(node.yg);
+            this.MergeAll(node.RightChild);
+            this.MergeAll(node.BelowChild);
         }
     }
 }
