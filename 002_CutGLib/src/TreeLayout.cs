@@ -25,8 +25,8 @@ public sealed class TreeLayout
     }
 
     /// <summary>
-    /// Sets hasLockedGroup if bgl() is true anywhere in the group tree reached through cif() and
-    /// bgm(). A null group ends that branch of the walk.
+    /// Sets hasLockedGroup if IsLocked() is true anywhere in the group tree reached through
+    /// LeftGroup() and RightGroup(). A null group ends that branch of the walk.
     /// </summary>
     private void ScanGroups(NodeGroup group)
     {
@@ -34,18 +34,18 @@ public sealed class TreeLayout
         {
             return;
         }
-        if (group.bgl())
+        if (group.IsLocked())
         {
             this.hasLockedGroup = true;
         }
-        this.ScanGroups(group.cif());
-        this.ScanGroups(group.bgm());
+        this.ScanGroups(group.LeftGroup());
+        this.ScanGroups(group.RightGroup());
     }
 
     /// <summary>
     /// singleBranch only affects the node it is passed for. Recursive calls pass false, so only the
-    /// root can drop its bmj() child. bme decides which of BelowChild and RightChild receives bmk() and
-    /// which receives bmj().
+    /// root can drop its ChildSpec() child. IsHorizontal decides which of BelowChild and RightChild
+    /// receives NextSpec() and which receives ChildSpec().
     /// </summary>
     private LayoutNode BuildNode(LayoutSpec spec, LayoutNode parent, bool singleBranch)
     {
@@ -55,31 +55,31 @@ public sealed class TreeLayout
         }
         // This runs while the tree is built, so Layout can read hasLockedGroup once BuildNode
         // returns.
-        this.ScanGroups(spec.bmf);
+        this.ScanGroups(spec.PartGroup);
         LayoutNode node = new LayoutNode(spec, parent);
         node.Height = this.Measure(spec, true);
         node.Width = this.Measure(spec, false);
-        if (spec.bme)
+        if (spec.IsHorizontal)
         {
-            node.RightChild = this.BuildNode(spec.bmk(), node, false);
+            node.RightChild = this.BuildNode(spec.NextSpec(), node, false);
             if (!singleBranch)
             {
-                node.BelowChild = this.BuildNode(spec.bmj(), node, false);
+                node.BelowChild = this.BuildNode(spec.ChildSpec(), node, false);
             }
         }
         else
         {
-            node.BelowChild = this.BuildNode(spec.bmk(), node, false);
+            node.BelowChild = this.BuildNode(spec.NextSpec(), node, false);
             if (!singleBranch)
             {
-                node.RightChild = this.BuildNode(spec.bmj(), node, false);
+                node.RightChild = this.BuildNode(spec.ChildSpec(), node, false);
             }
         }
         return node;
     }
 
     /// <summary>
-    /// A -1 in bmg or bmh means no fixed position, so the value passed in is used. The root starts
+    /// A -1 in FixedX or FixedY means no fixed position, so the value passed in is used. The root starts
     /// at (0, 0). A RightChild starts at Right() and Y of its parent, and a BelowChild starts at X
     /// and Bottom().
     /// </summary>
@@ -89,13 +89,13 @@ public sealed class TreeLayout
         {
             return;
         }
-        node.X = ((node.Spec.bmg != -1) ? node.Spec.bmg : defaultX);
-        node.Y = ((node.Spec.bmh != -1) ? node.Spec.bmh : defaultY);
+        node.X = ((node.Spec.FixedX != -1) ? node.Spec.FixedX : defaultX);
+        node.Y = ((node.Spec.FixedY != -1) ? node.Spec.FixedY : defaultY);
         if (node.BelowChild != null && node.RightChild != null)
         {
-            // The visiting order only changes when both children exist and bme is set. The else
-            // branch uses the same order as the non-bme case.
-            if (node.Spec.bme)
+            // The visiting order only changes when both children exist and IsHorizontal is set. The
+            // else branch uses the same order as the vertical case.
+            if (node.Spec.IsHorizontal)
             {
                 this.AssignPositions(node.RightChild, node.Right(), node.Y);
                 this.AssignPositions(node.BelowChild, node.X, node.Bottom());
@@ -283,8 +283,8 @@ public sealed class TreeLayout
                 }
             }
         }
-        // bme decides whether the BelowChild or the RightChild subtree is expanded first.
-        if (node.Spec.bme)
+        // IsHorizontal decides whether the BelowChild or the RightChild subtree is expanded first.
+        if (node.Spec.IsHorizontal)
         {
             this.Expand(node.BelowChild);
             this.Expand(node.RightChild);
@@ -367,8 +367,9 @@ public sealed class TreeLayout
 
     /// <summary>
     /// Folds a run of RightChild descendants into node. Each one must have no BelowChild, the same
-    /// Height as node, and must not be a bme spec with a bmk() child. node.RightChild is relinked past every folded
-    /// node, and their groups are chained with bgl(). Returns true if at least one node was folded.
+    /// Height as node, and must not be a horizontal spec with a NextSpec() child. node.RightChild is
+    /// relinked past every folded node, and their groups are chained with Chain(). Returns true if at
+    /// least one node was folded.
     /// </summary>
     private bool MergeSecondChain(LayoutNode node)
     {
@@ -377,24 +378,24 @@ public sealed class TreeLayout
             return false;
         }
         LayoutSpec spec = node.Spec;
-        if (spec.bme)
+        if (spec.IsHorizontal)
         {
-            if (spec.bmf.cif() != null)
+            if (spec.PartGroup.LeftGroup() != null)
             {
                 return false;
             }
         }
-        else if (spec.bmf.bgm() != null)
+        else if (spec.PartGroup.RightGroup() != null)
         {
             return false;
         }
         LayoutNode current = node;
-        if (!spec.bme)
+        if (!spec.IsHorizontal)
         {
-            spec.cki();
+            spec.Turn();
         }
         bool merged = false;
-        NodeGroup group = spec.bmf.bgp();
+        NodeGroup group = spec.PartGroup.LastChained();
         current = current.RightChild;
         while (current != null && current.BelowChild == null)
         {
@@ -403,17 +404,17 @@ public sealed class TreeLayout
                 break;
             }
             LayoutSpec childSpec = current.Spec;
-            if (childSpec.bme && childSpec.bmk() != null)
+            if (childSpec.IsHorizontal && childSpec.NextSpec() != null)
             {
                 break;
             }
-            spec.bmk(childSpec.bmj());
-            if (!childSpec.bme)
+            spec.SetNextSpec(childSpec.ChildSpec());
+            if (!childSpec.IsHorizontal)
             {
-                childSpec.cki();
+                childSpec.Turn();
             }
-            group.bgl(childSpec.bmf);
-            group = childSpec.bmf.bgp();
+            group.Chain(childSpec.PartGroup);
+            group = childSpec.PartGroup.LastChained();
             current = current.RightChild;
             node.RightChild = current;
             merged = true;
@@ -422,7 +423,7 @@ public sealed class TreeLayout
     }
 
     /// <summary>
-    /// Mirror of MergeSecondChain along BelowChild. It compares Width, and the bme tests are reversed.
+    /// Mirror of MergeSecondChain along BelowChild. It compares Width, and the IsHorizontal tests are reversed.
     /// </summary>
     private bool MergeFirstChain(LayoutNode node)
     {
@@ -431,24 +432,24 @@ public sealed class TreeLayout
             return false;
         }
         LayoutSpec spec = node.Spec;
-        if (spec.bme)
+        if (spec.IsHorizontal)
         {
-            if (spec.bmf.bgm() != null)
+            if (spec.PartGroup.RightGroup() != null)
             {
                 return false;
             }
         }
-        else if (spec.bmf.cif() != null)
+        else if (spec.PartGroup.LeftGroup() != null)
         {
             return false;
         }
         LayoutNode current = node;
-        if (spec.bme)
+        if (spec.IsHorizontal)
         {
-            spec.cki();
+            spec.Turn();
         }
         bool merged = false;
-        NodeGroup group = spec.bmf.bgp();
+        NodeGroup group = spec.PartGroup.LastChained();
         current = current.BelowChild;
         while (current != null && current.RightChild == null)
         {
@@ -457,17 +458,17 @@ public sealed class TreeLayout
                 break;
             }
             LayoutSpec childSpec = current.Spec;
-            if (!childSpec.bme && childSpec.bmk() != null)
+            if (!childSpec.IsHorizontal && childSpec.NextSpec() != null)
             {
                 break;
             }
-            spec.bmk(childSpec.bmj());
-            if (childSpec.bme)
+            spec.SetNextSpec(childSpec.ChildSpec());
+            if (childSpec.IsHorizontal)
             {
-                childSpec.cki();
+                childSpec.Turn();
             }
-            group.bgl(childSpec.bmf);
-            group = childSpec.bmf.bgp();
+            group.Chain(childSpec.PartGroup);
+            group = childSpec.PartGroup.LastChained();
             current = current.BelowChild;
             node.BelowChild = current;
             merged = true;
