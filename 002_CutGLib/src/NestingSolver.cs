@@ -19,7 +19,7 @@ public class NestingSolver : NestingBase
     private IntList groupFirstItem = new IntList();
     protected BucketMap graph = new BucketMap();
     private IntList currentItems = new IntList();
-    private Layout2 result = new Layout2();
+    private SheetPatterns result = new SheetPatterns();
     private IntList order = new IntList();
 
     public NestingSolver() { }
@@ -127,7 +127,7 @@ public class NestingSolver : NestingBase
         return state.BestValue();
     }
 
-    private void ComputeRatios(Layout2 layout)
+    private void ComputeRatios(SheetPatterns layout)
     {
         layout.Ratios().SetCount(layout.Count());
         for (int i = 0; i < layout.Count(); i++)
@@ -169,9 +169,9 @@ public class NestingSolver : NestingBase
         tail.SetNext(addition);
     }
 
-    private Layout2 BuildLayout(List<LayoutSpec> specs, IntList slots, bool horizontal)
+    private SheetPatterns BuildLayout(List<LayoutSpec> specs, IntList slots, bool horizontal)
     {
-        Layout2 layout = new Layout2();
+        SheetPatterns layout = new SheetPatterns();
         LayoutSpec spec;
         int slot;
         for (int i = 0; i < specs.Count; i++)
@@ -1279,7 +1279,7 @@ public class NestingSolver : NestingBase
         this.CollectPatterns(depth, width, height, false, horizontal, specs);
     }
 
-    private int CountCandidates(Layout2 layout)
+    private int CountCandidates(SheetPatterns layout)
     {
         this.walker.Layout = layout;
         this.walker.Configure(this.walkerSettings);
@@ -1358,7 +1358,7 @@ public class NestingSolver : NestingBase
         return this.FindPacking(width, height, horizontal, placement) > 0;
     }
 
-    private double AverageRatio(Layout2 layout, bool lastOnly)
+    private double AverageRatio(SheetPatterns layout, bool lastOnly)
     {
         double value = 0d;
         if (lastOnly)
@@ -1414,7 +1414,7 @@ public class NestingSolver : NestingBase
         this.LargestOffcut(spec.Next(), ref largest);
     }
 
-    private double LargestOffcut(Layout2 layout)
+    private double LargestOffcut(SheetPatterns layout)
     {
         double largest = 0d;
         this.LargestOffcut(layout.GetSpec(layout.Count() - 1), ref largest);
@@ -1446,7 +1446,7 @@ public class NestingSolver : NestingBase
         this.CountParts(spec.Next(), ref count);
     }
 
-    private double InversePartCount(Layout2 layout)
+    private double InversePartCount(SheetPatterns layout)
     {
         double count = 0d;
         this.CountParts(layout.GetSpec(layout.Count() - 1), ref count);
@@ -1458,7 +1458,7 @@ public class NestingSolver : NestingBase
         return 1e+10;
     }
 
-    private Layout2 BetterLayout(Layout2 first, Layout2 second)
+    private SheetPatterns BetterLayout(SheetPatterns first, SheetPatterns second)
     {
         if (first != null && second != null)
         {
@@ -1518,15 +1518,15 @@ public class NestingSolver : NestingBase
         return first;
     }
 
-    private Layout2 Optimize(int width, int height, bool horizontal)
+    private SheetPatterns Optimize(int width, int height, bool horizontal)
     {
-        Layout2 best = null;
+        SheetPatterns best = null;
         List<LayoutSpec> alignedSpecs = new List<LayoutSpec>();
         IntList alignedPlacement = new IntList();
         List<LayoutSpec> looseSpecs = new List<LayoutSpec>();
         IntList loosePlacement = new IntList();
-        Layout2 alignedLayout = null;
-        Layout2 looseLayout = null;
+        SheetPatterns alignedLayout = null;
+        SheetPatterns looseLayout = null;
         // The aligned and loose plans run only above depth 2. Quick mode skips the loose plan.
         if (this.MaxDepth() > 2)
         {
@@ -1552,7 +1552,7 @@ public class NestingSolver : NestingBase
         }
         List<LayoutSpec> patternSpecs = new List<LayoutSpec>();
         IntList patternPlacement = new IntList();
-        Layout2 patternLayout = null;
+        SheetPatterns patternLayout = null;
         // The pattern and strip strategies run only when neither simple nor quick mode is on.
         if (!this.IsSimpleMode() && !this.IsQuickMode())
         {
@@ -1566,7 +1566,7 @@ public class NestingSolver : NestingBase
             }
             List<LayoutSpec> stripSpecs = new List<LayoutSpec>();
             IntList stripPlacement = new IntList();
-            Layout2 stripLayout = null;
+            SheetPatterns stripLayout = null;
             if (this.PlanStrips(width, height, horizontal, false, stripSpecs, stripPlacement))
             {
                 stripLayout = this.BuildLayout(stripSpecs, stripPlacement, horizontal);
@@ -1577,7 +1577,7 @@ public class NestingSolver : NestingBase
             }
             List<LayoutSpec> sortedSpecs = new List<LayoutSpec>();
             IntList sortedPlacement = new IntList();
-            Layout2 sortedLayout = null;
+            SheetPatterns sortedLayout = null;
             if (this.PlanStrips(width, height, horizontal, true, sortedSpecs, sortedPlacement))
             {
                 sortedLayout = this.BuildLayout(sortedSpecs, sortedPlacement, horizontal);
@@ -1618,7 +1618,7 @@ public class NestingSolver : NestingBase
         this.PrepareItems();
         // Cleared first, so a run that finds nothing leaves an empty result.
         this.result.Reset();
-        Layout2 layout;
+        SheetPatterns layout;
         // A direction is usable only if a kerf fits inside that side. With neither usable, the
         // vertical plan runs.
         bool alongWidth = this.splitAlongWidth && this.kerf < width;
@@ -1637,7 +1637,7 @@ public class NestingSolver : NestingBase
         }
     }
 
-    public Layout2 GetLayout()
+    public SheetPatterns GetLayout()
     {
         return this.result;
     }

@@ -152,7 +152,7 @@ internal sealed class SheetCalc : CalcSuccess
         {
             depth = Math.Min(depth, 2);
         }
-        Layout2 best = null;
+        SheetPatterns best = null;
         NestingSolver chosen = null;
         bool verticalFirst = true;
         for (int s = 0; s < solvers.Length; s++)
@@ -182,7 +182,7 @@ internal sealed class SheetCalc : CalcSuccess
             {
                 continue;
             }
-            Layout2 found = solvers[s].GetLayout();
+            SheetPatterns found = solvers[s].GetLayout();
             if (best == null || Placed(found) > Placed(best) || Placed(found) == Placed(best) && found.Count() < best.Count())
             {
                 best = found;
@@ -212,7 +212,7 @@ internal sealed class SheetCalc : CalcSuccess
         return best.Count();
     }
 
-    private static int Placed(Layout2 found)
+    private static int Placed(SheetPatterns found)
     {
         int placed = 0;
         for (int i = 0; i < found.Count(); i++)
