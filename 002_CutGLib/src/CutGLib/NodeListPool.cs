@@ -49,7 +49,7 @@ namespace CutGLib
         /// <summary>
         /// Adds an empty list and returns its index, which equals the previous list count.
         /// </summary>
-        public int AddNode()
+        public int AddList()
         {
             int list = this.heads.Count();
             IntList headList = this.heads;
@@ -144,7 +144,7 @@ namespace CutGLib
             return previous;
         }
 
-        public int NodeCount()
+        public int ListCount()
         {
             return this.heads.Count();
         }
@@ -232,7 +232,7 @@ namespace CutGLib
             }
         }
 
-        public void ReserveCapacity(IntList order)
+        public void PermuteLists(IntList order)
         {
             this.heads.Permute(order);
             this.tails.Permute(order);
