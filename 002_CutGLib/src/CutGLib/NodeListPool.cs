@@ -52,10 +52,8 @@ namespace CutGLib
         public int AddList()
         {
             int list = this.heads.Count();
-            IntList headList = this.heads;
-            headList.SetCount(headList.Count() + 1);
-            IntList tailList = this.tails;
-            tailList.SetCount(tailList.Count() + 1);
+            this.heads.SetCount(this.heads.Count() + 1);
+            this.tails.SetCount(this.tails.Count() + 1);
             this.heads.SetItem(list, -1);
             this.tails.SetItem(list, -1);
             return list;
@@ -63,8 +61,7 @@ namespace CutGLib
 
         public int ExtendLinks()
         {
-            IntList linkList = this.links;
-            linkList.SetCount(linkList.Count() + 1);
+            this.links.SetCount(this.links.Count() + 1);
             return (this.links.Count() - 1);
         }
 
@@ -74,8 +71,7 @@ namespace CutGLib
         /// </summary>
         public int ExtendLinksBy(int count)
         {
-            IntList linkList = this.links;
-            linkList.SetCount(linkList.Count() + count);
+            this.links.SetCount(this.links.Count() + count);
             return (this.links.Count() - 1);
         }
 
@@ -175,10 +171,8 @@ namespace CutGLib
         /// </summary>
         public void Truncate(int count)
         {
-            IntList headList = this.heads;
-            headList.SetCount(headList.Count() - count);
-            IntList tailList = this.tails;
-            tailList.SetCount(tailList.Count() - count);
+            this.heads.SetCount(this.heads.Count() - count);
+            this.tails.SetCount(this.tails.Count() - count);
         }
 
         public void RemoveLast()
