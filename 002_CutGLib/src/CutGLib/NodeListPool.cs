@@ -161,9 +161,9 @@ namespace CutGLib
 
         public void CopyFrom(NodeListPool other)
         {
-            this.heads.AssignFrom((IntCollection)other.heads);
-            this.tails.AssignFrom((IntCollection)other.tails);
-            this.links.AssignFrom((IntCollection)other.links);
+            this.heads.AssignFrom(other.heads);
+            this.tails.AssignFrom(other.tails);
+            this.links.AssignFrom(other.links);
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace CutGLib
             this.links.Permute(order);
             // Reads from a snapshot so every slot is translated from its pre-translation value.
             IntList oldLinks = new IntList();
-            oldLinks.AssignFrom((IntCollection)this.links);
+            oldLinks.AssignFrom(this.links);
             for (i = 0; i < this.links.Count(); i++)
             {
                 int index = oldLinks.GetItem(i);
