@@ -17,7 +17,7 @@ public class NestingSolver : NestingBase
     private SolverBase2 search = new PathSearch();
     private TreeWalker walker = new TreeWalker();
     private IntList groupFirstItem = new IntList();
-    protected BucketMap graph = new BucketMap();
+    protected BucketMap areaBuckets = new BucketMap();
     private IntList currentItems = new IntList();
     private SheetPatterns result = new SheetPatterns();
     private IntList order = new IntList();
@@ -222,7 +222,7 @@ public class NestingSolver : NestingBase
 
     private void PrepareItems()
     {
-        this.graph.Clear();
+        this.areaBuckets.Clear();
         this.groupFirstItem.SetCount(this.groupCount + 1);
         for (int i = 0; i < this.groupFirstItem.Count(); i++)
         {
@@ -243,7 +243,7 @@ public class NestingSolver : NestingBase
                 }
             }
             // The key is an int product, so width × height must stay within int range.
-            this.graph.Add(this.itemWidths.GetItem(i) * this.itemHeights.GetItem(i), i);
+            this.areaBuckets.Add(this.itemWidths.GetItem(i) * this.itemHeights.GetItem(i), i);
         }
         this.OnItemsPrepared();
     }
@@ -1016,14 +1016,14 @@ public class NestingSolver : NestingBase
         return groupSpec;
     }
 
-    protected virtual BucketMap GetGraph()
+    protected virtual BucketMap GetAreaBuckets()
     {
-        return this.graph;
+        return this.areaBuckets;
     }
 
     private LayoutSpec BuildLargest(int depth, int width, int height, bool tryGroup, bool both, bool horizontal, out double score)
     {
-        BucketMap map = this.GetGraph();
+        BucketMap map = this.GetAreaBuckets();
         IntList bucket;
         int item, i;
         score = 0d;
