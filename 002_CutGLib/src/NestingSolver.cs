@@ -378,8 +378,7 @@ public class NestingSolver : NestingBase
         this.currentItems.SetCount(0);
         this.currentItems.AddValue(item);
         int remaining = 0;
-        LayoutSpec spec = this.BuildLevel(depth, horizontal ? height : width, horizontal, false, ref remaining, out score);
-        return spec;
+        return this.BuildLevel(depth, horizontal ? height : width, horizontal, false, ref remaining, out score);
     }
 
     private void SortItemsBySize(IntList items, int size, bool byWidth)
