@@ -49,13 +49,11 @@ namespace CutGLib
         /// <summary>
         /// Adds an empty list and returns its index, which equals the previous list count.
         /// </summary>
-        public int AddNode()
+        public int AddList()
         {
             int list = this.heads.Count();
-            IntList headList = this.heads;
-            headList.SetCount(headList.Count() + 1);
-            IntList tailList = this.tails;
-            tailList.SetCount(tailList.Count() + 1);
+            this.heads.SetCount(this.heads.Count() + 1);
+            this.tails.SetCount(this.tails.Count() + 1);
             this.heads.SetItem(list, -1);
             this.tails.SetItem(list, -1);
             return list;
@@ -63,8 +61,7 @@ namespace CutGLib
 
         public int ExtendLinks()
         {
-            IntList linkList = this.links;
-            linkList.SetCount(linkList.Count() + 1);
+            this.links.SetCount(this.links.Count() + 1);
             return (this.links.Count() - 1);
         }
 
@@ -74,8 +71,7 @@ namespace CutGLib
         /// </summary>
         public int ExtendLinksBy(int count)
         {
-            IntList linkList = this.links;
-            linkList.SetCount(linkList.Count() + count);
+            this.links.SetCount(this.links.Count() + count);
             return (this.links.Count() - 1);
         }
 
@@ -144,7 +140,7 @@ namespace CutGLib
             return previous;
         }
 
-        public int NodeCount()
+        public int ListCount()
         {
             return this.heads.Count();
         }
@@ -165,9 +161,9 @@ namespace CutGLib
 
         public void CopyFrom(NodeListPool other)
         {
-            this.heads.AssignFrom((IntCollection)other.heads);
-            this.tails.AssignFrom((IntCollection)other.tails);
-            this.links.AssignFrom((IntCollection)other.links);
+            this.heads.AssignFrom(other.heads);
+            this.tails.AssignFrom(other.tails);
+            this.links.AssignFrom(other.links);
         }
 
         /// <summary>
@@ -175,10 +171,8 @@ namespace CutGLib
         /// </summary>
         public void Truncate(int count)
         {
-            IntList headList = this.heads;
-            headList.SetCount(headList.Count() - count);
-            IntList tailList = this.tails;
-            tailList.SetCount(tailList.Count() - count);
+            this.heads.SetCount(this.heads.Count() - count);
+            this.tails.SetCount(this.tails.Count() - count);
         }
 
         public void RemoveLast()
@@ -221,7 +215,7 @@ namespace CutGLib
             this.links.Permute(order);
             // Reads from a snapshot so every slot is translated from its pre-translation value.
             IntList oldLinks = new IntList();
-            oldLinks.AssignFrom((IntCollection)this.links);
+            oldLinks.AssignFrom(this.links);
             for (i = 0; i < this.links.Count(); i++)
             {
                 int index = oldLinks.GetItem(i);
@@ -232,7 +226,7 @@ namespace CutGLib
             }
         }
 
-        public void ReserveCapacity(IntList order)
+        public void PermuteLists(IntList order)
         {
             this.heads.Permute(order);
             this.tails.Permute(order);
