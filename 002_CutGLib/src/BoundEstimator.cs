@@ -24,8 +24,8 @@ public sealed class BoundEstimator : SheetSeriesBase
     /// </summary>
     private bool ClassifyItems()
     {
-        double dHalfWl = Sheet.bwc() * 0.5;
-        double dThird_WL = Sheet.bwc() / 3d;
+        double dHalfWl = Sheet.Capacity() * 0.5;
+        double dThird_WL = Sheet.Capacity() / 3d;
 
         largeCount = 0;
         mediumCount = 0;
@@ -34,21 +34,21 @@ public sealed class BoundEstimator : SheetSeriesBase
         lastMedium = -1;
         mediumSum = 0;
 
-        int pos = Sheet.bvp();
+        int pos = Sheet.FirstItem();
         while (pos != -1)
         {
-            if (Sheet.bux().GetItem(pos) > dHalfWl)
+            if (Sheet.Sizes().GetItem(pos) > dHalfWl)
             {
                 largeCount++;
                 lastLarge = pos;
             }
-            else if (Sheet.bux().GetItem(pos) > dThird_WL)
+            else if (Sheet.Sizes().GetItem(pos) > dThird_WL)
             {
                 mediumCount++;
-                mediumSum += Sheet.bux().GetItem(pos);
+                mediumSum += Sheet.Sizes().GetItem(pos);
                 lastMedium = pos;
             }
-            pos = Sheet.vu(pos);
+            pos = Sheet.NextItem(pos);
         }
         if (lastLarge == -1 || lastMedium == -1)
             return false;
@@ -58,18 +58,18 @@ public sealed class BoundEstimator : SheetSeriesBase
     private void PairItems()
     {
         int left = lastLarge;
-        int right = Sheet.vu(lastLarge);
+        int right = Sheet.NextItem(lastLarge);
 
         // Each medium item that fits beside a large one is paired with it and no longer counted as
         // medium.
         while (left != -1 && right != -1 && right <= lastMedium)
         {
-            if (Sheet.bux().GetItem(left) + Sheet.bux().GetItem(right) <= Sheet.bwc())
+            if (Sheet.Sizes().GetItem(left) + Sheet.Sizes().GetItem(right) <= Sheet.Capacity())
             {
                 mediumCount--;
-                left = Sheet.vv(left);
+                left = Sheet.PreviousItem(left);
             }
-            right = Sheet.vu(right);
+            right = Sheet.NextItem(right);
         }
         // The medium items left over are counted two per stock piece.
         mediumCount = mediumCount * 0.5;
@@ -83,24 +83,24 @@ public sealed class BoundEstimator : SheetSeriesBase
     int sum_right = 0;
     int count = 0;
     int i_left = lastLarge; 
-    int i_right = Sheet.vu(lastMedium);
+    int i_right = Sheet.NextItem(lastMedium);
     excess = 0;
 
     while (i_left != -1 && i_right != -1 )
     {
-        itemp = Sheet.bux().GetItem(i_right);
-        if (Sheet.bux().GetItem(i_left) <= Sheet.bwc() - itemp)
+        itemp = Sheet.Sizes().GetItem(i_right);
+        if (Sheet.Sizes().GetItem(i_left) <= Sheet.Capacity() - itemp)
         {
-            sum_left += Sheet.bux().GetItem(i_left);
+            sum_left += Sheet.Sizes().GetItem(i_left);
            count ++;
-            i_left = Sheet.vv(i_left);
+            i_left = Sheet.PreviousItem(i_left);
         }
         sum_right += itemp;
-        i_right = Sheet.vu (i_right);
+        i_right = Sheet.NextItem(i_right);
         
-        // The integer sum is divided by bwc as an integer, so the fraction is dropped before count
+        // The integer sum is divided by Capacity() as an integer, so the fraction is dropped before count
         // and mediumCount are subtracted.
-        double d_temp = (sum_left+sum_right)/Sheet.bwc() - count - mediumCount;
+        double d_temp = (sum_left+sum_right)/Sheet.Capacity() - count - mediumCount;
         if ( d_temp> excess)
         excess = d_temp;
     }
@@ -108,7 +108,7 @@ public sealed class BoundEstimator : SheetSeriesBase
   protected  override void Update()
   {
     bound = 0;
-    if (Sheet.bvx()  == 0)
+    if (Sheet.Unassigned()  == 0)
       return;
     
     if ( ClassifyItems() )

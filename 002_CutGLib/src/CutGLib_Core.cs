@@ -193,8 +193,8 @@ public sealed class ScanProcessor : SolverBase2
         // Cleared before the walk, so the step counts as finished once the loop reaches -1.
         isRunning=false;
         int
-            current=workspace.bvp();
-        // -1 marks the end of the walk, both from bvp() and from the vg call that advances
+            current=workspace.FirstItem();
+        // -1 marks the end of the walk, both from FirstItem() and from the vg call that advances
         // current.
         while(current!=-1) {
             int
@@ -202,13 +202,13 @@ public sealed class ScanProcessor : SolverBase2
             bool
                 firstFlag, secondFlag;
 
-            next=workspace.vg(workspace.bux().GetItem(current), out firstFlag, out secondFlag);
+            next=workspace.vg(workspace.Sizes().GetItem(current), out firstFlag, out secondFlag);
             // A found fit is placed with the flags vg reported; otherwise bvd() supplies the
             // placement and both flags are passed as false.
             if(next!=-1)
                 workspace.vg(current, next, firstFlag, secondFlag);
             else
-                workspace.vg(current, workspace.bvd(workspace.bux().GetItem(current)), false, false);
+                workspace.vg(current, workspace.bvd(workspace.Sizes().GetItem(current)), false, false);
             workspace.vg(ref next, ref current);
         }
     }

@@ -11,7 +11,7 @@ public sealed class Rescanner : SolverBase2
     // Only one pass runs per Step.
     isRunning = false;
     int np;
-    int position = workspace.bvp();
+    int position = workspace.FirstItem();
     if (workspace.bwn() > 0)
       position = workspace.GetPending(0);
     bool top = false; bool bottom = false;
@@ -22,7 +22,7 @@ public sealed class Rescanner : SolverBase2
         np = workspace.vg(position, out top, out bottom);
       }
       else
-        np = workspace.bvo(workspace.bux().GetItem(position));
+        np = workspace.bvo(workspace.Sizes().GetItem(position));
       
 	// If no placement is found, a new position from bvd is used instead, with both flags false.
 	if (np != -1) 
@@ -30,7 +30,7 @@ public sealed class Rescanner : SolverBase2
 
       else
       { 
-        np = workspace.bvd(workspace.bux().GetItem(position)); 
+        np = workspace.bvd(workspace.Sizes().GetItem(position)); 
         workspace.vg(position, np, false, false); 
       }
 

@@ -537,46 +537,6 @@ public class SolutionState
     }
 
     // The short names that WordWrapper, ScanProcessor, Rescanner, BoundEstimator and PartitionCalculator call.
-    public IntList bux()
-    {
-        return sizes;
-    }
-
-    public int bwc()
-    {
-        return Capacity();
-    }
-
-    public int bvp()
-    {
-        return FirstItem();
-    }
-
-    public int vu(int item)
-    {
-        return NextItem(item);
-    }
-
-    public int vv(int item)
-    {
-        return PreviousItem(item);
-    }
-
-    public int bvx()
-    {
-        return unassigned;
-    }
-
-    public int bwa()
-    {
-        return BinCount();
-    }
-
-    public int vp()
-    {
-        return ItemCount();
-    }
-
     /// <summary>
     /// First free item of the count that is at most value (PartitionCalculator's split: the first small item), -1 if none.
     /// </summary>

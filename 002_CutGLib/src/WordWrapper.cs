@@ -76,27 +76,27 @@ public sealed partial class WordWrapper : SolverBase2
 	/// </summary>
 	private void LoadLengths()
 	{
-		order.SetCount(workspace.bux().Count());
+		order.SetCount(workspace.Sizes().Count());
 		int i = 0;
-		while (i < workspace.bux().Count())
+		while (i < workspace.Sizes().Count())
 		{
 			order.SetItem(i, i);
 			i++;
 		}
-		workspace.bux().SortByIndexOrder(this.order, false);
+		workspace.Sizes().SortByIndexOrder(this.order, false);
 		i = 0;
-		while (i < workspace.bux().Count())
+		while (i < workspace.Sizes().Count())
 		{
-			lengths.afi(i + 1, workspace.bux().GetItem(order.GetItem(i)));
+			lengths.afi(i + 1, workspace.Sizes().GetItem(order.GetItem(i)));
 			i++;
 		}
 	}
 
 	private void AllocateTables()
 	{
-		int count = workspace.vp();
+		int count = workspace.ItemCount();
 		int i = 0;
-		while (i < workspace.vp())
+		while (i < workspace.ItemCount())
 		{
 			workspace.Trims().SetItem(i, 0);
 			i++;
@@ -289,7 +289,7 @@ public sealed partial class WordWrapper : SolverBase2
 	private int LowerBound(int count, LengthTable weights)
 	{
 		int result;
-		if (weights.afi(1) <= workspace.bwc() / 2)
+		if (weights.afi(1) <= workspace.Capacity() / 2)
 		{
 			result = this.LowerBoundSmall(count, weights);
 		}
@@ -2178,7 +2178,7 @@ public sealed partial class WordWrapper : SolverBase2
 	{
 		// Solve runs to the end, so one Step is the whole run.
 		isRunning = false;
-		this.capacity = workspace.bwc();
+		this.capacity = workspace.Capacity();
 		this.lowerBound = 0;
 		// The tables must exist before LoadLengths writes into lengths.
 		this.AllocateTables();
@@ -2191,7 +2191,7 @@ public sealed partial class WordWrapper : SolverBase2
 			limit = 10;
 		}
 		this.binCount = 0;
-		int count = workspace.vp();
+		int count = workspace.ItemCount();
 		Solve(count, this.lengths, ref this.binCount, this.itemBins, limit, ref lowerBound, this.reducedWeights, this.reducedBins, this.subWork, this.subResiduals, this.subForced, this.assignment, this.residuals, this.subWeights, this.subItems, this.chainHeads, this.fixedLinks, this.subMap, this.lastItems, this.closers, this.subStages);
 		this.StoreResult();
 	}
