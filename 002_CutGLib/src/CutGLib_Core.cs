@@ -194,7 +194,7 @@ public sealed class ScanProcessor : SolverBase2
         isRunning=false;
         int
             current=workspace.FirstItem();
-        // -1 marks the end of the walk, both from FirstItem() and from the vg call that advances
+        // -1 marks the end of the walk, both from FirstItem() and from the SelectNext call that advances
         // current.
         while(current!=-1) {
             int
@@ -202,14 +202,14 @@ public sealed class ScanProcessor : SolverBase2
             bool
                 firstFlag, secondFlag;
 
-            next=workspace.vg(workspace.Sizes().GetItem(current), out firstFlag, out secondFlag);
-            // A found fit is placed with the flags vg reported; otherwise bvd() supplies the
+            next=workspace.FindPosition(workspace.Sizes().GetItem(current), out firstFlag, out secondFlag);
+            // A found fit is placed with the flags FindPosition reported; otherwise NewPosition() supplies the
             // placement and both flags are passed as false.
             if(next!=-1)
-                workspace.vg(current, next, firstFlag, secondFlag);
+                workspace.Place(current, next, firstFlag, secondFlag);
             else
-                workspace.vg(current, workspace.bvd(workspace.Sizes().GetItem(current)), false, false);
-            workspace.vg(ref next, ref current);
+                workspace.Place(current, workspace.NewPosition(workspace.Sizes().GetItem(current)), false, false);
+            workspace.SelectNext(ref next, ref current);
         }
     }
 }

@@ -12,34 +12,34 @@ public sealed class Rescanner : SolverBase2
     isRunning = false;
     int np;
     int position = workspace.FirstItem();
-    if (workspace.bwn() > 0)
+    if (workspace.PendingCount() > 0)
       position = workspace.GetPending(0);
     bool top = false; bool bottom = false;
     while (position != -1)
     {
-      if (workspace.bwn() > 0)
+      if (workspace.PendingCount() > 0)
       {
-        np = workspace.vg(position, out top, out bottom);
+        np = workspace.FindPosition(position, out top, out bottom);
       }
       else
         np = workspace.bvo(workspace.Sizes().GetItem(position));
       
-	// If no placement is found, a new position from bvd is used instead, with both flags false.
+	// If no placement is found, a new position from NewPosition is used instead, with both flags false.
 	if (np != -1) 
-    workspace.vg(position, np, top, bottom);
+    workspace.Place(position, np, top, bottom);
 
       else
       { 
-        np = workspace.bvd(workspace.Sizes().GetItem(position)); 
-        workspace.vg(position, np, false, false); 
+        np = workspace.NewPosition(workspace.Sizes().GetItem(position)); 
+        workspace.Place(position, np, false, false); 
       }
 
-      if (workspace.bwn() > 0)
+      if (workspace.PendingCount() > 0)
       {
-        position = workspace.vg(workspace.GroupOf(position), position, ref np);
+        position = workspace.SelectNext(workspace.GroupOf(position), position, ref np);
       }
       else
-        workspace.vg(ref np, ref position);
+        workspace.SelectNext(ref np, ref position);
 
     }
   }

@@ -545,36 +545,6 @@ public class SolutionState
         return NextItem(SheetSeriesBase.IndexAfter(count, sizes, value) - 1);
     }
 
-    public int bvd(int size)
-    {
-        return NewPosition(size);
-    }
-
-    public int vg(int item, out bool forward, out bool backward)
-    {
-        return FindPosition(item, out forward, out backward);
-    }
-
-    public void vg(int item, int bin, bool forward, bool backward)
-    {
-        Place(item, bin, forward, backward);
-    }
-
-    public void vg(ref int position, ref int item)
-    {
-        SelectNext(ref position, ref item);
-    }
-
-    public int vg(int group, int item, ref int position)
-    {
-        return SelectNext(group, item, ref position);
-    }
-
-    public int bwn()
-    {
-        return PendingCount();
-    }
-
     /// <summary>
     /// Number of free items before index.
     /// </summary>

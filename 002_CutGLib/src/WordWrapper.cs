@@ -2164,7 +2164,7 @@ public sealed partial class WordWrapper : SolverBase2
 		int bin = 0;
 		for (; bin < this.binCount; bin++)
 		{
-			workspace.bvd(0);
+			workspace.NewPosition(0);
 		}
 		for (int index = 0; index < this.order.Count(); index++)
 		{
