@@ -83,12 +83,12 @@ public sealed class PartitionCalculator : SheetSeriesBase
         int remainingCount = 0;
         // Integer division halves the sheet before the cast, so for an odd capacity of 11 the
         // split threshold is 5.0, not 5.5.
-        int split = Sheet.vh(Sheet.ItemCount(), (double)(Sheet.Capacity() / 2));
+        int split = Sheet.FirstFreeAtMost(Sheet.ItemCount(), (double)(Sheet.Capacity() / 2));
         if (split == -1)
         {
-            split = Sheet.vh(Sheet.ItemCount(), (double)(Sheet.Capacity() / 2));
+            split = Sheet.FirstFreeAtMost(Sheet.ItemCount(), (double)(Sheet.Capacity() / 2));
         }
-        largeCount = Sheet.vx(split);
+        largeCount = Sheet.FreeCountBefore(split);
         remainingSum = SumRange(split, Sheet.ItemCount() - 1, ref remainingCount);
         int candidate = FindLastAtMost(split, Sheet.Capacity() - Sheet.Sizes().GetItem(split));
         fittingSum = SumRange(candidate, split - 1, ref fittingCount);

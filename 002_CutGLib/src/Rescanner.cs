@@ -22,7 +22,7 @@ public sealed class Rescanner : SolverBase2
         np = workspace.FindPosition(position, out top, out bottom);
       }
       else
-        np = workspace.bvo(workspace.Sizes().GetItem(position));
+        np = workspace.FirstBinWithRoom(workspace.Sizes().GetItem(position));
       
 	// If no placement is found, a new position from NewPosition is used instead, with both flags false.
 	if (np != -1) 

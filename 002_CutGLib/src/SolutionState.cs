@@ -536,11 +536,10 @@ public class SolutionState
         item = FirstItem();
     }
 
-    // The short names that WordWrapper, ScanProcessor, Rescanner, BoundEstimator and PartitionCalculator call.
     /// <summary>
     /// First free item of the count that is at most value (PartitionCalculator's split: the first small item), -1 if none.
     /// </summary>
-    public int vh(int count, double value)
+    public int FirstFreeAtMost(int count, double value)
     {
         return NextItem(SheetSeriesBase.IndexAfter(count, sizes, value) - 1);
     }
@@ -548,7 +547,7 @@ public class SolutionState
     /// <summary>
     /// Number of free items before index.
     /// </summary>
-    public int vx(int index)
+    public int FreeCountBefore(int index)
     {
         int result = 0;
         for (int i = 0; i < index; i++)
@@ -560,7 +559,7 @@ public class SolutionState
     /// <summary>
     /// First bin with room for size, -1 if none.
     /// </summary>
-    public int bvo(int size)
+    public int FirstBinWithRoom(int size)
     {
         for (int b = 0; b < loads.Count(); b++)
             if (loads.GetItem(b) + size <= capacities.GetItem(b))
