@@ -130,9 +130,9 @@ public sealed class SortableItemList
             // Each key is compared in the same direction; later keys only break ties in the
             // earlier ones.
             var
-                result=Math.Sign(first.aii()-second.aii())*direction;
+                result=Math.Sign(first.GetWidth()-second.GetWidth())*direction;
             if(result==0) {
-                result=Math.Sign(first.aih()-second.aih())*direction;
+                result=Math.Sign(first.GetHeight()-second.GetHeight())*direction;
                 if(result==0)
                     result=Math.Sign(first.cbh()-second.cbh())*direction;
             }
@@ -151,9 +151,9 @@ public sealed class SortableItemList
         public int Compare(ScoredItem first, ScoredItem second)
         {
             var
-                result=Math.Sign(first.cbf()-second.cbf())*direction;
+                result=Math.Sign(first.GetY()-second.GetY())*direction;
             if(result==0) {
-                result=Math.Sign(first.cbg()-second.cbg())*direction;
+                result=Math.Sign(first.GetX()-second.GetX())*direction;
                 if(result==0)
                     result=Math.Sign(first.cbh()-second.cbh())*direction;
             }
@@ -172,9 +172,9 @@ public sealed class SortableItemList
         public int Compare(ScoredItem first, ScoredItem second)
         {
             var
-                result=Math.Sign(first.aih()-second.aih())*direction;
+                result=Math.Sign(first.GetHeight()-second.GetHeight())*direction;
             if(result==0) {
-                result=Math.Sign(first.aii()-second.aii())*direction;
+                result=Math.Sign(first.GetWidth()-second.GetWidth())*direction;
                 if(result==0)
                     result=Math.Sign(first.cbh()-second.cbh())*direction;
             }

@@ -51,18 +51,18 @@ public abstract class ReportBase : CultureSettings
         for (i = 0; i < rv().GetCount(); i++)
         {
             ScoredItem segm = rv().GetAt(i);
-            MinX = Math.Min(segm.cbg(), MinX);
-            MinY = Math.Min(segm.cbf(), MinY);
-            MaxX = Math.Max(segm.cbg() + segm.aii(), MaxX);
-            MaxY = Math.Max(segm.cbf() + segm.aih(), MaxY);
+            MinX = Math.Min(segm.GetX(), MinX);
+            MinY = Math.Min(segm.GetY(), MinY);
+            MaxX = Math.Max(segm.GetX() + segm.GetWidth(), MaxX);
+            MaxY = Math.Max(segm.GetY() + segm.GetHeight(), MaxY);
             // Zero sizes are skipped so that a degenerate item cannot drive MinGap to 0.
-            if (segm.aii() > 0)
+            if (segm.GetWidth() > 0)
             {
-                MinGap = Math.Min(MinGap, segm.aii());
+                MinGap = Math.Min(MinGap, segm.GetWidth());
             }
-            if (segm.aih() > 0)
+            if (segm.GetHeight() > 0)
             {
-                MinGap = Math.Min(MinGap, segm.aih());
+                MinGap = Math.Min(MinGap, segm.GetHeight());
             }
         }
         // Example: if the smallest positive width or height is 40, MinGap becomes 26.
@@ -227,7 +227,7 @@ public abstract class ReportBase : CultureSettings
     }
 
     /// <summary>
-    /// Writes Title and the sizes from Source. aii() and aih() each appear twice, at fixed
+    /// Writes Title and the sizes from Source. GetWidth() and GetHeight() each appear twice, at fixed
     /// positions among the tagged lines.
     /// </summary>
     protected void WriteStatistics()
@@ -246,7 +246,7 @@ public abstract class ReportBase : CultureSettings
         ConsoleOut.WriteLine(StringTable.bqu(-142432596));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432616));
-        ConsoleOut.WriteLine(Source.aii().ToString(sg));
+        ConsoleOut.WriteLine(Source.GetWidth().ToString(sg));
         ConsoleOut.WriteLine(StringTable.bqu(-142432626));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432396));
@@ -254,13 +254,13 @@ public abstract class ReportBase : CultureSettings
         ConsoleOut.WriteLine(StringTable.bqu(-142432422));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432448));
-        ConsoleOut.WriteLine(Source.aih().ToString(sg));
+        ConsoleOut.WriteLine(Source.GetHeight().ToString(sg));
         ConsoleOut.WriteLine(StringTable.bqu(-142432458));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432452));
-        ConsoleOut.WriteLine(Source.aii().ToString(sg));
+        ConsoleOut.WriteLine(Source.GetWidth().ToString(sg));
         ConsoleOut.WriteLine(StringTable.bqu(-142432478));
-        ConsoleOut.WriteLine(Source.aih().ToString(sg));
+        ConsoleOut.WriteLine(Source.GetHeight().ToString(sg));
         ConsoleOut.WriteLine(StringTable.bqu(-142432472));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
     }

@@ -126,27 +126,7 @@ public class ScoredItem
         SetY(v);
     }
 
-    // Short names used by SortableItemList and ReportBase: extents, position, area, longer side, id.
-    public double aii()
-    {
-        return Width;
-    }
-
-    public double aih()
-    {
-        return Height;
-    }
-
-    public double cbg()
-    {
-        return x;
-    }
-
-    public double cbf()
-    {
-        return y;
-    }
-
+    // Short names used by SortableItemList: area, longer side, id.
     public double aim()
     {
         return Width * Height;
