@@ -129,7 +129,7 @@ public class CoreTests
         list.SortByRoundedValue(true);
         for (int i = 1; i < list.GetCount(); i++)
         {
-            Assert.True(System.Math.Round(list.GetAt(i - 1).aim()) <= System.Math.Round(list.GetAt(i).aim()));
+            Assert.True(System.Math.Round(list.GetAt(i - 1).Area()) <= System.Math.Round(list.GetAt(i).Area()));
         }
     }
 

@@ -38,10 +38,10 @@ public sealed class SortableItemList
     public void CopyFrom(SortableItemList source)
     {
         Clear();
-        // Each element goes through aig() rather than being shared by reference, so later changes
-        // to one list's items are kept apart from the other only as far as aig() makes them so.
+        // Each element goes through Duplicate() rather than being shared by reference, so later changes
+        // to one list's items are kept apart from the other only as far as Duplicate() makes them so.
         foreach(ScoredItem item in source.items)
-            Add(item.aig());
+            Add(item.Duplicate());
     }
     public void SortByRoundedValue(bool ascending)
     {
@@ -81,7 +81,7 @@ public sealed class SortableItemList
             sum=0.0;
         // An empty list sums to 0.0.
         foreach (ScoredItem item in items)
-            sum+=item.aim();
+            sum+=item.Area();
         return sum;
     }
     sealed class RoundedDifferenceComparer : IComparer<ScoredItem>
@@ -97,7 +97,7 @@ public sealed class SortableItemList
         {
             // Each value is rounded before they are compared, so values that round alike compare
             // equal and keep no fixed relative order under List.Sort, which is unstable.
-            return Math.Sign(Math.Round(first.aim())-Math.Round(second.aim()))*direction;
+            return Math.Sign(Math.Round(first.Area())-Math.Round(second.Area()))*direction;
         }
     }
     sealed class SignedDifferenceComparer : IComparer<ScoredItem>
@@ -113,7 +113,7 @@ public sealed class SortableItemList
         {
             // Math.Sign gives -1, 0 or +1, so even tiny differences order the items, unlike the
             // rounded comparison.
-            return Math.Sign(first.ain()-second.ain())*direction;
+            return Math.Sign(first.LongerSide()-second.LongerSide())*direction;
         }
     }
     sealed class AiiAihCbhComparer : IComparer<ScoredItem>
@@ -134,7 +134,7 @@ public sealed class SortableItemList
             if(result==0) {
                 result=Math.Sign(first.GetHeight()-second.GetHeight())*direction;
                 if(result==0)
-                    result=Math.Sign(first.cbh()-second.cbh())*direction;
+                    result=Math.Sign(first.IdValue()-second.IdValue())*direction;
             }
             return result;
         }
@@ -155,7 +155,7 @@ public sealed class SortableItemList
             if(result==0) {
                 result=Math.Sign(first.GetX()-second.GetX())*direction;
                 if(result==0)
-                    result=Math.Sign(first.cbh()-second.cbh())*direction;
+                    result=Math.Sign(first.IdValue()-second.IdValue())*direction;
             }
             return result;
         }
@@ -176,7 +176,7 @@ public sealed class SortableItemList
             if(result==0) {
                 result=Math.Sign(first.GetWidth()-second.GetWidth())*direction;
                 if(result==0)
-                    result=Math.Sign(first.cbh()-second.cbh())*direction;
+                    result=Math.Sign(first.IdValue()-second.IdValue())*direction;
             }
             return result;
         }

@@ -44,7 +44,7 @@ public class ScoredItem
     /// <summary>
     /// An independent copy: Clone gives an item of the same type, CopyFrom fills it.
     /// </summary>
-    public ScoredItem aig()
+    public ScoredItem Duplicate()
     {
         ScoredItem copy = Clone();
         copy.CopyFrom(this);
@@ -126,18 +126,18 @@ public class ScoredItem
         SetY(v);
     }
 
-    // Short names used by SortableItemList: area, longer side, id.
-    public double aim()
+    // Sort keys of SortableItemList: area, longer side, id.
+    public double Area()
     {
         return Width * Height;
     }
 
-    public double ain()
+    public double LongerSide()
     {
         return System.Math.Max(Width, Height);
     }
 
-    public double cbh()
+    public double IdValue()
     {
         return id;
     }
