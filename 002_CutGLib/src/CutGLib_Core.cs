@@ -51,17 +51,17 @@ public sealed class SortableItemList
     {
         items.Sort(new SignedDifferenceComparer(ascending));
     }
-    public void SortByAiiThenAih(bool ascending)
+    public void SortByWidthThenHeight(bool ascending)
     {
-        items.Sort(new AiiAihCbhComparer(ascending));
+        items.Sort(new WidthHeightIdComparer(ascending));
     }
-    public void SortByAihThenAii(bool ascending)
+    public void SortByHeightThenWidth(bool ascending)
     {
-        items.Sort(new AihAiiCbhComparer(ascending));
+        items.Sort(new HeightWidthIdComparer(ascending));
     }
-    public void SortByCbfThenCbg(bool ascending)
+    public void SortByYThenX(bool ascending)
     {
-        items.Sort(new CbfCbgCbhComparer(ascending));
+        items.Sort(new YXIdComparer(ascending));
     }
     public void Sort(IComparer<ScoredItem> comparer)
     {
@@ -116,11 +116,11 @@ public sealed class SortableItemList
             return Math.Sign(first.LongerSide()-second.LongerSide())*direction;
         }
     }
-    sealed class AiiAihCbhComparer : IComparer<ScoredItem>
+    sealed class WidthHeightIdComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public AiiAihCbhComparer(bool ascending)
+        public WidthHeightIdComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
@@ -139,11 +139,11 @@ public sealed class SortableItemList
             return result;
         }
     }
-    sealed class CbfCbgCbhComparer : IComparer<ScoredItem>
+    sealed class YXIdComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public CbfCbgCbhComparer(bool ascending)
+        public YXIdComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
@@ -160,11 +160,11 @@ public sealed class SortableItemList
             return result;
         }
     }
-    sealed class AihAiiCbhComparer : IComparer<ScoredItem>
+    sealed class HeightWidthIdComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public AihAiiCbhComparer(bool ascending)
+        public HeightWidthIdComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
