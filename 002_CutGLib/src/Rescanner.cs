@@ -10,7 +10,7 @@ public sealed class Rescanner : SolverBase2
   {
     // Only one pass runs per Step.
     isRunning = false;
-    int np;
+    int bin;
     int position = workspace.FirstItem();
     if (workspace.PendingCount() > 0)
       position = workspace.GetPending(0);
@@ -19,27 +19,27 @@ public sealed class Rescanner : SolverBase2
     {
       if (workspace.PendingCount() > 0)
       {
-        np = workspace.FindPosition(position, out top, out bottom);
+        bin = workspace.FindPosition(position, out top, out bottom);
       }
       else
-        np = workspace.FirstBinWithRoom(workspace.Sizes().GetItem(position));
+        bin = workspace.FirstBinWithRoom(workspace.Sizes().GetItem(position));
       
 	// If no placement is found, a new position from NewPosition is used instead, with both flags false.
-	if (np != -1) 
-    workspace.Place(position, np, top, bottom);
+	if (bin != -1) 
+    workspace.Place(position, bin, top, bottom);
 
       else
       { 
-        np = workspace.NewPosition(workspace.Sizes().GetItem(position)); 
-        workspace.Place(position, np, false, false); 
+        bin = workspace.NewPosition(workspace.Sizes().GetItem(position)); 
+        workspace.Place(position, bin, false, false); 
       }
 
       if (workspace.PendingCount() > 0)
       {
-        position = workspace.SelectNext(workspace.GroupOf(position), position, ref np);
+        position = workspace.SelectNext(workspace.GroupOf(position), position, ref bin);
       }
       else
-        workspace.SelectNext(ref np, ref position);
+        workspace.SelectNext(ref bin, ref position);
 
     }
   }
