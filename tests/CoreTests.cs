@@ -126,7 +126,7 @@ public class CoreTests
             list.Add(new ScoredItem(0, 0, 1, height));
         }
         list.Add(new ScoredItem(0, 0, 60000, 50000));
-        list.SortByRoundedValue(true);
+        list.SortByRoundedArea(true);
         for (int i = 1; i < list.GetCount(); i++)
         {
             Assert.True(System.Math.Round(list.GetAt(i - 1).Area()) <= System.Math.Round(list.GetAt(i).Area()));

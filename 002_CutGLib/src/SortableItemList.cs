@@ -29,7 +29,7 @@ public sealed class SortableItemList
     {
         items.RemoveAt(index);
     }
-    public SortableItemList Nest()
+    public SortableItemList Copy()
     {
         SortableItemList copy=new SortableItemList();
         copy.CopyFrom(this);
@@ -43,13 +43,13 @@ public sealed class SortableItemList
         foreach(ScoredItem item in source.items)
             Add(item.Duplicate());
     }
-    public void SortByRoundedValue(bool ascending)
+    public void SortByRoundedArea(bool ascending)
     {
-        items.Sort(new RoundedDifferenceComparer(ascending));
+        items.Sort(new RoundedAreaComparer(ascending));
     }
-    public void SortBySignedValue(bool ascending)
+    public void SortByLongerSide(bool ascending)
     {
-        items.Sort(new SignedDifferenceComparer(ascending));
+        items.Sort(new LongerSideComparer(ascending));
     }
     public void SortByWidthThenHeight(bool ascending)
     {
@@ -75,7 +75,7 @@ public sealed class SortableItemList
     {
         return items.Count;
     }
-    public double SumValues()
+    public double SumAreas()
     {
         double
             sum=0.0;
@@ -84,11 +84,11 @@ public sealed class SortableItemList
             sum+=item.Area();
         return sum;
     }
-    sealed class RoundedDifferenceComparer : IComparer<ScoredItem>
+    sealed class RoundedAreaComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public RoundedDifferenceComparer(bool ascending)
+        public RoundedAreaComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
@@ -100,11 +100,11 @@ public sealed class SortableItemList
             return Math.Sign(Math.Round(first.Area())-Math.Round(second.Area()))*direction;
         }
     }
-    sealed class SignedDifferenceComparer : IComparer<ScoredItem>
+    sealed class LongerSideComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public SignedDifferenceComparer(bool ascending)
+        public LongerSideComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
