@@ -29,7 +29,6 @@ public sealed class Row
         int i = 0;
         offset = index;
         seriesIndex = 0;
-        i = 0;
         while (i < this.seriesCounts.Count())
         {
             count = this.seriesCounts.GetItem(i);
