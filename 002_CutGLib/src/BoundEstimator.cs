@@ -78,7 +78,7 @@ public sealed class BoundEstimator : SheetSeriesBase
   private void ComputeExcess()
   {
 
-    int itemp;
+    int rightSize;
     int sum_left = 0;
     int sum_right = 0;
     int count = 0;
@@ -88,21 +88,21 @@ public sealed class BoundEstimator : SheetSeriesBase
 
     while (i_left != -1 && i_right != -1 )
     {
-        itemp = Sheet.Sizes().GetItem(i_right);
-        if (Sheet.Sizes().GetItem(i_left) <= Sheet.Capacity() - itemp)
+        rightSize = Sheet.Sizes().GetItem(i_right);
+        if (Sheet.Sizes().GetItem(i_left) <= Sheet.Capacity() - rightSize)
         {
             sum_left += Sheet.Sizes().GetItem(i_left);
            count ++;
             i_left = Sheet.PreviousItem(i_left);
         }
-        sum_right += itemp;
+        sum_right += rightSize;
         i_right = Sheet.NextItem(i_right);
         
         // The integer sum is divided by Capacity() as an integer, so the fraction is dropped before count
         // and mediumCount are subtracted.
-        double d_temp = (sum_left+sum_right)/Sheet.Capacity() - count - mediumCount;
-        if ( d_temp> excess)
-        excess = d_temp;
+        double estimate = (sum_left+sum_right)/Sheet.Capacity() - count - mediumCount;
+        if ( estimate> excess)
+        excess = estimate;
     }
   }
   protected  override void Update()
