@@ -10,36 +10,36 @@ public sealed class Rescanner : WorkspaceSearch
   {
     // Only one pass runs per Step.
     isRunning = false;
-    int np;
-    int position = workspace.bvp();
-    if (workspace.bwn() > 0)
+    int bin;
+    int position = workspace.FirstItem();
+    if (workspace.PendingCount() > 0)
       position = workspace.GetPending(0);
     bool top = false; bool bottom = false;
     while (position != -1)
     {
-      if (workspace.bwn() > 0)
+      if (workspace.PendingCount() > 0)
       {
-        np = workspace.vg(position, out top, out bottom);
+        bin = workspace.FindPosition(position, out top, out bottom);
       }
       else
-        np = workspace.bvo(workspace.bux().GetItem(position));
+        bin = workspace.FirstBinWithRoom(workspace.Sizes().GetItem(position));
       
-	// If no placement is found, a new position from bvd is used instead, with both flags false.
-	if (np != -1) 
-    workspace.vg(position, np, top, bottom);
+	// If no placement is found, a new position from NewPosition is used instead, with both flags false.
+	if (bin != -1) 
+    workspace.Place(position, bin, top, bottom);
 
       else
       { 
-        np = workspace.bvd(workspace.bux().GetItem(position)); 
-        workspace.vg(position, np, false, false); 
+        bin = workspace.NewPosition(workspace.Sizes().GetItem(position)); 
+        workspace.Place(position, bin, false, false); 
       }
 
-      if (workspace.bwn() > 0)
+      if (workspace.PendingCount() > 0)
       {
-        position = workspace.vg(workspace.GroupOf(position), position, ref np);
+        position = workspace.SelectNext(workspace.GroupOf(position), position, ref bin);
       }
       else
-        workspace.vg(ref np, ref position);
+        workspace.SelectNext(ref bin, ref position);
 
     }
   }

@@ -536,89 +536,18 @@ public class SolutionState
         item = FirstItem();
     }
 
-    // The short names that WordWrapper, ScanProcessor, Rescanner, BoundEstimator and PartitionCalculator call.
-    public IntList bux()
-    {
-        return sizes;
-    }
-
-    public int bwc()
-    {
-        return Capacity();
-    }
-
-    public int bvp()
-    {
-        return FirstItem();
-    }
-
-    public int vu(int item)
-    {
-        return NextItem(item);
-    }
-
-    public int vv(int item)
-    {
-        return PreviousItem(item);
-    }
-
-    public int bvx()
-    {
-        return unassigned;
-    }
-
-    public int bwa()
-    {
-        return BinCount();
-    }
-
-    public int vp()
-    {
-        return ItemCount();
-    }
-
     /// <summary>
     /// First free item of the count that is at most value (PartitionCalculator's split: the first small item), -1 if none.
     /// </summary>
-    public int vh(int count, double value)
+    public int FirstFreeAtMost(int count, double value)
     {
         return NextItem(SheetSeriesBase.IndexAfter(count, sizes, value) - 1);
-    }
-
-    public int bvd(int size)
-    {
-        return NewPosition(size);
-    }
-
-    public int vg(int item, out bool forward, out bool backward)
-    {
-        return FindPosition(item, out forward, out backward);
-    }
-
-    public void vg(int item, int bin, bool forward, bool backward)
-    {
-        Place(item, bin, forward, backward);
-    }
-
-    public void vg(ref int position, ref int item)
-    {
-        SelectNext(ref position, ref item);
-    }
-
-    public int vg(int group, int item, ref int position)
-    {
-        return SelectNext(group, item, ref position);
-    }
-
-    public int bwn()
-    {
-        return PendingCount();
     }
 
     /// <summary>
     /// Number of free items before index.
     /// </summary>
-    public int vx(int index)
+    public int FreeCountBefore(int index)
     {
         int result = 0;
         for (int i = 0; i < index; i++)
@@ -630,7 +559,7 @@ public class SolutionState
     /// <summary>
     /// First bin with room for size, -1 if none.
     /// </summary>
-    public int bvo(int size)
+    public int FirstBinWithRoom(int size)
     {
         for (int b = 0; b < loads.Count(); b++)
             if (loads.GetItem(b) + size <= capacities.GetItem(b))

@@ -29,7 +29,7 @@ public sealed class SortableItemList
     {
         items.RemoveAt(index);
     }
-    public SortableItemList Nest()
+    public SortableItemList Copy()
     {
         SortableItemList copy=new SortableItemList();
         copy.CopyFrom(this);
@@ -38,30 +38,30 @@ public sealed class SortableItemList
     public void CopyFrom(SortableItemList source)
     {
         Clear();
-        // Each element goes through aig() rather than being shared by reference, so later changes
-        // to one list's items are kept apart from the other only as far as aig() makes them so.
+        // Each element goes through Duplicate() rather than being shared by reference, so later changes
+        // to one list's items are kept apart from the other only as far as Duplicate() makes them so.
         foreach(ScoredItem item in source.items)
-            Add(item.aig());
+            Add(item.Duplicate());
     }
-    public void SortByRoundedValue(bool ascending)
+    public void SortByRoundedArea(bool ascending)
     {
-        items.Sort(new RoundedDifferenceComparer(ascending));
+        items.Sort(new RoundedAreaComparer(ascending));
     }
-    public void SortBySignedValue(bool ascending)
+    public void SortByLongerSide(bool ascending)
     {
-        items.Sort(new SignedDifferenceComparer(ascending));
+        items.Sort(new LongerSideComparer(ascending));
     }
-    public void SortByAiiThenAih(bool ascending)
+    public void SortByWidthThenHeight(bool ascending)
     {
-        items.Sort(new AiiAihCbhComparer(ascending));
+        items.Sort(new WidthHeightIdComparer(ascending));
     }
-    public void SortByAihThenAii(bool ascending)
+    public void SortByHeightThenWidth(bool ascending)
     {
-        items.Sort(new AihAiiCbhComparer(ascending));
+        items.Sort(new HeightWidthIdComparer(ascending));
     }
-    public void SortByCbfThenCbg(bool ascending)
+    public void SortByYThenX(bool ascending)
     {
-        items.Sort(new CbfCbgCbhComparer(ascending));
+        items.Sort(new YXIdComparer(ascending));
     }
     public void Sort(IComparer<ScoredItem> comparer)
     {
@@ -75,20 +75,20 @@ public sealed class SortableItemList
     {
         return items.Count;
     }
-    public double SumValues()
+    public double SumAreas()
     {
         double
             sum=0.0;
         // An empty list sums to 0.0.
         foreach (ScoredItem item in items)
-            sum+=item.aim();
+            sum+=item.Area();
         return sum;
     }
-    sealed class RoundedDifferenceComparer : IComparer<ScoredItem>
+    sealed class RoundedAreaComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public RoundedDifferenceComparer(bool ascending)
+        public RoundedAreaComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
@@ -97,14 +97,14 @@ public sealed class SortableItemList
         {
             // Each value is rounded before they are compared, so values that round alike compare
             // equal and keep no fixed relative order under List.Sort, which is unstable.
-            return Math.Sign(Math.Round(first.aim())-Math.Round(second.aim()))*direction;
+            return Math.Sign(Math.Round(first.Area())-Math.Round(second.Area()))*direction;
         }
     }
-    sealed class SignedDifferenceComparer : IComparer<ScoredItem>
+    sealed class LongerSideComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public SignedDifferenceComparer(bool ascending)
+        public LongerSideComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
@@ -113,14 +113,14 @@ public sealed class SortableItemList
         {
             // Math.Sign gives -1, 0 or +1, so even tiny differences order the items, unlike the
             // rounded comparison.
-            return Math.Sign(first.ain()-second.ain())*direction;
+            return Math.Sign(first.LongerSide()-second.LongerSide())*direction;
         }
     }
-    sealed class AiiAihCbhComparer : IComparer<ScoredItem>
+    sealed class WidthHeightIdComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public AiiAihCbhComparer(bool ascending)
+        public WidthHeightIdComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
@@ -130,20 +130,20 @@ public sealed class SortableItemList
             // Each key is compared in the same direction; later keys only break ties in the
             // earlier ones.
             var
-                result=Math.Sign(first.aii()-second.aii())*direction;
+                result=Math.Sign(first.GetWidth()-second.GetWidth())*direction;
             if(result==0) {
-                result=Math.Sign(first.aih()-second.aih())*direction;
+                result=Math.Sign(first.GetHeight()-second.GetHeight())*direction;
                 if(result==0)
-                    result=Math.Sign(first.cbh()-second.cbh())*direction;
+                    result=Math.Sign(first.IdValue()-second.IdValue())*direction;
             }
             return result;
         }
     }
-    sealed class CbfCbgCbhComparer : IComparer<ScoredItem>
+    sealed class YXIdComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public CbfCbgCbhComparer(bool ascending)
+        public YXIdComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
@@ -151,20 +151,20 @@ public sealed class SortableItemList
         public int Compare(ScoredItem first, ScoredItem second)
         {
             var
-                result=Math.Sign(first.cbf()-second.cbf())*direction;
+                result=Math.Sign(first.GetY()-second.GetY())*direction;
             if(result==0) {
-                result=Math.Sign(first.cbg()-second.cbg())*direction;
+                result=Math.Sign(first.GetX()-second.GetX())*direction;
                 if(result==0)
-                    result=Math.Sign(first.cbh()-second.cbh())*direction;
+                    result=Math.Sign(first.IdValue()-second.IdValue())*direction;
             }
             return result;
         }
     }
-    sealed class AihAiiCbhComparer : IComparer<ScoredItem>
+    sealed class HeightWidthIdComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public AihAiiCbhComparer(bool ascending)
+        public HeightWidthIdComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
@@ -172,11 +172,11 @@ public sealed class SortableItemList
         public int Compare(ScoredItem first, ScoredItem second)
         {
             var
-                result=Math.Sign(first.aih()-second.aih())*direction;
+                result=Math.Sign(first.GetHeight()-second.GetHeight())*direction;
             if(result==0) {
-                result=Math.Sign(first.aii()-second.aii())*direction;
+                result=Math.Sign(first.GetWidth()-second.GetWidth())*direction;
                 if(result==0)
-                    result=Math.Sign(first.cbh()-second.cbh())*direction;
+                    result=Math.Sign(first.IdValue()-second.IdValue())*direction;
             }
             return result;
         }
@@ -193,8 +193,8 @@ public sealed class ScanProcessor : WorkspaceSearch
         // Cleared before the walk, so the step counts as finished once the loop reaches -1.
         isRunning=false;
         int
-            current=workspace.bvp();
-        // -1 marks the end of the walk, both from bvp() and from the vg call that advances
+            current=workspace.FirstItem();
+        // -1 marks the end of the walk, both from FirstItem() and from the SelectNext call that advances
         // current.
         while(current!=-1) {
             int
@@ -202,14 +202,14 @@ public sealed class ScanProcessor : WorkspaceSearch
             bool
                 firstFlag, secondFlag;
 
-            next=workspace.vg(workspace.bux().GetItem(current), out firstFlag, out secondFlag);
-            // A found fit is placed with the flags vg reported; otherwise bvd() supplies the
+            next=workspace.FindPosition(workspace.Sizes().GetItem(current), out firstFlag, out secondFlag);
+            // A found fit is placed with the flags FindPosition reported; otherwise NewPosition() supplies the
             // placement and both flags are passed as false.
             if(next!=-1)
-                workspace.vg(current, next, firstFlag, secondFlag);
+                workspace.Place(current, next, firstFlag, secondFlag);
             else
-                workspace.vg(current, workspace.bvd(workspace.bux().GetItem(current)), false, false);
-            workspace.vg(ref next, ref current);
+                workspace.Place(current, workspace.NewPosition(workspace.Sizes().GetItem(current)), false, false);
+            workspace.SelectNext(ref next, ref current);
         }
     }
 }
