@@ -45,11 +45,11 @@ public sealed class SortableItemList
     }
     public void SortByRoundedArea(bool ascending)
     {
-        items.Sort(new RoundedAreaComparer(ascending));
+        items.Sort(new RoundedDifferenceComparer(ascending));
     }
     public void SortByLongerSide(bool ascending)
     {
-        items.Sort(new LongerSideComparer(ascending));
+        items.Sort(new SignedDifferenceComparer(ascending));
     }
     public void SortByWidthThenHeight(bool ascending)
     {
@@ -84,11 +84,11 @@ public sealed class SortableItemList
             sum+=item.Area();
         return sum;
     }
-    sealed class RoundedAreaComparer : IComparer<ScoredItem>
+    sealed class RoundedDifferenceComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public RoundedAreaComparer(bool ascending)
+        public RoundedDifferenceComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
@@ -100,11 +100,11 @@ public sealed class SortableItemList
             return Math.Sign(Math.Round(first.Area())-Math.Round(second.Area()))*direction;
         }
     }
-    sealed class LongerSideComparer : IComparer<ScoredItem>
+    sealed class SignedDifferenceComparer : IComparer<ScoredItem>
     {
         sbyte
             direction=+1;
-        public LongerSideComparer(bool ascending)
+        public SignedDifferenceComparer(bool ascending)
         {
             if(!ascending)
                 direction=-1;
