@@ -89,7 +89,7 @@ public abstract class ReportBase : CultureSettings
 
     /// <summary>
     /// Writes the lower corner, then the upper corner, each as a pair of tagged coordinates
-    /// formatted with sg.
+    /// formatted with InvariantCulture.
     /// </summary>
     private void WriteExtents()
     {
@@ -101,15 +101,15 @@ public abstract class ReportBase : CultureSettings
         ConsoleOut.WriteLine(StringTable.bqu(-142432807));
         ConsoleOut.WriteLine(StringTable.bqu(-142432817));
         ConsoleOut.WriteLine(StringTable.bqu(-142432847));
-        ConsoleOut.WriteLine(MinX.ToString(sg));
+        ConsoleOut.WriteLine(MinX.ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432857));
-        ConsoleOut.WriteLine(MinY.ToString(sg));
+        ConsoleOut.WriteLine(MinY.ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432807));
         ConsoleOut.WriteLine(StringTable.bqu(-142432851));
         ConsoleOut.WriteLine(StringTable.bqu(-142432847));
-        ConsoleOut.WriteLine(MaxX.ToString(sg));
+        ConsoleOut.WriteLine(MaxX.ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432857));
-        ConsoleOut.WriteLine(MaxY.ToString(sg));
+        ConsoleOut.WriteLine(MaxY.ToString(InvariantCulture));
     }
 
     private void WriteItemEntries()
@@ -194,22 +194,22 @@ public abstract class ReportBase : CultureSettings
         // 250. The float 2.0f widens to double exactly, so the result is the same as dividing by
         // 2.0.
         double avg = (MinX + MaxX) / 2.0f;
-        ConsoleOut.WriteLine(avg.ToString(sg));
+        ConsoleOut.WriteLine(avg.ToString(InvariantCulture));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432857));
         avg = (MinY + MaxY) / 2.0f;
-        ConsoleOut.WriteLine(avg.ToString(sg));
+        ConsoleOut.WriteLine(avg.ToString(InvariantCulture));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432596));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432616));
         avg = (MinX + MaxX) / 2.0f;
-        ConsoleOut.WriteLine(avg.ToString(sg));
+        ConsoleOut.WriteLine(avg.ToString(InvariantCulture));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432626));
         avg = (MinY + MaxY) / 2.0f;
-        ConsoleOut.WriteLine(avg.ToString(sg));
+        ConsoleOut.WriteLine(avg.ToString(InvariantCulture));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432396));
 
@@ -217,7 +217,7 @@ public abstract class ReportBase : CultureSettings
         ConsoleOut.WriteLine(StringTable.bqu(-142432390));
         // This is the MinGap left by the most recent ComputeBounds call, or 0 if none has run on
         // this instance.
-        ConsoleOut.WriteLine(MinGap.ToString(sg));
+        ConsoleOut.WriteLine(MinGap.ToString(InvariantCulture));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432722));
         ConsoleOut.WriteLine(desc);
@@ -246,7 +246,7 @@ public abstract class ReportBase : CultureSettings
         ConsoleOut.WriteLine(StringTable.bqu(-142432596));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432616));
-        ConsoleOut.WriteLine(Source.aii().ToString(sg));
+        ConsoleOut.WriteLine(Source.aii().ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432626));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432396));
@@ -254,13 +254,13 @@ public abstract class ReportBase : CultureSettings
         ConsoleOut.WriteLine(StringTable.bqu(-142432422));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432448));
-        ConsoleOut.WriteLine(Source.aih().ToString(sg));
+        ConsoleOut.WriteLine(Source.aih().ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432458));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432452));
-        ConsoleOut.WriteLine(Source.aii().ToString(sg));
+        ConsoleOut.WriteLine(Source.aii().ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432478));
-        ConsoleOut.WriteLine(Source.aih().ToString(sg));
+        ConsoleOut.WriteLine(Source.aih().ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432472));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
     }
