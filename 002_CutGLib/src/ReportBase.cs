@@ -34,7 +34,7 @@ public abstract class ReportBase : CultureSettings
     }
 
     /// <summary>
-    /// Scans rv() for the smallest corner and the largest far corner of the placed items. It also
+    /// Scans Rows() for the smallest corner and the largest far corner of the placed items. It also
     /// sets MinGap, which WriteLabelBox writes later. With no items the bounds keep their start
     /// values and MinGap ends at 6.5e9.
     /// </summary>
@@ -48,9 +48,9 @@ public abstract class ReportBase : CultureSettings
         MaxY = 0;
         MinGap = 1e+10;
         int i;
-        for (i = 0; i < rv().GetCount(); i++)
+        for (i = 0; i < Rows().GetCount(); i++)
         {
-            ScoredItem segm = rv().GetAt(i);
+            ScoredItem segm = Rows().GetAt(i);
             MinX = Math.Min(segm.cbg(), MinX);
             MinY = Math.Min(segm.cbf(), MinY);
             MaxX = Math.Max(segm.cbg() + segm.aii(), MaxX);
