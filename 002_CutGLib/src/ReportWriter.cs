@@ -1,8 +1,8 @@
 [System.Runtime.InteropServices.ComVisible(false)]
 public sealed class ReportWriter : ReportBase {
-	public ReportWriter(SortableItemList has) : base(has) {
+	public ReportWriter(SortableItemList stocks) : base(stocks) {
 	}
-	private void WriteShape(ReportRow ich) {
+	private void WriteShape(ReportRow row) {
 		ConsoleOut.WriteLine(StringTable.Get(-142433016));
 		ConsoleOut.WriteLine(StringTable.Get(-142432426));
 		ConsoleOut.WriteLine(StringTable.Get(-142432592));
@@ -34,7 +34,7 @@ public sealed class ReportWriter : ReportBase {
 		ConsoleOut.WriteLine(StringTable.Get(-142432472));
 		ConsoleOut.WriteLine(StringTable.Get(-142432622));
 	}
-	private void WriteEdges(ReportRow ich) {
+	private void WriteEdges(ReportRow row) {
 		// The four edges run clockwise from the top-left corner (X,Y) to (X+W,Y), (X+W,Y+H),
 		// (X,Y+H) and back, so each edge starts where the previous one ended.
 		DrawLine(firstValue, secondValue, sumValue, secondValue);
@@ -42,17 +42,17 @@ public sealed class ReportWriter : ReportBase {
 		DrawLine(sumValue, sumSecondValue, firstValue, sumSecondValue);
 		DrawLine(firstValue, sumSecondValue, firstValue, secondValue);
 	}
-	private void WriteRow(ReportRow ich) {
+	private void WriteRow(ReportRow row) {
 		// The corner strings must be set before WriteShape and WriteEdges, which read these fields
 		// rather than the row. Example: X=10, Width=5 gives "10" and "15".
-		firstValue = ich.GetX().ToString(CultureSettings.FormatProvider);
-		secondValue = ich.GetY().ToString(CultureSettings.FormatProvider);
-		sumValue = (ich.GetX() + ich.GetWidth()).ToString(CultureSettings.FormatProvider);
-		sumSecondValue = (ich.GetY() + ich.GetHeight()).ToString(CultureSettings.FormatProvider);
-		WriteShape(ich);
-		WriteEdges(ich);
+		firstValue = row.GetX().ToString(CultureSettings.FormatProvider);
+		secondValue = row.GetY().ToString(CultureSettings.FormatProvider);
+		sumValue = (row.GetX() + row.GetWidth()).ToString(CultureSettings.FormatProvider);
+		sumSecondValue = (row.GetY() + row.GetHeight()).ToString(CultureSettings.FormatProvider);
+		WriteShape(row);
+		WriteEdges(row);
 		// Unlike the edges, this call takes numbers rather than strings and passes the row's label.
-		WriteLabelBox(ich.GetX(), ich.GetY(), ich.GetX() + ich.GetWidth(), ich.GetY() + ich.GetHeight(), ich.GetLabel());
+		WriteLabelBox(row.GetX(), row.GetY(), row.GetX() + row.GetWidth(), row.GetY() + row.GetHeight(), row.GetLabel());
 	}
 	/// <summary>
 	/// Writes every row that RowSource lists for the current source. iLayer is zero-based, while
@@ -60,16 +60,16 @@ public sealed class ReportWriter : ReportBase {
 	/// </summary>
 	protected override void RenderSection(int iLayer)
 	{
-		IntList iDT = RowSource.GetBucket(Source.GetKind());
+		IntList positions = RowSource.GetBucket(Source.GetKind());
 		titleText = string.Format(StringTable.Get(-142432893), StringTable.Get(-142432650), iLayer+1);
 		WriteStatistics();
 		{
-			ReportRow iCH;
+			ReportRow row;
 			int i = 0;
-			while (i < iDT.Count()) {
-				// iDT holds positions into the item list, not the rows themselves.
-				iCH = (ReportRow)this.GetItemList().GetAt(iDT.GetItem(i));
-				WriteRow(iCH);
+			while (i < positions.Count()) {
+				// positions holds indexes into the item list, not the rows themselves.
+				row = (ReportRow)this.GetItemList().GetAt(positions.GetItem(i));
+				WriteRow(row);
 				i++;
 			}
 		}
