@@ -25,21 +25,21 @@ public sealed class GridRowBuilder : ReportBase
     {
         // Coordinates use the invariant culture so the decimal separator stays the same whatever
         // the machine locale is.
-        _2dtext = ln.GetX().ToString( CultureSettings.Invariant );
-        _2dsub1 = ln.GetY().ToString( CultureSettings.Invariant );
+        startX = ln.GetX().ToString( CultureSettings.Invariant );
+        startY = ln.GetY().ToString( CultureSettings.Invariant );
         // A positive width makes a horizontal segment from X to X plus width at the same Y;
         // otherwise the segment is vertical, from Y to Y plus height at the same X.
         if ( ( ln.GetWidth() > 0 ) )
         {
-            _2dsub2 = ( ln.GetX() + ln.GetWidth() ).ToString( CultureSettings.Invariant );
-            _2dsub3 = _2dsub1;
+            endX = ( ln.GetX() + ln.GetWidth() ).ToString( CultureSettings.Invariant );
+            endY = startY;
         }
         else
         {
-            _2dsub2 = _2dtext;
-            _2dsub3 = ( ln.GetY() + ln.GetHeight() ).ToString( CultureSettings.Invariant );
+            endX = startX;
+            endY = ( ln.GetY() + ln.GetHeight() ).ToString( CultureSettings.Invariant );
         }
-        WriteRow( _2dtext, _2dsub1, _2dsub2, _2dsub3 );
+        WriteRow( startX, startY, endX, endY );
         // The numeric line takes the full width and height together, so it is not split into
         // horizontal or vertical like the text values.
         WriteLabelBox( ln.GetX(), ln.GetY(), ( ln.GetX() + ln.GetWidth() ), ( ln.GetY() + ln.GetHeight() ), ln.GetLabel() );

@@ -23,10 +23,10 @@ public abstract class ReportBase : CultureSettings
     protected string secondValue;
     protected string sumValue;
     protected string sumSecondValue;
-    protected string _2dtext;
-    protected string _2dsub1;
-    protected string _2dsub2;
-    protected string _2dsub3;
+    protected string startX;
+    protected string startY;
+    protected string endX;
+    protected string endY;
 
     protected void DrawLine(string x1, string y1, string x2, string y2)
     {
