@@ -21,28 +21,28 @@ public sealed class GridRowBuilder : ReportBase
         this.blankLayer = blank;
     }
 
-    private void put( ReportRow ln )
+    private void WriteCut( ReportRow cut )
     {
         // Coordinates use the invariant culture so the decimal separator stays the same whatever
         // the machine locale is.
-        startX = ln.GetX().ToString( CultureSettings.Invariant );
-        startY = ln.GetY().ToString( CultureSettings.Invariant );
+        startX = cut.GetX().ToString( CultureSettings.Invariant );
+        startY = cut.GetY().ToString( CultureSettings.Invariant );
         // A positive width makes a horizontal segment from X to X plus width at the same Y;
         // otherwise the segment is vertical, from Y to Y plus height at the same X.
-        if ( ( ln.GetWidth() > 0 ) )
+        if ( ( cut.GetWidth() > 0 ) )
         {
-            endX = ( ln.GetX() + ln.GetWidth() ).ToString( CultureSettings.Invariant );
+            endX = ( cut.GetX() + cut.GetWidth() ).ToString( CultureSettings.Invariant );
             endY = startY;
         }
         else
         {
             endX = startX;
-            endY = ( ln.GetY() + ln.GetHeight() ).ToString( CultureSettings.Invariant );
+            endY = ( cut.GetY() + cut.GetHeight() ).ToString( CultureSettings.Invariant );
         }
         WriteRow( startX, startY, endX, endY );
         // The numeric line takes the full width and height together, so it is not split into
         // horizontal or vertical like the text values.
-        WriteLabelBox( ln.GetX(), ln.GetY(), ( ln.GetX() + ln.GetWidth() ), ( ln.GetY() + ln.GetHeight() ), ln.GetLabel() );
+        WriteLabelBox( cut.GetX(), cut.GetY(), ( cut.GetX() + cut.GetWidth() ), ( cut.GetY() + cut.GetHeight() ), cut.GetLabel() );
     }
 
     protected override void RenderSection( int layerIndex )
@@ -56,11 +56,11 @@ public sealed class GridRowBuilder : ReportBase
             WriteStatistics();
         }
 
-        for (int ln = 0; ln < lrThisLayer.Count(); ln++)
+        for (int i = 0; i < lrThisLayer.Count(); i++)
         {
-            ReportRow lineThis = (ReportRow)GetItemList().GetAt( lrThisLayer.GetItem( ln ) );
+            ReportRow lineThis = (ReportRow)GetItemList().GetAt( lrThisLayer.GetItem( i ) );
 
-            put( lineThis );
+            WriteCut( lineThis );
         }
     }
 
