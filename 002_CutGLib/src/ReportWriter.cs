@@ -45,10 +45,10 @@ public sealed class ReportWriter : ReportBase {
 	private void WriteRow(ReportRow row) {
 		// The corner strings must be set before WriteShape and WriteEdges, which read these fields
 		// rather than the row. Example: X=10, Width=5 gives "10" and "15".
-		firstValue = row.GetX().ToString(CultureSettings.FormatProvider);
-		secondValue = row.GetY().ToString(CultureSettings.FormatProvider);
-		sumValue = (row.GetX() + row.GetWidth()).ToString(CultureSettings.FormatProvider);
-		sumSecondValue = (row.GetY() + row.GetHeight()).ToString(CultureSettings.FormatProvider);
+		firstValue = row.GetX().ToString(ResultExporter.FormatProvider);
+		secondValue = row.GetY().ToString(ResultExporter.FormatProvider);
+		sumValue = (row.GetX() + row.GetWidth()).ToString(ResultExporter.FormatProvider);
+		sumSecondValue = (row.GetY() + row.GetHeight()).ToString(ResultExporter.FormatProvider);
 		WriteShape(row);
 		WriteEdges(row);
 		// Unlike the edges, this call takes numbers rather than strings and passes the row's label.
