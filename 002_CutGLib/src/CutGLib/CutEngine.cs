@@ -679,16 +679,16 @@ namespace CutGLib
             }
 
             ImageRenderer cad = new ImageRenderer();
-            StockGroup me = new StockGroup();
+            StockGroup stockGroup = new StockGroup();
             // A stock shape at the origin sets the drawing's extent. Parts and remainders are
             // drawn over it.
-            StockSheet mS = new StockSheet(SLength, SWidth, 0, String.Empty);
-            me.AddShape(mS);
-            cad.AddCommand(me);
-            PartGroup from = new PartGroup();
-            from.SetAllowHide(!aLinear);
-            cad.AddCommand(from);
-            from.SetPriority(1);
+            StockSheet stockShape = new StockSheet(SLength, SWidth, 0, String.Empty);
+            stockGroup.AddShape(stockShape);
+            cad.AddCommand(stockGroup);
+            PartGroup partGroup = new PartGroup();
+            partGroup.SetAllowHide(!aLinear);
+            cad.AddCommand(partGroup);
+            partGroup.SetPriority(1);
             int P = this.GetPartCountOnStock(aStock);
             for (int J = 0; J < P; J++)
             {
@@ -730,12 +730,12 @@ namespace CutGLib
                     }
                 }
                 m.SetKind(0);
-                from.AddShape(m);
+                partGroup.AddShape(m);
             }
-            RemainderGroup into = new RemainderGroup();
-            into.SetAllowHide(!aLinear);
-            cad.AddCommand(into);
-            into.SetPriority(1);
+            RemainderGroup remainderGroup = new RemainderGroup();
+            remainderGroup.SetAllowHide(!aLinear);
+            cad.AddCommand(remainderGroup);
+            remainderGroup.SetPriority(1);
             P = this.GetRemainingPartCountOnStock(aStock);
             for (int J = 0; J < P; J++)
             {
@@ -765,7 +765,7 @@ namespace CutGLib
                     m.SetStartY(G2);
                 }
                 m.SetKind(0);
-                into.AddShape(m);
+                remainderGroup.AddShape(m);
             }
             cad.CutG_Draw();
             cad.Viewport().SetDisplayArea(new Rectangle(0, 0, Lx - 1, Ly - 1));
