@@ -19,10 +19,10 @@ public abstract class ReportBase : ResultExporter
         get { return Title; }
         set { Title = value; }
     }
-    protected string firstValue;
-    protected string secondValue;
-    protected string sumValue;
-    protected string sumSecondValue;
+    protected string leftText;
+    protected string topText;
+    protected string rightText;
+    protected string bottomText;
     protected string startX;
     protected string startY;
     protected string endX;

@@ -10,45 +10,45 @@ public sealed class ReportWriter : ReportBase {
 		ConsoleOut.WriteLine(StringTable.Get(-142432657));
 		ConsoleOut.WriteLine(StringTable.Get(-142432509));
 		ConsoleOut.WriteLine(StringTable.Get(-142432847));
-		ConsoleOut.WriteLine(firstValue);
+		ConsoleOut.WriteLine(leftText);
 		ConsoleOut.WriteLine(StringTable.Get(-142432857));
-		ConsoleOut.WriteLine(secondValue);
+		ConsoleOut.WriteLine(topText);
 		ConsoleOut.WriteLine(StringTable.Get(-142432596));
 		ConsoleOut.WriteLine(StringTable.Get(-142432622));
 		ConsoleOut.WriteLine(StringTable.Get(-142432616));
-		ConsoleOut.WriteLine(sumValue);
+		ConsoleOut.WriteLine(rightText);
 		ConsoleOut.WriteLine(StringTable.Get(-142432626));
-		ConsoleOut.WriteLine(secondValue);
+		ConsoleOut.WriteLine(topText);
 		ConsoleOut.WriteLine(StringTable.Get(-142432396));
 		ConsoleOut.WriteLine(StringTable.Get(-142432622));
 		ConsoleOut.WriteLine(StringTable.Get(-142432422));
-		ConsoleOut.WriteLine(firstValue);
+		ConsoleOut.WriteLine(leftText);
 		ConsoleOut.WriteLine(StringTable.Get(-142432448));
-		ConsoleOut.WriteLine(sumSecondValue);
+		ConsoleOut.WriteLine(bottomText);
 		ConsoleOut.WriteLine(StringTable.Get(-142432458));
 		ConsoleOut.WriteLine(StringTable.Get(-142432622));
 		ConsoleOut.WriteLine(StringTable.Get(-142432452));
-		ConsoleOut.WriteLine(sumValue);
+		ConsoleOut.WriteLine(rightText);
 		ConsoleOut.WriteLine(StringTable.Get(-142432478));
-		ConsoleOut.WriteLine(sumSecondValue);
+		ConsoleOut.WriteLine(bottomText);
 		ConsoleOut.WriteLine(StringTable.Get(-142432472));
 		ConsoleOut.WriteLine(StringTable.Get(-142432622));
 	}
 	private void WriteEdges(ReportRow row) {
 		// The four edges run clockwise from the top-left corner (X,Y) to (X+W,Y), (X+W,Y+H),
 		// (X,Y+H) and back, so each edge starts where the previous one ended.
-		DrawLine(firstValue, secondValue, sumValue, secondValue);
-		DrawLine(sumValue, secondValue, sumValue, sumSecondValue);
-		DrawLine(sumValue, sumSecondValue, firstValue, sumSecondValue);
-		DrawLine(firstValue, sumSecondValue, firstValue, secondValue);
+		DrawLine(leftText, topText, rightText, topText);
+		DrawLine(rightText, topText, rightText, bottomText);
+		DrawLine(rightText, bottomText, leftText, bottomText);
+		DrawLine(leftText, bottomText, leftText, topText);
 	}
 	private void WriteRow(ReportRow row) {
 		// The corner strings must be set before WriteShape and WriteEdges, which read these fields
 		// rather than the row. Example: X=10, Width=5 gives "10" and "15".
-		firstValue = row.GetX().ToString(ResultExporter.FormatProvider);
-		secondValue = row.GetY().ToString(ResultExporter.FormatProvider);
-		sumValue = (row.GetX() + row.GetWidth()).ToString(ResultExporter.FormatProvider);
-		sumSecondValue = (row.GetY() + row.GetHeight()).ToString(ResultExporter.FormatProvider);
+		leftText = row.GetX().ToString(ResultExporter.FormatProvider);
+		topText = row.GetY().ToString(ResultExporter.FormatProvider);
+		rightText = (row.GetX() + row.GetWidth()).ToString(ResultExporter.FormatProvider);
+		bottomText = (row.GetY() + row.GetHeight()).ToString(ResultExporter.FormatProvider);
 		WriteShape(row);
 		WriteEdges(row);
 		// Unlike the edges, this call takes numbers rather than strings and passes the row's label.
