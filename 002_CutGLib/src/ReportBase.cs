@@ -3,8 +3,8 @@ using System;
 [System.Runtime.InteropServices.ComVisible(false)]
 public abstract class ReportBase : ResultExporter
 {
-    public ReportBase(SortableItemList State)
-        : base(State)
+    public ReportBase(SortableItemList stocks)
+        : base(stocks)
     {
     }
 
