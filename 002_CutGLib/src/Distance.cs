@@ -86,7 +86,7 @@ public static class Distance
     /// Cross product of two (weight, value) pairs: positive when the first has the higher value per
     /// weight.
     /// </summary>
-    public static long sp(long w1, long v1, long w2, long v2)
+    public static long CrossProduct(long w1, long v1, long w2, long v2)
     {
         return v1 * w2 - v2 * w1;
     }

@@ -22,9 +22,9 @@ public sealed class RatioSorter
     {
       int firstIndex = order.GetItem(first);
       int secondIndex = order.GetItem(second);
-      // Ranks items by the sign of Distance.sp on their weight and value pairs; equal ratios fall
+      // Ranks items by the sign of Distance.CrossProduct on their weight and value pairs; equal ratios fall
       // back to the value difference, so ties are ordered by value alone.
-      long cross = Distance.sp(weights.GetItem(firstIndex), values.GetItem(firstIndex), weights.GetItem(secondIndex), values.GetItem(secondIndex));
+      long cross = Distance.CrossProduct(weights.GetItem(firstIndex), values.GetItem(firstIndex), weights.GetItem(secondIndex), values.GetItem(secondIndex));
       if (cross < (long)0)
         return -1;
       if (cross > (long)0)
@@ -38,7 +38,7 @@ public sealed class RatioSorter
     private int Compare(int position, int weight, int value)
     {
       int index = order.GetItem(position);
-      long cross = Distance.sp(weights.GetItem(index), values.GetItem(index), (long)weight, (long)value);
+      long cross = Distance.CrossProduct(weights.GetItem(index), values.GetItem(index), (long)weight, (long)value);
       if (cross < (long) 0)
         return -1;
       if (cross > (long) 0)
