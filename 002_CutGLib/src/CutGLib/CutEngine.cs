@@ -358,8 +358,7 @@ namespace CutGLib
                     int aStock;
                     GetRemainingLinearPart(JJ, out aStock, out LG, out Y, out LA);
                     double dLocX = Math.Abs(Distance.FromAngle(LA, Manager.Session().GetCrossSection()));
-                    double result = ((SLength - (LG - dLocX))) / SLength;
-                    return result;
+                    return ((SLength - (LG - dLocX))) / SLength;
                 }
                 // A bar with no remaining pieces counts as fully used.
                 return 1;
