@@ -659,7 +659,7 @@ namespace CutGLib
             // image of 1000 × 60.
             if (aLinear)
             {
-                SWidth = 60 * (SLength / (double)aMaxSize);
+                SWidth = 60 * (SLength / aMaxSize);
             }
             double Ratio = SLength / SWidth;
             int Lx;
