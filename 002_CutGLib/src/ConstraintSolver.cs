@@ -220,7 +220,7 @@ public sealed class ConstraintSolver
 			this.Session().StoreRows(outcome.GetLayout(), this.CalcCache(), this.Session().GetPrecision(), this.Session().GetCalcMode() == CalcMode.Strict);
 			ticks = System.DateTime.Now.Ticks - ticks;
 			// DateTime ticks are 100 ns, so 25,000,000 ticks gives 2.5 seconds.
-			this.elapsedSeconds = (double)ticks / 10000000.0;
+			this.elapsedSeconds = (double)ticks / System.TimeSpan.TicksPerSecond;
 			this.BuildLookups();
 			this.BuildGroups();
 			// Label normalizing applies only to linear stock, which has a stock width of 0.
