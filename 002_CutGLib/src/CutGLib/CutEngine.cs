@@ -336,12 +336,12 @@ namespace CutGLib
             if ((aLayout >= Manager.Snapshots().Count) || (aLayout < 0))
                 return 0;
             Candidate Lay = Manager.Snapshots()[aLayout];
-            double ActProfile = 0;
+            double partArea = 0;
             double SLength;
             double SWidth;
             double X;
             double Y;
-            double ActualX = 0;
+            double lastWidth = 0;
             bool Linear;
             if (Manager.Session().GetCrossSection() > 0)
             {//linear
@@ -352,13 +352,13 @@ namespace CutGLib
                 // allowance gives 5000 / 6000 ≈ 0.83.
                 if (PartCount > 0)
                 {
-                    double LA;
-                    double LG;
-                    int JJ = GetRemainingPartIndexOnStock(Lay.FirstSheetIndex, 0);
+                    double remainderAngle;
+                    double remainderLength;
+                    int remainderIndex = GetRemainingPartIndexOnStock(Lay.FirstSheetIndex, 0);
                     int aStock;
-                    GetRemainingLinearPart(JJ, out aStock, out LG, out Y, out LA);
-                    double dLocX = Math.Abs(Distance.FromAngle(LA, Manager.Session().GetCrossSection()));
-                    return ((SLength - (LG - dLocX))) / SLength;
+                    GetRemainingLinearPart(remainderIndex, out aStock, out remainderLength, out Y, out remainderAngle);
+                    double angleRun = Math.Abs(Distance.FromAngle(remainderAngle, Manager.Session().GetCrossSection()));
+                    return ((SLength - (remainderLength - angleRun))) / SLength;
                 }
                 // A bar with no remaining pieces counts as fully used.
                 return 1;
@@ -376,22 +376,22 @@ namespace CutGLib
                     // For a linear result the two sides are swapped before the area is added.
                     if (Linear)
                     {
-                        ActualX = SWidth;
+                        lastWidth = SWidth;
                         SWidth = SLength;
-                        SLength = ActualX;
+                        SLength = lastWidth;
                     }
-                    ActProfile = ActProfile + (SLength * SWidth);
-                    ActualX = SWidth;
+                    partArea = partArea + (SLength * SWidth);
+                    lastWidth = SWidth;
                 }
             }
-            // For example, a 2000 × 1000 stock holding 1,500,000 of part area gives 0.75. ActualX
+            // For example, a 2000 × 1000 stock holding 1,500,000 of part area gives 0.75. lastWidth
             // holds the width from the last part and can widen the divisor.
             GetStockInfo(Lay.FirstSheetIndex, out SLength, out SWidth, out Linear);
-            if (SWidth < ActualX)
+            if (SWidth < lastWidth)
             {
-                SWidth = ActualX;
+                SWidth = lastWidth;
             }
-            return (ActProfile / (SLength * SWidth));
+            return (partArea / (SLength * SWidth));
         }
 
         /// <summary>
