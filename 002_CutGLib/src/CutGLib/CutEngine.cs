@@ -399,10 +399,10 @@ namespace CutGLib
         /// </summary>
         public int GetPartCountOnStock(int aStock)
         {
-            IntList SP = Manager.PrimaryGroup(aStock);
-            if (SP != null)
+            IntList parts = Manager.PrimaryGroup(aStock);
+            if (parts != null)
             {
-                return SP.Count();
+                return parts.Count();
             }
             else
             {
@@ -416,12 +416,12 @@ namespace CutGLib
         /// </summary>
         public int GetPartIndexOnStock(int aStock, int aPart)
         {
-            IntList SP = Manager.PrimaryGroup(aStock);
-            if (SP != null)
+            IntList parts = Manager.PrimaryGroup(aStock);
+            if (parts != null)
             {
-                if ((aPart >= 0) && (aPart < SP.Count()))
+                if ((aPart >= 0) && (aPart < parts.Count()))
                 {
-                    return Res2InpPartIndex(SP.GetItem(aPart));
+                    return Res2InpPartIndex(parts.GetItem(aPart));
                 }
                 else
                 {
@@ -436,10 +436,10 @@ namespace CutGLib
 
         public int GetRemainingPartCountOnStock(int aStock)
         {
-            IntList SP = Manager.SecondaryGroup(aStock);
-            if (SP != null)
+            IntList parts = Manager.SecondaryGroup(aStock);
+            if (parts != null)
             {
-                return SP.Count();
+                return parts.Count();
             }
             else
             {
@@ -453,12 +453,12 @@ namespace CutGLib
         /// </summary>
         public int GetRemainingPartIndexOnStock(int aStock, int aPart)
         {
-            IntList SP = Manager.SecondaryGroup(aStock);
-            if (SP != null)
+            IntList parts = Manager.SecondaryGroup(aStock);
+            if (parts != null)
             {
-                if ((aPart >= 0) && (aPart < SP.Count()))
+                if ((aPart >= 0) && (aPart < parts.Count()))
                 {
-                    return SP.GetItem(aPart);
+                    return parts.GetItem(aPart);
                 }
                 else
                 {
