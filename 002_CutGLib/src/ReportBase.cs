@@ -1,7 +1,7 @@
 using System;
 
 [System.Runtime.InteropServices.ComVisible(false)]
-public abstract class ReportBase : ResultExporter
+public abstract class ReportBase : CultureSettings
 {
     public ReportBase(SortableItemList stocks)
         : base(stocks)

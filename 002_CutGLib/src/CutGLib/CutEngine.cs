@@ -936,7 +936,7 @@ namespace CutGLib
         /// Returns false only when an old file cannot be deleted. Errors while writing propagate to
         /// the caller, and FileMode.Create truncates any file that reappears in the meantime.
         /// </summary>
-        private bool ExportList(string aFileName, ResultExporter aExporter)
+        private bool ExportList(string aFileName, CultureSettings aExporter)
         {
             if (File.Exists(aFileName))
             {//Delete old file
