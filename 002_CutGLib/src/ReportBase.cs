@@ -3,8 +3,8 @@ using System;
 [System.Runtime.InteropServices.ComVisible(false)]
 public abstract class ReportBase : CultureSettings
 {
-    public ReportBase(SortableItemList State)
-        : base(State)
+    public ReportBase(SortableItemList stocks)
+        : base(stocks)
     {
     }
 
@@ -19,14 +19,14 @@ public abstract class ReportBase : CultureSettings
         get { return Title; }
         set { Title = value; }
     }
-    protected string firstValue;
-    protected string secondValue;
-    protected string sumValue;
-    protected string sumSecondValue;
-    protected string _2dtext;
-    protected string _2dsub1;
-    protected string _2dsub2;
-    protected string _2dsub3;
+    protected string leftText;
+    protected string topText;
+    protected string rightText;
+    protected string bottomText;
+    protected string startX;
+    protected string startY;
+    protected string endX;
+    protected string endY;
 
     protected void DrawLine(string x1, string y1, string x2, string y2)
     {
@@ -34,7 +34,7 @@ public abstract class ReportBase : CultureSettings
     }
 
     /// <summary>
-    /// Scans rv() for the smallest corner and the largest far corner of the placed items. It also
+    /// Scans Rows() for the smallest corner and the largest far corner of the placed items. It also
     /// sets MinGap, which WriteLabelBox writes later. With no items the bounds keep their start
     /// values and MinGap ends at 6.5e9.
     /// </summary>
@@ -48,9 +48,9 @@ public abstract class ReportBase : CultureSettings
         MaxY = 0;
         MinGap = 1e+10;
         int i;
-        for (i = 0; i < rv().GetCount(); i++)
+        for (i = 0; i < Rows().GetCount(); i++)
         {
-            ScoredItem segm = rv().GetAt(i);
+            ScoredItem segm = Rows().GetAt(i);
             MinX = Math.Min(segm.GetX(), MinX);
             MinY = Math.Min(segm.GetY(), MinY);
             MaxX = Math.Max(segm.GetX() + segm.GetWidth(), MaxX);
@@ -89,7 +89,7 @@ public abstract class ReportBase : CultureSettings
 
     /// <summary>
     /// Writes the lower corner, then the upper corner, each as a pair of tagged coordinates
-    /// formatted with sg.
+    /// formatted with InvariantCulture.
     /// </summary>
     private void WriteExtents()
     {
@@ -101,15 +101,15 @@ public abstract class ReportBase : CultureSettings
         ConsoleOut.WriteLine(StringTable.bqu(-142432807));
         ConsoleOut.WriteLine(StringTable.bqu(-142432817));
         ConsoleOut.WriteLine(StringTable.bqu(-142432847));
-        ConsoleOut.WriteLine(MinX.ToString(sg));
+        ConsoleOut.WriteLine(MinX.ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432857));
-        ConsoleOut.WriteLine(MinY.ToString(sg));
+        ConsoleOut.WriteLine(MinY.ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432807));
         ConsoleOut.WriteLine(StringTable.bqu(-142432851));
         ConsoleOut.WriteLine(StringTable.bqu(-142432847));
-        ConsoleOut.WriteLine(MaxX.ToString(sg));
+        ConsoleOut.WriteLine(MaxX.ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432857));
-        ConsoleOut.WriteLine(MaxY.ToString(sg));
+        ConsoleOut.WriteLine(MaxY.ToString(InvariantCulture));
     }
 
     private void WriteItemEntries()
@@ -194,22 +194,22 @@ public abstract class ReportBase : CultureSettings
         // 250. The float 2.0f widens to double exactly, so the result is the same as dividing by
         // 2.0.
         double avg = (MinX + MaxX) / 2.0f;
-        ConsoleOut.WriteLine(avg.ToString(sg));
+        ConsoleOut.WriteLine(avg.ToString(InvariantCulture));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432857));
         avg = (MinY + MaxY) / 2.0f;
-        ConsoleOut.WriteLine(avg.ToString(sg));
+        ConsoleOut.WriteLine(avg.ToString(InvariantCulture));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432596));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432616));
         avg = (MinX + MaxX) / 2.0f;
-        ConsoleOut.WriteLine(avg.ToString(sg));
+        ConsoleOut.WriteLine(avg.ToString(InvariantCulture));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432626));
         avg = (MinY + MaxY) / 2.0f;
-        ConsoleOut.WriteLine(avg.ToString(sg));
+        ConsoleOut.WriteLine(avg.ToString(InvariantCulture));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432396));
 
@@ -217,7 +217,7 @@ public abstract class ReportBase : CultureSettings
         ConsoleOut.WriteLine(StringTable.bqu(-142432390));
         // This is the MinGap left by the most recent ComputeBounds call, or 0 if none has run on
         // this instance.
-        ConsoleOut.WriteLine(MinGap.ToString(sg));
+        ConsoleOut.WriteLine(MinGap.ToString(InvariantCulture));
 
         ConsoleOut.WriteLine(StringTable.bqu(-142432722));
         ConsoleOut.WriteLine(desc);
@@ -246,7 +246,7 @@ public abstract class ReportBase : CultureSettings
         ConsoleOut.WriteLine(StringTable.bqu(-142432596));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432616));
-        ConsoleOut.WriteLine(Source.GetWidth().ToString(sg));
+        ConsoleOut.WriteLine(Source.GetWidth().ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432626));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432396));
@@ -254,13 +254,13 @@ public abstract class ReportBase : CultureSettings
         ConsoleOut.WriteLine(StringTable.bqu(-142432422));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432448));
-        ConsoleOut.WriteLine(Source.GetHeight().ToString(sg));
+        ConsoleOut.WriteLine(Source.GetHeight().ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432458));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
         ConsoleOut.WriteLine(StringTable.bqu(-142432452));
-        ConsoleOut.WriteLine(Source.GetWidth().ToString(sg));
+        ConsoleOut.WriteLine(Source.GetWidth().ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432478));
-        ConsoleOut.WriteLine(Source.GetHeight().ToString(sg));
+        ConsoleOut.WriteLine(Source.GetHeight().ToString(InvariantCulture));
         ConsoleOut.WriteLine(StringTable.bqu(-142432472));
         ConsoleOut.WriteLine(StringTable.bqu(-142432622));
     }

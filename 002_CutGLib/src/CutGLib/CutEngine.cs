@@ -336,12 +336,12 @@ namespace CutGLib
             if ((aLayout >= Manager.Snapshots().Count) || (aLayout < 0))
                 return 0;
             Candidate Lay = Manager.Snapshots()[aLayout];
-            double ActProfile = 0;
+            double partArea = 0;
             double SLength;
             double SWidth;
             double X;
             double Y;
-            double ActualX = 0;
+            double lastWidth = 0;
             bool Linear;
             if (Manager.Session().GetCrossSection() > 0)
             {//linear
@@ -352,14 +352,13 @@ namespace CutGLib
                 // allowance gives 5000 / 6000 ≈ 0.83.
                 if (PartCount > 0)
                 {
-                    double LA;
-                    double LG;
-                    int JJ = GetRemainingPartIndexOnStock(Lay.FirstSheetIndex, 0);
+                    double remainderAngle;
+                    double remainderLength;
+                    int remainderIndex = GetRemainingPartIndexOnStock(Lay.FirstSheetIndex, 0);
                     int aStock;
-                    GetRemainingLinearPart(JJ, out aStock, out LG, out Y, out LA);
-                    double dLocX = Math.Abs(Distance.FromAngle(LA, Manager.Session().GetCrossSection()));
-                    double result = ((SLength - (LG - dLocX))) / SLength;
-                    return result;
+                    GetRemainingLinearPart(remainderIndex, out aStock, out remainderLength, out Y, out remainderAngle);
+                    double angleRun = Math.Abs(Distance.FromAngle(remainderAngle, Manager.Session().GetCrossSection()));
+                    return ((SLength - (remainderLength - angleRun))) / SLength;
                 }
                 // A bar with no remaining pieces counts as fully used.
                 return 1;
@@ -377,22 +376,22 @@ namespace CutGLib
                     // For a linear result the two sides are swapped before the area is added.
                     if (Linear)
                     {
-                        ActualX = SWidth;
+                        lastWidth = SWidth;
                         SWidth = SLength;
-                        SLength = ActualX;
+                        SLength = lastWidth;
                     }
-                    ActProfile = ActProfile + (SLength * SWidth);
-                    ActualX = SWidth;
+                    partArea = partArea + (SLength * SWidth);
+                    lastWidth = SWidth;
                 }
             }
-            // For example, a 2000 × 1000 stock holding 1,500,000 of part area gives 0.75. ActualX
+            // For example, a 2000 × 1000 stock holding 1,500,000 of part area gives 0.75. lastWidth
             // holds the width from the last part and can widen the divisor.
             GetStockInfo(Lay.FirstSheetIndex, out SLength, out SWidth, out Linear);
-            if (SWidth < ActualX)
+            if (SWidth < lastWidth)
             {
-                SWidth = ActualX;
+                SWidth = lastWidth;
             }
-            return (ActProfile / (SLength * SWidth));
+            return (partArea / (SLength * SWidth));
         }
 
         /// <summary>
@@ -400,10 +399,10 @@ namespace CutGLib
         /// </summary>
         public int GetPartCountOnStock(int aStock)
         {
-            IntList SP = Manager.PrimaryGroup(aStock);
-            if (SP != null)
+            IntList parts = Manager.PrimaryGroup(aStock);
+            if (parts != null)
             {
-                return SP.Count();
+                return parts.Count();
             }
             else
             {
@@ -417,12 +416,12 @@ namespace CutGLib
         /// </summary>
         public int GetPartIndexOnStock(int aStock, int aPart)
         {
-            IntList SP = Manager.PrimaryGroup(aStock);
-            if (SP != null)
+            IntList parts = Manager.PrimaryGroup(aStock);
+            if (parts != null)
             {
-                if ((aPart >= 0) && (aPart < SP.Count()))
+                if ((aPart >= 0) && (aPart < parts.Count()))
                 {
-                    return Res2InpPartIndex(SP.GetItem(aPart));
+                    return Res2InpPartIndex(parts.GetItem(aPart));
                 }
                 else
                 {
@@ -437,10 +436,10 @@ namespace CutGLib
 
         public int GetRemainingPartCountOnStock(int aStock)
         {
-            IntList SP = Manager.SecondaryGroup(aStock);
-            if (SP != null)
+            IntList parts = Manager.SecondaryGroup(aStock);
+            if (parts != null)
             {
-                return SP.Count();
+                return parts.Count();
             }
             else
             {
@@ -454,12 +453,12 @@ namespace CutGLib
         /// </summary>
         public int GetRemainingPartIndexOnStock(int aStock, int aPart)
         {
-            IntList SP = Manager.SecondaryGroup(aStock);
-            if (SP != null)
+            IntList parts = Manager.SecondaryGroup(aStock);
+            if (parts != null)
             {
-                if ((aPart >= 0) && (aPart < SP.Count()))
+                if ((aPart >= 0) && (aPart < parts.Count()))
                 {
-                    return SP.GetItem(aPart);
+                    return parts.GetItem(aPart);
                 }
                 else
                 {
@@ -660,7 +659,7 @@ namespace CutGLib
             // image of 1000 × 60.
             if (aLinear)
             {
-                SWidth = 60 * (SLength / (double)aMaxSize);
+                SWidth = 60 * (SLength / aMaxSize);
             }
             double Ratio = SLength / SWidth;
             int Lx;
@@ -679,16 +678,16 @@ namespace CutGLib
             }
 
             ImageRenderer cad = new ImageRenderer();
-            StockGroup me = new StockGroup();
+            StockGroup stockGroup = new StockGroup();
             // A stock shape at the origin sets the drawing's extent. Parts and remainders are
             // drawn over it.
-            StockSheet mS = new StockSheet(SLength, SWidth, 0, String.Empty);
-            me.AddShape(mS);
-            cad.AddCommand(me);
-            PartGroup from = new PartGroup();
-            from.SetAllowHide(!aLinear);
-            cad.AddCommand(from);
-            from.SetPriority(1);
+            StockSheet stockShape = new StockSheet(SLength, SWidth, 0, String.Empty);
+            stockGroup.AddShape(stockShape);
+            cad.AddCommand(stockGroup);
+            PartGroup partGroup = new PartGroup();
+            partGroup.SetAllowHide(!aLinear);
+            cad.AddCommand(partGroup);
+            partGroup.SetPriority(1);
             int P = this.GetPartCountOnStock(aStock);
             for (int J = 0; J < P; J++)
             {
@@ -730,12 +729,12 @@ namespace CutGLib
                     }
                 }
                 m.SetKind(0);
-                from.AddShape(m);
+                partGroup.AddShape(m);
             }
-            RemainderGroup into = new RemainderGroup();
-            into.SetAllowHide(!aLinear);
-            cad.AddCommand(into);
-            into.SetPriority(1);
+            RemainderGroup remainderGroup = new RemainderGroup();
+            remainderGroup.SetAllowHide(!aLinear);
+            cad.AddCommand(remainderGroup);
+            remainderGroup.SetPriority(1);
             P = this.GetRemainingPartCountOnStock(aStock);
             for (int J = 0; J < P; J++)
             {
@@ -765,7 +764,7 @@ namespace CutGLib
                     m.SetStartY(G2);
                 }
                 m.SetKind(0);
-                into.AddShape(m);
+                remainderGroup.AddShape(m);
             }
             cad.CutG_Draw();
             cad.Viewport().SetDisplayArea(new Rectangle(0, 0, Lx - 1, Ly - 1));
