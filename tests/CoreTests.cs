@@ -3,9 +3,9 @@ using Xunit;
 using static Behind;
 
 /// <summary>
-/// Issue 3: input, licence, hardware code and Clear through CutEngine. Runs
+/// Input, licence, hardware code and Clear through CutEngine. Runs
 /// behind the licence check reach the engine's own ConstraintSolver (private field Manager).
-/// Issue 18: Fraction, FeetInchesFraction and ImperialFormatter, called directly.
+/// Fraction, FeetInchesFraction and ImperialFormatter, called directly.
 /// </summary>
 public class CoreTests
 {

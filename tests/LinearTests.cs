@@ -6,7 +6,7 @@ using Xunit;
 using static Behind;
 
 /// <summary>
-/// Issue 4: ExecuteLinear's jobs, run behind the licence check through the engine's own
+/// ExecuteLinear's jobs, run behind the licence check through the engine's own
 /// ConstraintSolver (RunCalculation(true) in place of ExecuteLinear).
 /// </summary>
 public class LinearTests

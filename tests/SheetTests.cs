@@ -22,7 +22,7 @@ public class SheetTests
     }
 
     /// <summary>
-    /// The job of the brief: two 2440 × 1220 sheets, 600 × 400 ×6 rotatable, 1000 × 500 ×2 not.
+    /// A small sheet job: two 2440 × 1220 sheets, 600 × 400 ×6 rotatable, 1000 × 500 ×2 not.
     /// </summary>
     private static CutEngine Solved()
     {
