@@ -12,32 +12,32 @@ public sealed class ByteList : IntCollection
     }
 
     /// <summary>
-    /// cou is the old capacity; at 0 there is no array to preserve yet. Otherwise the first
+    /// At an oldCapacity of 0 there is no array to preserve yet. Otherwise the first
     /// min(old, new) bytes survive, and any extra slots start at 0.
     /// </summary>
-    protected override void Reallocate(int cou, int newcou)
+    protected override void Reallocate(int oldCapacity, int newCapacity)
     {
-        if (cou > 0)
+        if (oldCapacity > 0)
         {
-            int oldcou = Bytes.Length;
-            byte[] dummy = new byte[oldcou];
-            for (int I = 0; I < oldcou; I++)
+            int oldLength = Bytes.Length;
+            byte[] oldBytes = new byte[oldLength];
+            for (int I = 0; I < oldLength; I++)
             {
-                dummy[I] = Bytes[I];
+                oldBytes[I] = Bytes[I];
             }
-            Bytes = new byte[newcou];
-            if (oldcou > newcou)
+            Bytes = new byte[newCapacity];
+            if (oldLength > newCapacity)
             {
-                oldcou = newcou;
+                oldLength = newCapacity;
             }
-            for (int I = 0; I < oldcou; I++)
+            for (int I = 0; I < oldLength; I++)
             {
-                Bytes[I] = dummy[I];
+                Bytes[I] = oldBytes[I];
             }
         }
         else
         {
-            Bytes = new byte[newcou];
+            Bytes = new byte[newCapacity];
         }
     }
 

@@ -11,7 +11,7 @@ public abstract class IntCollection
     protected int Allocated;
     protected SizeComparer Comparer;
 
-    protected abstract void Reallocate(int cou, int newcou);
+    protected abstract void Reallocate(int oldCapacity, int newCapacity);
     protected abstract void CopyFrom(IntCollection Source);
     protected abstract void CopyMapped(IntCollection Source, IntList Rank);
     protected abstract int CompareAt(int anIndex1, int anIndex2);

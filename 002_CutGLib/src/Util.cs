@@ -15,28 +15,28 @@ public sealed class ObjectArray : IntCollection
     }
 
     /// <summary>
-    /// With Min above zero the current contents are kept, cut to NewSize when it shrinks. Otherwise
+    /// With oldCapacity above 0 the contents are kept, cut to NewSize when it shrinks. Otherwise
     /// Values is replaced by a fresh zeroed array. The old values are copied aside first because
     /// Values is replaced before they are copied back.
     /// </summary>
-    protected override void Reallocate(int Min, int NewSize)
+    protected override void Reallocate(int oldCapacity, int NewSize)
     {
-        if (Min > 0)
+        if (oldCapacity > 0)
         {
-            int I_S = Values.Length;
-            float[] f_Old = new float[I_S];
-            for (int i_C = 0; i_C < I_S; i_C++)
+            int oldLength = Values.Length;
+            float[] f_Old = new float[oldLength];
+            for (int i_C = 0; i_C < oldLength; i_C++)
             {
                 f_Old[i_C] = Values[i_C];
             }
             Values = new float[NewSize];
             // Shrinking keeps only the first NewSize values: with 8 held and NewSize 5, indices 0
             // to 4 survive.
-            if (I_S > NewSize)
+            if (oldLength > NewSize)
             {
-                I_S = NewSize;
+                oldLength = NewSize;
             }
-            for (int i_C = 0; i_C < I_S; i_C++)
+            for (int i_C = 0; i_C < oldLength; i_C++)
             {
                 Values[i_C] = f_Old[i_C];
             }
