@@ -33,24 +33,24 @@ public abstract class IntCollection
     /// <summary>
     /// Capacity only grows here; lowering the count keeps the allocation.
     /// </summary>
-    private void ChangeCount(int NewCou)
+    private void ChangeCount(int newCount)
     {
-        if (NewCou > Allocated)
+        if (newCount > Allocated)
         {
-            ChangeCapacity(NewCou);
+            ChangeCapacity(newCount);
         }
-        UsedLength = NewCou;
+        UsedLength = newCount;
     }
 
     /// <summary>
     /// Reallocate receives the old capacity. Shrinking the capacity also truncates the count.
     /// </summary>
-    private void ChangeCapacity(int NewCou)
+    private void ChangeCapacity(int newCapacity)
     {
-        if (Allocated != NewCou)
+        if (Allocated != newCapacity)
         {
-            Reallocate(Allocated, NewCou);
-            Allocated = NewCou;
+            Reallocate(Allocated, newCapacity);
+            Allocated = newCapacity;
             if (UsedLength > Allocated)
             {
                 UsedLength = Allocated;
@@ -297,20 +297,20 @@ public abstract class IntCollection
     /// </summary>
     protected void Grow()
     {
-        int NewCou;
+        int increase;
         if (Allocated > 64)
         {
-            NewCou = Allocated / 4;
+            increase = Allocated / 4;
         }
         else if (Allocated > 8)
         {
-            NewCou = 16;
+            increase = 16;
         }
         else
         {
-            NewCou = 4;
+            increase = 4;
         }
-        ChangeCapacity(Allocated + NewCou);
+        ChangeCapacity(Allocated + increase);
     }
 
     /// <summary>
@@ -581,17 +581,17 @@ public abstract class IntCollection
     /// <summary>
     /// A value below Count() shrinks the capacity and truncates the count.
     /// </summary>
-    public void Reserve(int aCou)
+    public void Reserve(int capacity)
     {
-        ChangeCapacity(aCou);
+        ChangeCapacity(capacity);
     }
 
     public int Count()
     {
         return UsedLength;
     }
-    public void SetCount(int aCou)
+    public void SetCount(int count)
     {
-        this.ChangeCount(aCou);
+        this.ChangeCount(count);
     }
 }
