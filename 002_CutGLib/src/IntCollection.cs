@@ -334,35 +334,35 @@ public abstract class IntCollection
     }
 
     /// <summary>
-    /// An H of -1 means the set bits in SelArr are counted. Any other H is used as that count and
+    /// A selectedCount of -1 counts the set bits in SelArr. Any other value is used as that count and
     /// must equal it, because CopyWhere writes one entry per set bit. SelArr needs at least
     /// Source.Count() bits. An empty source clears this collection and releases its capacity as
     /// well.
     /// </summary>
-    public void AssignWhere(IntCollection Source, System.Collections.BitArray SelArr, int H)
+    public void AssignWhere(IntCollection Source, System.Collections.BitArray SelArr, int selectedCount)
     {
         if (Source.Count() == 0)
         {
             Clear();
             return;
         }
-        int Res;
-        if (H == -1)
+        int count;
+        if (selectedCount == -1)
         {
-            Res = 0;
+            count = 0;
             for (int I = 0; I < SelArr.Count; I++)
             {
                 if (SelArr[I])
                 {
-                    Res++;
+                    count++;
                 }
             }
         }
         else
         {
-            Res = H;
+            count = selectedCount;
         }
-        SetCount(Res);
+        SetCount(count);
         CopyWhere(Source, SelArr);
     }
 
