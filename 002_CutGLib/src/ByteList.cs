@@ -198,16 +198,16 @@ public sealed class ByteList : IntCollection
         int NumElem = Rank.Count();
         // The snapshot is needed because Bytes is both read and written; without it, an earlier
         // write would feed a later read.
-        byte[] a1 = new byte[Count()];
+        byte[] snapshot = new byte[Count()];
         int I = 0;
         for (; I < Count(); I++)
         {
-            a1[I] = Bytes[I];
+            snapshot[I] = Bytes[I];
         }
         I = 0;
         for (; I < Count(); I++)
         {
-            Bytes[I] = a1[Rank.items[I]];
+            Bytes[I] = snapshot[Rank.items[I]];
         }
     }
 

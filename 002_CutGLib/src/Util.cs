@@ -188,21 +188,21 @@ public sealed class ObjectArray : IntCollection
     }
 
     /// <summary>
-    /// New position n takes old element Order.items[n], read from the snapshot H so that
+    /// New position n takes old element Order.items[n], read from the snapshot so that
     /// overwritten slots are never read. For example, Order {2,0,1} turns {a,b,c} into {c,a,b}.
     /// </summary>
     public override void Permute(IntList Order)
     {
         Order.Count();
-        float[] H = new float[Count()];
+        float[] snapshot = new float[Count()];
         int n_Node;
         for (n_Node = 0; n_Node < Count(); n_Node++)
         {
-            H[n_Node] = Values[n_Node];
+            snapshot[n_Node] = Values[n_Node];
         }
         for (n_Node = 0; n_Node < Count(); n_Node++)
         {
-            Values[n_Node] = H[Order.items[n_Node]];
+            Values[n_Node] = snapshot[Order.items[n_Node]];
         }
     }
 
