@@ -195,7 +195,6 @@ public sealed class ByteList : IntCollection
 
     public override void Permute(IntList Rank)
     {
-        int NumElem = Rank.Count();
         // The snapshot is needed because Bytes is both read and written; without it, an earlier
         // write would feed a later read.
         byte[] snapshot = new byte[Count()];

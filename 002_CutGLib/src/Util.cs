@@ -193,7 +193,6 @@ public sealed class ObjectArray : IntCollection
     /// </summary>
     public override void Permute(IntList Order)
     {
-        Order.Count();
         float[] snapshot = new float[Count()];
         int n_Node;
         for (n_Node = 0; n_Node < Count(); n_Node++)
