@@ -392,10 +392,10 @@ public abstract class IntCollection
     {
         if (aBitArray != null && aBitArray.Length > 1)
         {
-            System.Collections.BitArray DummyArray = new System.Collections.BitArray(aBitArray);
-            for (int I = 0; I < DummyArray.Length; I++)
+            System.Collections.BitArray copy = new System.Collections.BitArray(aBitArray);
+            for (int I = 0; I < copy.Length; I++)
             {
-                aBitArray[I] = DummyArray[aRank.items[I]];
+                aBitArray[I] = copy[aRank.items[I]];
             }
         }
     }

@@ -161,17 +161,17 @@ public sealed class ObjectArray : IntCollection
     /// <summary>
     /// Grows only when full, then returns the index the value was stored at.
     /// </summary>
-    public int Append(float A_Z)
+    public int Append(float value)
     {
         if (UsedLength == Allocated)
         {
             this.Grow();
         }
-        Values[UsedLength] = A_Z;
-        int b_Return;
-        b_Return = UsedLength;
+        Values[UsedLength] = value;
+        int index;
+        index = UsedLength;
         UsedLength++;
-        return b_Return;
+        return index;
     }
 
     /// <summary>
