@@ -121,16 +121,16 @@ public sealed class FeetInchesFraction : System.IComparable
                 {
                     // The denominator is read through ParseInches, so a trailing double-quote mark
                     // is dropped.
-                    partDenominator = ParseInches(text, slashIndex + 1, (int)((text.Length - slashIndex) - 1));
+                    partDenominator = ParseInches(text, slashIndex + 1, (text.Length - slashIndex) - 1);
 
                     if (partDenominator <= 0)
                     {
                         throw new System.Exception(StringTable.Get(-142426154));
                     }
 
-                    decimalDigits = (int)System.Math.Ceiling((double)System.Math.Log10((double)partDenominator));
+                    decimalDigits = (int)System.Math.Ceiling(System.Math.Log10(partDenominator));
 
-                    if (System.Math.Pow(10, (double)decimalDigits) == partDenominator)
+                    if (System.Math.Pow(10, decimalDigits) == partDenominator)
                     {
                         decimalDigits++;
                     }
@@ -439,7 +439,7 @@ public sealed class FeetInchesFraction : System.IComparable
         numerator = int.Parse(text.Substring(0, slashIndex));
         // The last character is dropped from the denominator text, so a trailing mark is expected
         // after it.
-        denominator = (int)int.Parse(text.Substring(slashIndex + 1, (text.Length - slashIndex) - 2));
+        denominator = int.Parse(text.Substring(slashIndex + 1, (text.Length - slashIndex) - 2));
     }
 
     public string ToDisplayString()
@@ -458,7 +458,7 @@ public sealed class FeetInchesFraction : System.IComparable
         {
             // Whole inches divided by 12. Both divisions cut toward zero, so a negative value
             // gives negative feet.
-            return (int)(((int)(numerator / denominator)) / 12);
+            return numerator / denominator / 12;
         }
 
         return 0;
@@ -469,7 +469,7 @@ public sealed class FeetInchesFraction : System.IComparable
         if (denominator != 0)
         {
             // Inches left after whole feet: 127/2 is 63 inches, which gives 5 feet and 3 inches.
-            return (int)(numerator / denominator) - (int)(GetFeet() * 12);
+            return numerator / denominator - GetFeet() * 12;
         }
 
         return 0;
@@ -479,12 +479,12 @@ public sealed class FeetInchesFraction : System.IComparable
     {
         if (!HasZeroDenominator())
         {
-            if ((int)((int)(numerator / denominator)) == 0)
+            if (numerator / denominator == 0)
             {
                 return numerator % denominator * System.Math.Sign(denominator);
             }
 
-            return (int)System.Math.Abs(numerator) % denominator;
+            return System.Math.Abs(numerator) % denominator;
         }
 
         return 0;
@@ -499,7 +499,7 @@ public sealed class FeetInchesFraction : System.IComparable
     {
         if (!HasZeroDenominator())
         {
-            return (double)numerator / (double)denominator;
+            return (double)numerator / denominator;
         }
 
         return 0;
@@ -553,7 +553,7 @@ public sealed class FeetInchesFraction : System.IComparable
     public void SetDecimalDigits(int value)
     {
         decimalDigits = value;
-        maxDenominator = (int)System.Math.Pow(10, (double)decimalDigits) - 1;
+        maxDenominator = (int)System.Math.Pow(10, decimalDigits) - 1;
 
         if (maxDenominator > 500)
         {

@@ -84,9 +84,9 @@ public sealed class Fraction : System.IComparable
 
                 // Derives decimalDigits from the denominator: 8 gives ceil(log10 8) = 1; 100 gives
                 // 2, then 3, since an exact power of ten gets one more digit.
-                decimalDigits = (int)System.Math.Ceiling((double)System.Math.Log10((double)partDenominator));
+                decimalDigits = (int)System.Math.Ceiling(System.Math.Log10(partDenominator));
 
-                if (System.Math.Pow(10, (double)decimalDigits) == partDenominator)
+                if (System.Math.Pow(10, decimalDigits) == partDenominator)
                 {
                     decimalDigits++;
                 }
@@ -127,19 +127,19 @@ public sealed class Fraction : System.IComparable
     {
         int n, d;
         double difference;
-        double bestDifference = (double)value;
+        double bestDifference = value;
 
         for (n = 1; n <= maxDenominator; n++)
         {
             for (d = n + 1; d <= maxDenominator; d++)
             {
-                difference = System.Math.Abs((double)value - (double)n / (double)d);
+                difference = System.Math.Abs(value - (double)n / d);
 
                 if (difference < bestDifference)
                 {
                     numerator = n;
                     denominator = d;
-                    bestDifference = (double)difference;
+                    bestDifference = difference;
 
                     if (bestDifference < 1E-10)
                     {
@@ -159,9 +159,9 @@ public sealed class Fraction : System.IComparable
     {
         int divisor;
         double scale = -System.Math.Floor(System.Math.Log10(value)) - 1;
-        scale = (double)System.Math.Pow(10, (double)scale);
-        value *= (double)scale;
-        string text = ((double)value).ToString();
+        scale = System.Math.Pow(10, scale);
+        value *= scale;
+        string text = value.ToString();
 
         if (text.Length <= 2)
         {
@@ -171,14 +171,14 @@ public sealed class Fraction : System.IComparable
         }
 
         text = text.Substring(2);
-        int limit = (int)System.Math.Pow(10, (double)(digits + 1));
+        int limit = (int)System.Math.Pow(10, digits + 1);
 
         if (text.Length < 9)
         {
-            double multiplier = (double)System.Math.Pow(10, (double)(text.Length + 1));
+            double multiplier = System.Math.Pow(10, text.Length + 1);
             numerator = ((int)System.Math.Round(value * multiplier));
             denominator = ((int)System.Math.Round(scale * multiplier));
-            divisor = (int)Distance.GreatestCommonDivisor(numerator, denominator);
+            divisor = Distance.GreatestCommonDivisor(numerator, denominator);
             numerator = numerator / divisor;
             denominator = denominator / divisor;
             return (denominator < limit);
@@ -196,7 +196,7 @@ public sealed class Fraction : System.IComparable
         numerator = 0;
         denominator = 1;
 
-        if (double.IsNaN((double)value) || (Distance.IsZero((double)value)))
+        if (double.IsNaN(value) || (Distance.IsZero(value)))
         {
             return;
         }
@@ -213,22 +213,22 @@ public sealed class Fraction : System.IComparable
             whole = (int)System.Math.Ceiling(value);
         }
 
-        value = (double)System.Math.Abs((double)value - whole);
+        value = System.Math.Abs(value - whole);
 
-        if (!Distance.IsZero((double)value) && !(TryExactFraction(value, digits, maxDenominator, ref numerator, ref denominator)))
+        if (!Distance.IsZero(value) && !(TryExactFraction(value, digits, maxDenominator, ref numerator, ref denominator)))
         {
             ApproximateFraction(value, maxDenominator, ref numerator, ref denominator);
         }
 
         if (!negative)
         {
-            numerator = (int)(numerator + whole * denominator);
+            numerator = numerator + whole * denominator;
             return;
         }
 
         // For a negative value the fraction is subtracted: -2.25 with 1/4 gives -2*4-1 = -9 over
         // 4, and -0.25 gives -1 over 4.
-        numerator = (int)(whole * denominator - numerator);
+        numerator = whole * denominator - numerator;
     }
 
     private void ApplyDecimal(double value)
@@ -458,7 +458,7 @@ public sealed class Fraction : System.IComparable
     {
         if (!HasZeroDenominator())
         {
-            if ((int)((int)(numerator / denominator)) == 0)
+            if (numerator / denominator == 0)
             {
                 return numerator % denominator * System.Math.Sign(denominator);
             }
@@ -478,7 +478,7 @@ public sealed class Fraction : System.IComparable
     {
         if (!HasZeroDenominator())
         {
-            return (double)numerator / (double)denominator;
+            return (double)numerator / denominator;
         }
 
         return 0;
@@ -486,7 +486,7 @@ public sealed class Fraction : System.IComparable
 
     public void SetFromDecimal(double value)
     {
-        ApplyDecimal((double)value);
+        ApplyDecimal(value);
     }
 
     public bool HasZeroDenominator()
@@ -535,7 +535,7 @@ public sealed class Fraction : System.IComparable
     public void SetDecimalDigits(int value)
     {
         decimalDigits = value;
-        maxDenominator = (int)System.Math.Pow(10, (double)decimalDigits) - 1;
+        maxDenominator = (int)System.Math.Pow(10, decimalDigits) - 1;
 
         if (maxDenominator > 500)
         {
