@@ -98,9 +98,9 @@ public sealed class ObjectArray : IntCollection
     /// <summary>
     /// Returns -1, 0 or 1. A NaN difference makes Math.Sign throw ArithmeticException.
     /// </summary>
-    protected override int CompareAt(int i_Node, int j_Node)
+    protected override int CompareAt(int index1, int index2)
     {
-        return System.Math.Sign(Values[i_Node] - Values[j_Node]);
+        return System.Math.Sign(Values[index1] - Values[index2]);
     }
 
     /// <summary>
@@ -150,12 +150,12 @@ public sealed class ObjectArray : IntCollection
         }
     }
 
-    public override void Swap(int i_Node, int j_Node)
+    public override void Swap(int index1, int index2)
     {
         float f;
-        f = Values[j_Node];
-        Values[j_Node] = Values[i_Node];
-        Values[i_Node] = f;
+        f = Values[index2];
+        Values[index2] = Values[index1];
+        Values[index1] = f;
     }
 
     /// <summary>
@@ -180,9 +180,9 @@ public sealed class ObjectArray : IntCollection
     /// </summary>
     public override void RemoveAt(int Pos)
     {
-        for (int i_Node = Pos + 1; i_Node < Count(); i_Node++)
+        for (int i = Pos + 1; i < Count(); i++)
         {
-            Values[i_Node - 1] = Values[i_Node];
+            Values[i - 1] = Values[i];
         }
         SetCount(Count() - 1);
     }
@@ -194,14 +194,14 @@ public sealed class ObjectArray : IntCollection
     public override void Permute(IntList Order)
     {
         float[] snapshot = new float[Count()];
-        int n_Node;
-        for (n_Node = 0; n_Node < Count(); n_Node++)
+        int n;
+        for (n = 0; n < Count(); n++)
         {
-            snapshot[n_Node] = Values[n_Node];
+            snapshot[n] = Values[n];
         }
-        for (n_Node = 0; n_Node < Count(); n_Node++)
+        for (n = 0; n < Count(); n++)
         {
-            Values[n_Node] = snapshot[Order.items[n_Node]];
+            Values[n] = snapshot[Order.items[n]];
         }
     }
 
