@@ -407,9 +407,9 @@ public abstract class IntCollection
     /// <summary>
     /// Comparer receives indices. With fewer than two entries, nothing is sorted.
     /// </summary>
-    public void SortWithComparer(SizeComparer Greater)
+    public void SortWithComparer(SizeComparer comparer)
     {
-        Comparer = Greater;
+        Comparer = comparer;
         if (this.Count() > 1)
         {
             QuickSortComparer(0, this.Count() - 1);
@@ -474,12 +474,12 @@ public abstract class IntCollection
         //Si solo hay 0 o 1 elementos no hay nada que ordenar
     }
 
-    public void SortByIndexComparer(IntList Rank, SizeComparer Greater)
+    public void SortByIndexComparer(IntList Rank, SizeComparer comparer)
     {
         if (this.Count() > 1)
         {
             rank = Rank;
-            Comparer = Greater;
+            Comparer = comparer;
             QuickSortRankComparer(0, rank.Count() - 1);
         }
         //Si solo hay 0 o 1 elementos no hay nada que ordenar
