@@ -11,7 +11,7 @@ public abstract class IntCollection
     protected int Allocated;
     protected SizeComparer Comparer;
 
-    protected abstract void Reallocate(int cou, int newcou);
+    protected abstract void Reallocate(int oldCapacity, int newCapacity);
     protected abstract void CopyFrom(IntCollection Source);
     protected abstract void CopyMapped(IntCollection Source, IntList Rank);
     protected abstract int CompareAt(int anIndex1, int anIndex2);
@@ -33,24 +33,24 @@ public abstract class IntCollection
     /// <summary>
     /// Capacity only grows here; lowering the count keeps the allocation.
     /// </summary>
-    private void ChangeCount(int NewCou)
+    private void ChangeCount(int newCount)
     {
-        if (NewCou > Allocated)
+        if (newCount > Allocated)
         {
-            ChangeCapacity(NewCou);
+            ChangeCapacity(newCount);
         }
-        UsedLength = NewCou;
+        UsedLength = newCount;
     }
 
     /// <summary>
     /// Reallocate receives the old capacity. Shrinking the capacity also truncates the count.
     /// </summary>
-    private void ChangeCapacity(int NewCou)
+    private void ChangeCapacity(int newCapacity)
     {
-        if (Allocated != NewCou)
+        if (Allocated != newCapacity)
         {
-            Reallocate(Allocated, NewCou);
-            Allocated = NewCou;
+            Reallocate(Allocated, newCapacity);
+            Allocated = newCapacity;
             if (UsedLength > Allocated)
             {
                 UsedLength = Allocated;
@@ -297,20 +297,20 @@ public abstract class IntCollection
     /// </summary>
     protected void Grow()
     {
-        int NewCou;
+        int increase;
         if (Allocated > 64)
         {
-            NewCou = Allocated / 4;
+            increase = Allocated / 4;
         }
         else if (Allocated > 8)
         {
-            NewCou = 16;
+            increase = 16;
         }
         else
         {
-            NewCou = 4;
+            increase = 4;
         }
-        ChangeCapacity(Allocated + NewCou);
+        ChangeCapacity(Allocated + increase);
     }
 
     /// <summary>
@@ -334,35 +334,35 @@ public abstract class IntCollection
     }
 
     /// <summary>
-    /// An H of -1 means the set bits in SelArr are counted. Any other H is used as that count and
+    /// A selectedCount of -1 counts the set bits in SelArr. Any other value is used as that count and
     /// must equal it, because CopyWhere writes one entry per set bit. SelArr needs at least
     /// Source.Count() bits. An empty source clears this collection and releases its capacity as
     /// well.
     /// </summary>
-    public void AssignWhere(IntCollection Source, System.Collections.BitArray SelArr, int H)
+    public void AssignWhere(IntCollection Source, System.Collections.BitArray SelArr, int selectedCount)
     {
         if (Source.Count() == 0)
         {
             Clear();
             return;
         }
-        int Res;
-        if (H == -1)
+        int count;
+        if (selectedCount == -1)
         {
-            Res = 0;
+            count = 0;
             for (int I = 0; I < SelArr.Count; I++)
             {
                 if (SelArr[I])
                 {
-                    Res++;
+                    count++;
                 }
             }
         }
         else
         {
-            Res = H;
+            count = selectedCount;
         }
-        SetCount(Res);
+        SetCount(count);
         CopyWhere(Source, SelArr);
     }
 
@@ -392,10 +392,10 @@ public abstract class IntCollection
     {
         if (aBitArray != null && aBitArray.Length > 1)
         {
-            System.Collections.BitArray DummyArray = new System.Collections.BitArray(aBitArray);
-            for (int I = 0; I < DummyArray.Length; I++)
+            System.Collections.BitArray copy = new System.Collections.BitArray(aBitArray);
+            for (int I = 0; I < copy.Length; I++)
             {
-                aBitArray[I] = DummyArray[aRank.items[I]];
+                aBitArray[I] = copy[aRank.items[I]];
             }
         }
     }
@@ -407,9 +407,9 @@ public abstract class IntCollection
     /// <summary>
     /// Comparer receives indices. With fewer than two entries, nothing is sorted.
     /// </summary>
-    public void SortWithComparer(SizeComparer Greater)
+    public void SortWithComparer(SizeComparer comparer)
     {
-        Comparer = Greater;
+        Comparer = comparer;
         if (this.Count() > 1)
         {
             QuickSortComparer(0, this.Count() - 1);
@@ -474,12 +474,12 @@ public abstract class IntCollection
         //Si solo hay 0 o 1 elementos no hay nada que ordenar
     }
 
-    public void SortByIndexComparer(IntList Rank, SizeComparer Greater)
+    public void SortByIndexComparer(IntList Rank, SizeComparer comparer)
     {
         if (this.Count() > 1)
         {
             rank = Rank;
-            Comparer = Greater;
+            Comparer = comparer;
             QuickSortRankComparer(0, rank.Count() - 1);
         }
         //Si solo hay 0 o 1 elementos no hay nada que ordenar
@@ -581,17 +581,17 @@ public abstract class IntCollection
     /// <summary>
     /// A value below Count() shrinks the capacity and truncates the count.
     /// </summary>
-    public void Reserve(int aCou)
+    public void Reserve(int capacity)
     {
-        ChangeCapacity(aCou);
+        ChangeCapacity(capacity);
     }
 
     public int Count()
     {
         return UsedLength;
     }
-    public void SetCount(int aCou)
+    public void SetCount(int count)
     {
-        this.ChangeCount(aCou);
+        this.ChangeCount(count);
     }
 }

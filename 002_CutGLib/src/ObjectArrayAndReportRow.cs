@@ -15,28 +15,28 @@ public sealed class ObjectArray : IntCollection
     }
 
     /// <summary>
-    /// With Min above zero the current contents are kept, cut to NewSize when it shrinks. Otherwise
+    /// With oldCapacity above 0 the contents are kept, cut to NewSize when it shrinks. Otherwise
     /// Values is replaced by a fresh zeroed array. The old values are copied aside first because
     /// Values is replaced before they are copied back.
     /// </summary>
-    protected override void Reallocate(int Min, int NewSize)
+    protected override void Reallocate(int oldCapacity, int NewSize)
     {
-        if (Min > 0)
+        if (oldCapacity > 0)
         {
-            int I_S = Values.Length;
-            float[] f_Old = new float[I_S];
-            for (int i_C = 0; i_C < I_S; i_C++)
+            int oldLength = Values.Length;
+            float[] f_Old = new float[oldLength];
+            for (int i_C = 0; i_C < oldLength; i_C++)
             {
                 f_Old[i_C] = Values[i_C];
             }
             Values = new float[NewSize];
             // Shrinking keeps only the first NewSize values: with 8 held and NewSize 5, indices 0
             // to 4 survive.
-            if (I_S > NewSize)
+            if (oldLength > NewSize)
             {
-                I_S = NewSize;
+                oldLength = NewSize;
             }
-            for (int i_C = 0; i_C < I_S; i_C++)
+            for (int i_C = 0; i_C < oldLength; i_C++)
             {
                 Values[i_C] = f_Old[i_C];
             }
@@ -98,9 +98,9 @@ public sealed class ObjectArray : IntCollection
     /// <summary>
     /// Returns -1, 0 or 1. A NaN difference makes Math.Sign throw ArithmeticException.
     /// </summary>
-    protected override int CompareAt(int i_Node, int j_Node)
+    protected override int CompareAt(int index1, int index2)
     {
-        return System.Math.Sign(Values[i_Node] - Values[j_Node]);
+        return System.Math.Sign(Values[index1] - Values[index2]);
     }
 
     /// <summary>
@@ -150,28 +150,28 @@ public sealed class ObjectArray : IntCollection
         }
     }
 
-    public override void Swap(int i_Node, int j_Node)
+    public override void Swap(int index1, int index2)
     {
         float f;
-        f = Values[j_Node];
-        Values[j_Node] = Values[i_Node];
-        Values[i_Node] = f;
+        f = Values[index2];
+        Values[index2] = Values[index1];
+        Values[index1] = f;
     }
 
     /// <summary>
     /// Grows only when full, then returns the index the value was stored at.
     /// </summary>
-    public int Append(float A_Z)
+    public int Append(float value)
     {
         if (UsedLength == Allocated)
         {
             this.Grow();
         }
-        Values[UsedLength] = A_Z;
-        int b_Return;
-        b_Return = UsedLength;
+        Values[UsedLength] = value;
+        int index;
+        index = UsedLength;
         UsedLength++;
-        return b_Return;
+        return index;
     }
 
     /// <summary>
@@ -180,29 +180,28 @@ public sealed class ObjectArray : IntCollection
     /// </summary>
     public override void RemoveAt(int Pos)
     {
-        for (int i_Node = Pos + 1; i_Node < Count(); i_Node++)
+        for (int i = Pos + 1; i < Count(); i++)
         {
-            Values[i_Node - 1] = Values[i_Node];
+            Values[i - 1] = Values[i];
         }
         SetCount(Count() - 1);
     }
 
     /// <summary>
-    /// New position n takes old element Order.items[n], read from the snapshot H so that
+    /// New position n takes old element Order.items[n], read from the snapshot so that
     /// overwritten slots are never read. For example, Order {2,0,1} turns {a,b,c} into {c,a,b}.
     /// </summary>
     public override void Permute(IntList Order)
     {
-        Order.Count();
-        float[] H = new float[Count()];
-        int n_Node;
-        for (n_Node = 0; n_Node < Count(); n_Node++)
+        float[] snapshot = new float[Count()];
+        int n;
+        for (n = 0; n < Count(); n++)
         {
-            H[n_Node] = Values[n_Node];
+            snapshot[n] = Values[n];
         }
-        for (n_Node = 0; n_Node < Count(); n_Node++)
+        for (n = 0; n < Count(); n++)
         {
-            Values[n_Node] = H[Order.items[n_Node]];
+            Values[n] = snapshot[Order.items[n]];
         }
     }
 
