@@ -26,7 +26,7 @@ public sealed class TreeLayout
 
     /// <summary>
     /// Sets hasLockedGroup if IsLocked() is true anywhere in the group tree reached through
-    /// LeftGroup() and RightGroup(). A null group ends that branch of the walk.
+    /// Left() and Right(). A null group ends that branch of the walk.
     /// </summary>
     private void ScanGroups(NodeGroup group)
     {
@@ -38,14 +38,14 @@ public sealed class TreeLayout
         {
             this.hasLockedGroup = true;
         }
-        this.ScanGroups(group.LeftGroup());
-        this.ScanGroups(group.RightGroup());
+        this.ScanGroups(group.Left());
+        this.ScanGroups(group.Right());
     }
 
     /// <summary>
     /// singleBranch only affects the node it is passed for. Recursive calls pass false, so only the
-    /// root can drop its ChildSpec() child. IsHorizontal decides which of BelowChild and RightChild
-    /// receives NextSpec() and which receives ChildSpec().
+    /// root can drop its Child() child. Horizontal decides which of BelowChild and RightChild
+    /// receives Next() and which receives Child().
     /// </summary>
     private LayoutNode BuildNode(LayoutSpec spec, LayoutNode parent, bool singleBranch)
     {
@@ -55,24 +55,24 @@ public sealed class TreeLayout
         }
         // This runs while the tree is built, so Layout can read hasLockedGroup once BuildNode
         // returns.
-        this.ScanGroups(spec.PartGroup);
+        this.ScanGroups(spec.Group);
         LayoutNode node = new LayoutNode(spec, parent);
         node.Height = this.Measure(spec, true);
         node.Width = this.Measure(spec, false);
-        if (spec.IsHorizontal)
+        if (spec.Horizontal)
         {
-            node.RightChild = this.BuildNode(spec.NextSpec(), node, false);
+            node.RightChild = this.BuildNode(spec.Next(), node, false);
             if (!singleBranch)
             {
-                node.BelowChild = this.BuildNode(spec.ChildSpec(), node, false);
+                node.BelowChild = this.BuildNode(spec.Child(), node, false);
             }
         }
         else
         {
-            node.BelowChild = this.BuildNode(spec.NextSpec(), node, false);
+            node.BelowChild = this.BuildNode(spec.Next(), node, false);
             if (!singleBranch)
             {
-                node.RightChild = this.BuildNode(spec.ChildSpec(), node, false);
+                node.RightChild = this.BuildNode(spec.Child(), node, false);
             }
         }
         return node;
@@ -93,9 +93,9 @@ public sealed class TreeLayout
         node.Y = ((node.Spec.FixedY != -1) ? node.Spec.FixedY : defaultY);
         if (node.BelowChild != null && node.RightChild != null)
         {
-            // The visiting order only changes when both children exist and IsHorizontal is set. The
+            // The visiting order only changes when both children exist and Horizontal is set. The
             // else branch uses the same order as the vertical case.
-            if (node.Spec.IsHorizontal)
+            if (node.Spec.Horizontal)
             {
                 this.AssignPositions(node.RightChild, node.Right(), node.Y);
                 this.AssignPositions(node.BelowChild, node.X, node.Bottom());
@@ -177,7 +177,7 @@ public sealed class TreeLayout
             int shiftSecond = 0;
             if (node.Parent.RightChild == node)
             {
-                shiftSecond = node.Parent.RightStart(node.LowestEdge() - node.Y) - node.X;
+                shiftSecond = node.Parent.RightStart(node.SubtreeBottom() - node.Y) - node.X;
                 if (shiftSecond > 0 && this.FitsSecondLimit(node.SubtreeRight() + shiftSecond))
                 {
                     node.Move(0, shiftSecond);
@@ -186,7 +186,7 @@ public sealed class TreeLayout
             }
             else
             {
-                shiftFirst = node.Parent.BelowStart(node.RightmostEdge() - node.X) - node.Y;
+                shiftFirst = node.Parent.BelowStart(node.SubtreeRight() - node.X) - node.Y;
                 if (shiftFirst > 0 && node.CanShift(this.firstLimit, shiftFirst) && this.FitsFirstLimit(node.SubtreeBottom() + shiftFirst))
                 {
                     node.Move(shiftFirst, 0);
@@ -283,8 +283,8 @@ public sealed class TreeLayout
                 }
             }
         }
-        // IsHorizontal decides whether the BelowChild or the RightChild subtree is expanded first.
-        if (node.Spec.IsHorizontal)
+        // Horizontal decides whether the BelowChild or the RightChild subtree is expanded first.
+        if (node.Spec.Horizontal)
         {
             this.Expand(node.BelowChild);
             this.Expand(node.RightChild);
@@ -367,7 +367,7 @@ public sealed class TreeLayout
 
     /// <summary>
     /// Folds a run of RightChild descendants into node. Each one must have no BelowChild, the same
-    /// Height as node, and must not be a horizontal spec with a NextSpec() child. node.RightChild is
+    /// Height as node, and must not be a horizontal spec with a Next() child. node.RightChild is
     /// relinked past every folded node, and their groups are chained with Chain(). Returns true if at
     /// least one node was folded.
     /// </summary>
@@ -378,24 +378,24 @@ public sealed class TreeLayout
             return false;
         }
         LayoutSpec spec = node.Spec;
-        if (spec.IsHorizontal)
+        if (spec.Horizontal)
         {
-            if (spec.PartGroup.LeftGroup() != null)
+            if (spec.Group.Left() != null)
             {
                 return false;
             }
         }
-        else if (spec.PartGroup.RightGroup() != null)
+        else if (spec.Group.Right() != null)
         {
             return false;
         }
         LayoutNode current = node;
-        if (!spec.IsHorizontal)
+        if (!spec.Horizontal)
         {
-            spec.Turn();
+            spec.PromoteChild();
         }
         bool merged = false;
-        NodeGroup group = spec.PartGroup.LastChained();
+        NodeGroup group = spec.Group.LastChained();
         current = current.RightChild;
         while (current != null && current.BelowChild == null)
         {
@@ -404,17 +404,17 @@ public sealed class TreeLayout
                 break;
             }
             LayoutSpec childSpec = current.Spec;
-            if (childSpec.IsHorizontal && childSpec.NextSpec() != null)
+            if (childSpec.Horizontal && childSpec.Next() != null)
             {
                 break;
             }
-            spec.SetNextSpec(childSpec.ChildSpec());
-            if (!childSpec.IsHorizontal)
+            spec.SetNext(childSpec.Child());
+            if (!childSpec.Horizontal)
             {
-                childSpec.Turn();
+                childSpec.PromoteChild();
             }
-            group.Chain(childSpec.PartGroup);
-            group = childSpec.PartGroup.LastChained();
+            group.Chain(childSpec.Group);
+            group = childSpec.Group.LastChained();
             current = current.RightChild;
             node.RightChild = current;
             merged = true;
@@ -423,7 +423,7 @@ public sealed class TreeLayout
     }
 
     /// <summary>
-    /// Mirror of MergeSecondChain along BelowChild. It compares Width, and the IsHorizontal tests are reversed.
+    /// Mirror of MergeSecondChain along BelowChild. It compares Width, and the Horizontal tests are reversed.
     /// </summary>
     private bool MergeFirstChain(LayoutNode node)
     {
@@ -432,24 +432,24 @@ public sealed class TreeLayout
             return false;
         }
         LayoutSpec spec = node.Spec;
-        if (spec.IsHorizontal)
+        if (spec.Horizontal)
         {
-            if (spec.PartGroup.RightGroup() != null)
+            if (spec.Group.Right() != null)
             {
                 return false;
             }
         }
-        else if (spec.PartGroup.LeftGroup() != null)
+        else if (spec.Group.Left() != null)
         {
             return false;
         }
         LayoutNode current = node;
-        if (spec.IsHorizontal)
+        if (spec.Horizontal)
         {
-            spec.Turn();
+            spec.PromoteChild();
         }
         bool merged = false;
-        NodeGroup group = spec.PartGroup.LastChained();
+        NodeGroup group = spec.Group.LastChained();
         current = current.BelowChild;
         while (current != null && current.RightChild == null)
         {
@@ -458,17 +458,17 @@ public sealed class TreeLayout
                 break;
             }
             LayoutSpec childSpec = current.Spec;
-            if (!childSpec.IsHorizontal && childSpec.NextSpec() != null)
+            if (!childSpec.Horizontal && childSpec.Next() != null)
             {
                 break;
             }
-            spec.SetNextSpec(childSpec.ChildSpec());
-            if (childSpec.IsHorizontal)
+            spec.SetNext(childSpec.Child());
+            if (childSpec.Horizontal)
             {
-                childSpec.Turn();
+                childSpec.PromoteChild();
             }
-            group.Chain(childSpec.PartGroup);
-            group = childSpec.PartGroup.LastChained();
+            group.Chain(childSpec.Group);
+            group = childSpec.Group.LastChained();
             current = current.BelowChild;
             node.BelowChild = current;
             merged = true;
