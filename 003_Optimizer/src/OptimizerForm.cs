@@ -25,7 +25,7 @@ namespace Optimizer
         /// </summary>
         float yLocation = 100.0f;
         int printindex;
-        int Count;
+        int printedLines;
         int printpage;
         bool IsBulk;
         public OptimizerForm()
@@ -404,7 +404,7 @@ namespace Optimizer
         }
 
         /// <summary>
-        /// Called once per page. printindex, Count, yLocation and printpage carry over from the
+        /// Called once per page. printindex, printedLines, yLocation and printpage carry over from the
         /// previous page.
         /// </summary>
         private void printBulk_PrintPage(object sender, PrintPageEventArgs e)
@@ -423,7 +423,7 @@ namespace Optimizer
                 this.lv_item.Items[printpage].Selected = true;
             }
 
-            float leftPixle = e.MarginBounds.Left - 50;
+            float leftPixel = e.MarginBounds.Left - 50;
             #region
             this.fLayout1d.CurrentLayout = printindex;
 
@@ -454,21 +454,21 @@ namespace Optimizer
                     // printed.
                     Font font3 = new Font("微软雅黑", 11.5F, System.Drawing.FontStyle.Bold | FontStyle.Underline, GraphicsUnit.Point, ((byte)(134)));
                     str = string.Format("{0}  型材共需要{1}块，共需要使用 {2} 种方法进行切割。", this.lv_item.SelectedItems[0].Text, engine.UsedLinearStockCount, engine.LayoutCount);
-                    e.Graphics.DrawString(str, font3, spenbrush, leftPixle, yLocation, new StringFormat());
+                    e.Graphics.DrawString(str, font3, spenbrush, leftPixel, yLocation, new StringFormat());
                     yLocation = (float)(yLocation + font3.GetHeight(e.Graphics) * 1.5);
                     font3.Dispose();
                 }
-                if (Count == 0)
+                if (printedLines == 0)
                 {
                     str = string.Format("第{0}种方法，共需要{1}块。", printindex + 1, stockCount);
                     
-                    e.Graphics.DrawString(str, font1, spenbrush, leftPixle, yLocation, new StringFormat());
+                    e.Graphics.DrawString(str, font1, spenbrush, leftPixel, yLocation, new StringFormat());
                     yLocation = (float)(yLocation + font1.GetHeight(e.Graphics) * 1.5);
                     // The drawing is printed at three quarters of the panel size, e.g. 971×50
                     // becomes 728×37.
-                    e.Graphics.DrawImage(bit, leftPixle, yLocation, (int)(bit.Width * 0.75), (int)(bit.Height * 0.75));
+                    e.Graphics.DrawImage(bit, leftPixel, yLocation, (int)(bit.Width * 0.75), (int)(bit.Height * 0.75));
                     yLocation = yLocation + (int)(bit.Height * 0.75);
-                    e.Graphics.DrawString(string.Format("型材被切割数: {0}", partcount), font2, spenbrush, leftPixle, yLocation, new StringFormat());
+                    e.Graphics.DrawString(string.Format("型材被切割数: {0}", partcount), font2, spenbrush, leftPixel, yLocation, new StringFormat());
                     totallen = 0;
                     int rescount = engine.GetRemainingPartCountOnStock(idx);
                     for (int j = 0; j < rescount; j++)
@@ -479,19 +479,19 @@ namespace Optimizer
                     }
                     // Same use figure as on screen: stock length minus total offcuts, over stock
                     // length.
-                    e.Graphics.DrawString(string.Format("利用率: {0}", ((len1 - totallen) / len1).ToString("0.##%")), new Font(font1.FontFamily, font1.Size - 2, FontStyle.Bold), spenbrush, leftPixle+150, yLocation, new StringFormat());
-                    Count++;
+                    e.Graphics.DrawString(string.Format("利用率: {0}", ((len1 - totallen) / len1).ToString("0.##%")), new Font(font1.FontFamily, font1.Size - 2, FontStyle.Bold), spenbrush, leftPixel+150, yLocation, new StringFormat());
+                    printedLines++;
                     yLocation = (float)(yLocation + font1.GetHeight(e.Graphics) * 1.5);
                 }
                 int tmpcount;
                 int i;
-                // Count is this layout's line count so far, so the lines that fit on this page are
+                // printedLines is this layout's line count so far, so the lines that fit on this page are
                 // added to it.
-                lineCount = Count + (e.MarginBounds.Height - yLocation) / font2.GetHeight(e.Graphics);
-                // Two parts per line. Count is 1 after the heading, so line Count starts at part
-                // index (Count-1)*2. For example, Count 3 continues at index 4, the fifth part, on
+                lineCount = printedLines + (e.MarginBounds.Height - yLocation) / font2.GetHeight(e.Graphics);
+                // Two parts per line. printedLines is 1 after the heading, so line number printedLines starts at part
+                // index (printedLines-1)*2. For example, printedLines 3 continues at index 4, the fifth part, on
                 // a new page.
-                for (i = (Count - 1) * 2; i < partcount && Count < lineCount; i += 2)
+                for (i = (printedLines - 1) * 2; i < partcount && printedLines < lineCount; i += 2)
                 {
                     yLocation = yLocation + font2.GetHeight(e.Graphics);
                     partindex = engine.GetPartIndexOnStock(idx, i);
@@ -521,7 +521,7 @@ namespace Optimizer
                     }
                     isbreak = false;
                     str = string.Format("{4} {0}: 长={1};  X={2}; 单号={3}", i + 1, len2, pos, Order,w_id);
-                    e.Graphics.DrawString(str, font2, spenbrush, leftPixle, yLocation, new StringFormat());
+                    e.Graphics.DrawString(str, font2, spenbrush, leftPixel, yLocation, new StringFormat());
                     // The right column shows the next part. A negative index is taken to mean
                     // there is no further part on this line.
                     tmpcount = engine.GetPartIndexOnStock(idx, i + 1);
@@ -547,36 +547,36 @@ namespace Optimizer
                             }
                         }
                         str = string.Format("{4} {0}:  长={1};  X={2}; 单号={3}", i + 2, len2, pos, Order,w_id);
-                        e.Graphics.DrawString(str, font2, spenbrush, leftPixle + e.MarginBounds.Width / 2, yLocation, new StringFormat());
+                        e.Graphics.DrawString(str, font2, spenbrush, leftPixel + e.MarginBounds.Width / 2, yLocation, new StringFormat());
                     }
-                    Count++;
+                    printedLines++;
                 }
                 #region
                 tmpcount = engine.GetRemainingPartCountOnStock(idx);
                 // count2 is the number of part lines. i2 is the next offcut to print. For example,
-                // 5 parts take 3 lines, so with the heading Count reaches 4 and i2 = 0.
+                // 5 parts take 3 lines, so with the heading printedLines reaches 4 and i2 = 0.
                 int count2 = (int)Math.Ceiling(engine.GetPartCountOnStock(idx) / 2.0);
-                int i2 = Count - 1 - count2;
+                int i2 = printedLines - 1 - count2;
                 // i steps by 2, so after the last part it equals partcount for an even count or
                 // partcount + 1 for an odd one. With 5 parts, i runs 0, 2, 4, 6. Offcuts are
                 // printed only once all parts are out.
-                for (; (i == partcount || i - 1 == partcount) && i2 < tmpcount && i2 >= 0 && Count < lineCount; i2++)
+                for (; (i == partcount || i - 1 == partcount) && i2 < tmpcount && i2 >= 0 && printedLines < lineCount; i2++)
                 {
                     yLocation = yLocation + font2.GetHeight(e.Graphics);
                     partindex = engine.GetRemainingPartIndexOnStock(idx, i2);
                     engine.GetRemainingLinearPart(partindex, out partindex2, out len2, out pos);
                     str = string.Format("废料部分 {0}:  长={1};  X={2}", i2 + 1, len2, pos);
-                    e.Graphics.DrawString(str, font2, spenbrush, leftPixle, yLocation, new StringFormat());
-                    Count++;
+                    e.Graphics.DrawString(str, font2, spenbrush, leftPixel, yLocation, new StringFormat());
+                    printedLines++;
                 }
                 if (tmpcount == 0 )
                 {
-                    if ((i == partcount || i - 1 == partcount) && i2 <= tmpcount && i2 >= 0 && Count < lineCount)
+                    if ((i == partcount || i - 1 == partcount) && i2 <= tmpcount && i2 >= 0 && printedLines < lineCount)
                     {
                         str = "没有废料";
                         yLocation = yLocation + font2.GetHeight(e.Graphics);
-                        e.Graphics.DrawString(str, font2, spenbrush, leftPixle, yLocation, new StringFormat());
-                        Count += 1;
+                        e.Graphics.DrawString(str, font2, spenbrush, leftPixel, yLocation, new StringFormat());
+                        printedLines += 1;
                     }
                 }
                 // All offcuts are out, so this layout is finished. Move to the next layout, reset
@@ -585,15 +585,15 @@ namespace Optimizer
                 {
                     if (this.printindex < engine.LayoutCount)
                     {
-                        Count = 0;
+                        printedLines = 0;
                     }
                     printindex++;
                     yLocation += 20;
 
                 }
                 font2.Dispose();
-                // Out of room. Stop here so the next page continues this layout from Count.
-                if(Count> lineCount)
+                // Out of room. Stop here so the next page continues this layout from printedLines.
+                if(printedLines> lineCount)
                 {
                     if(this.printindex < engine.LayoutCount)
                     {
@@ -632,7 +632,7 @@ namespace Optimizer
                     if(this.printpage < this.lv_item.Items.Count)
                     {
                         this.printindex = 0;
-                        Count = 0;
+                        printedLines = 0;
                         yLocation = 100f;
                         e.HasMorePages = true;
                     }
@@ -671,7 +671,7 @@ namespace Optimizer
             // Kept so the item shown before the preview can be reselected after it.
             int index = this.lv_item.SelectedIndices[0];
             this.printindex = 0;
-            this.Count = 0;
+            this.printedLines = 0;
             this.printpage = 0;
             yLocation = 100.0f;
             IsBulk = true;
@@ -697,7 +697,7 @@ namespace Optimizer
             // drawn onto the page.
             removeColor();
             this.printindex = 0;
-            this.Count = 0;
+            this.printedLines = 0;
             yLocation = 100.0f;
             IsBulk = false;
             printDialog1.Document = this.printBulk;
@@ -748,7 +748,7 @@ namespace Optimizer
             // afterwards.
             int index = this.lv_item.SelectedIndices[0];
             this.printindex = 0;
-            this.Count = 0;
+            this.printedLines = 0;
             this.printpage = 0;
             yLocation = 100.0f;
             IsBulk = true;
