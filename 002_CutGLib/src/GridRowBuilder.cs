@@ -25,19 +25,19 @@ public sealed class GridRowBuilder : ReportBase
     {
         // Coordinates use the invariant culture so the decimal separator stays the same whatever
         // the machine locale is.
-        startX = cut.GetX().ToString( CultureSettings.Invariant );
-        startY = cut.GetY().ToString( CultureSettings.Invariant );
+        startX = cut.GetX().ToString( CultureSettings.InvariantCulture );
+        startY = cut.GetY().ToString( CultureSettings.InvariantCulture );
         // A positive width makes a horizontal segment from X to X plus width at the same Y;
         // otherwise the segment is vertical, from Y to Y plus height at the same X.
         if ( ( cut.GetWidth() > 0 ) )
         {
-            endX = ( cut.GetX() + cut.GetWidth() ).ToString( CultureSettings.Invariant );
+            endX = ( cut.GetX() + cut.GetWidth() ).ToString( CultureSettings.InvariantCulture );
             endY = startY;
         }
         else
         {
             endX = startX;
-            endY = ( cut.GetY() + cut.GetHeight() ).ToString( CultureSettings.Invariant );
+            endY = ( cut.GetY() + cut.GetHeight() ).ToString( CultureSettings.InvariantCulture );
         }
         WriteRow( startX, startY, endX, endY );
         // The numeric line takes the full width and height together, so it is not split into

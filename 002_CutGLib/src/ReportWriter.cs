@@ -45,10 +45,10 @@ public sealed class ReportWriter : ReportBase {
 	private void WriteRow(ReportRow row) {
 		// The corner strings must be set before WriteShape and WriteEdges, which read these fields
 		// rather than the row. Example: X=10, Width=5 gives "10" and "15".
-		leftText = row.GetX().ToString(CultureSettings.FormatProvider);
-		topText = row.GetY().ToString(CultureSettings.FormatProvider);
-		rightText = (row.GetX() + row.GetWidth()).ToString(CultureSettings.FormatProvider);
-		bottomText = (row.GetY() + row.GetHeight()).ToString(CultureSettings.FormatProvider);
+		leftText = row.GetX().ToString(CultureSettings.InvariantCulture);
+		topText = row.GetY().ToString(CultureSettings.InvariantCulture);
+		rightText = (row.GetX() + row.GetWidth()).ToString(CultureSettings.InvariantCulture);
+		bottomText = (row.GetY() + row.GetHeight()).ToString(CultureSettings.InvariantCulture);
 		WriteShape(row);
 		WriteEdges(row);
 		// Unlike the edges, this call takes numbers rather than strings and passes the row's label.
